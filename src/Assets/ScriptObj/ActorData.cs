@@ -1,0 +1,72 @@
+using UnityEngine;
+[System.Serializable]
+public class ActorDataM
+{
+    public bool _TPMaleAActive_M;
+    public bool _CHESTActive_M;
+    public bool _FEETActive_M;
+    public bool _HEADActive_M;
+    public bool _HEADsimpleActive_M;
+    public bool _BEARDActive_M;
+    public bool _BEARDsimpleActive_M;
+    public Vector4 _BEARDconfig;
+    public bool _LEGSActive_M;
+    public bool _GlassesActive_M;
+    public bool _TPMBowtieActive;
+    public bool _TPMDressLActive;
+    public bool _TPMDressSActive;
+    public bool _TPMFeetAActive;
+    public bool _TPMFeetBActive;
+    public bool _TPMFeetCActive;
+    public bool _TPMHairAActive;
+    public bool _TPMHairBActive;
+    public bool _TPMHairCActive;
+    public bool _TPMHairDActive;
+    public bool _TPMHairEActive;
+    public bool _TPMHairFActive;
+    public bool _TPMHairGActive;
+    public bool _TPMHatAActive;
+    public bool _TPMHatBActive;
+    public bool _TPMHatCActive;
+    public bool _TPMLegginsActive;
+    public bool _TPMLegsLActive;
+    public bool _TPMLegsSActive;
+    public bool _TPMShirtALActive;
+    public bool _TPMShirtBLActive;
+    public bool _TPMShirtASActive;
+    public bool _TPMShirtBSActive;
+    public bool _TPMSkirtActive;
+    public bool _TPMSuitActive;
+    public bool _TPMSweaterActive;
+    public bool _TPMTieLActive;
+    public bool _TPMTieSActive;
+    public bool _TPMTshirtBActive;
+    public bool _TPMTshirtLActive;
+    public bool _TPMTshirtSActive;
+    public bool _ElderActive_M;
+    public bool _glassesActive_M;
+    public bool _jacketactive_M;
+    public bool _tieactive_M;
+    public bool _tieactivecolor_M;
+    public bool _hatactive_M;
+    public bool _legsactive_M;
+
+    public bool _haircoloractive_M;
+
+    public int _hatcolorIndex_M;
+    public int _hatIndex_M;
+    public int _skincolorIndex_M;
+    public int _haircolorIndex_M;
+    public int _hairIndex_M;
+    public int _glasseIndex_M;
+    public int _eyescolorIndex_M;
+    public int _chestcolorIndex_M;
+    public int _chestIndex_M;
+    public int _jacketcolorIndex_M;
+    public int _legscolorIndex_M;
+    public int _legsIndex_M;
+    public int _feetcolorIndex_M;
+    public int _feetIndex_M;
+    public int _tiecolorIndex_M;
+    public int _tieIndex_M;
+}

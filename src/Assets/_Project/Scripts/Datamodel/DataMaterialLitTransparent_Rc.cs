@@ -1,0 +1,96 @@
+using UnityEngine;
+
+namespace TalteTix
+{
+    public class DataMaterialLitTransparent_Rc : DataMaterial
+    {
+        public static string MaterialLabel = "Transparent Recursive";
+        public static string AssetPath = "Recursives/Transparent_Rc";
+
+        public DataMaterialLitTransparent_Rc() : base() { }
+
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            Properties.Add(new DataParameterMap("Main texture", "_BaseColorMap", System.Guid.Empty));
+            Properties.Add(new DataParameterColor("Main color", "_BaseColor", Color.white));
+            GetProperty("_BaseColor").Linkable = true;
+
+            Properties.Add(new DataParameterGroup("Surface", "surface", "", false));
+            Properties.Add(new DataParameterFloat("Metallic", "_Metallic", 0.0f, 1.0f, 0.0f, animatable: true, unlockable: true, associatedGroup: "surface"));
+            Properties.Add(new DataParameterFloat("Smoothness", "_Smoothness", 0.0f, 1.0f, 0.5f, animatable: true, unlockable: true, associatedGroup: "surface"));
+            Properties.Add(new DataParameterMap("Normal texture", "_NormalMap", System.Guid.Empty, unlockable: true, associatedGroup: "surface"));
+            Properties.Add(new DataParameterFloat("Normal scale", "_NormalScale", 0.0f, 8.0f, 1.0f, animatable: true, unlockable: true, associatedGroup: "surface"));
+
+            Properties.Add(new DataParameterGroup("Map Mask", "mapMask", "", false));
+            Properties.Add(new DataParameterMap("Mask Map", "_MaskMap", System.Guid.Empty, unlockable: true, associatedGroup: "mapMask"));
+            Properties.Add(new DataParameterFloat("Metalic Remap Min", "_MetallicRemapMin", 0.0f, 1.0f, 0.0f, animatable: true, unlockable: true, associatedGroup: "mapMask"));
+            Properties.Add(new DataParameterFloat("Metalic Remap Max", "_MetallicRemapMax", 0.0f, 1.0f, 0.5f, animatable: true, unlockable: true, associatedGroup: "mapMask"));
+            Properties.Add(new DataParameterFloat("SmoothnessRemapMni", "_SmoothnessRemapMin", 0.0f, 1.0f, 0.0f, animatable: true, unlockable: true, associatedGroup: "mapMask"));
+            Properties.Add(new DataParameterFloat("Smoothness Remap Max", "_SmoothnessRemapMax", 0.0f, 1.0f, 0.5f, animatable: true, unlockable: true, associatedGroup: "mapMask"));
+            Properties.Add(new DataParameterFloat("AO Remap Min", "_AORemapMin", 0.0f, 1.0f, 0.0f, animatable: true, unlockable: true, associatedGroup: "mapMask"));
+            Properties.Add(new DataParameterFloat("AO Remap Max", "_AORemapMax", 0.0f, 1.0f, 1.0f, animatable: true, unlockable: true, associatedGroup: "mapMask"));
+
+            Properties.Add(new DataParameterGroup("Self emission", "emission", "", false));
+            Properties.Add(new DataParameterColor("Self emissive color", "_EmissiveColorLDR", Color.black, animatable: true, associatedGroup: "emission"));
+            GetProperty("_EmissiveColorLDR").Linkable = true;
+            Properties.Add(new DataParameterMap("Self emissive texture", "_EmissiveColorMap", System.Guid.Empty, unlockable: true, associatedGroup: "emission"));
+            Properties.Add(new DataParameterFloat("Self emissive intensity", "_EmissiveIntensity", 0.0f, 100.0f, 1.0f, animatable: true, unlockable: true, associatedGroup: "emission"));
+            Properties.Add(new DataParameterFloat("Pre exposure", "_EmissiveExposureWeight", 0.0f, 1.0f, 0.0f, animatable: true, unlockable: true, associatedGroup: "emission"));
+
+            Properties.Add(new DataParameterGroup("Textures coordinates", "mapsCoordinates", "", false));
+            Properties.Add(new DataParameterVector2("Main texture scale", "_BaseColorMapScale", new Vector2(1.0f, 1.0f), associatedGroup: "mapsCoordinates"));
+            Properties.Add(new DataParameterVector2("Main texture offset", "_BaseColorMapOffset", new Vector2(0.0f, 0.0f), associatedGroup: "mapsCoordinates"));
+            Properties.Add(new DataParameterVector2("Emissive texture scale", "_EmissiveColorMapScale", new Vector2(1.0f, 1.0f), associatedGroup: "mapsCoordinates"));
+            Properties.Add(new DataParameterVector2("Emissive texture offset", "_EmissiveColorMapOffset", new Vector2(0.0f, 0.0f), associatedGroup: "mapsCoordinates"));
+            Properties.Add(new DataParameterVector2("Normal texture scale", "_NormalMapScale", new Vector2(1.0f, 1.0f), associatedGroup: "mapsCoordinates"));
+            Properties.Add(new DataParameterVector2("Normal texture offset", "_NormalMapOffset", new Vector2(0.0f, 0.0f), associatedGroup: "mapsCoordinates"));
+            Properties.Add(new DataParameterBoolean("Use Emissive Intensity", "_UseEmissiveIntensity", true));
+            Properties.Add(new DataParameterColor("Emissive Color HDR", "_EmissiveColor", Color.black, false));
+
+            Properties.Add(new DataParameterGroup("Transparency options", "transparency", "", false));
+            Properties.Add(new DataParameterBoolean("Preserve Specular Lighting", "_EnableBlendModePreserveSpecularLighting", false, unlockable: true, associatedGroup: "transparency"));
+
+        }
+
+        public override string GetShaderName()
+        {
+            return DataMaterial.ShaderName;
+        }
+
+        public override void SetMainColor(Color color)
+        {
+            (Properties.Find((DataParameter property) => property.Name == "_BaseColor") as DataParameterColor).Value = color;
+        }
+
+        public override void SetMainMap(System.Guid TextureId)
+        {
+            (Properties.Find((DataParameter property) => property.Name == "_BaseColorMap") as DataParameterMap).Value = TextureId;
+        }
+
+        public override Color GetMainColor()
+        {
+            return (Properties.Find((DataParameter property) => property.Name == "_BaseColor") as DataParameterColor).Value;
+        }
+
+        public override System.Guid GetMainDataTextureId()
+        {
+            return (Properties.Find((DataParameter property) => property.Name == "_BaseColorMap") as DataParameterMap).Value;
+        }
+
+        public override string GetMainMapName()
+        {
+            return "_BaseColorMap";
+        }
+
+        public override string GetMaterialLabel()
+        {
+            return DataMaterialLitTransparent_Rc.MaterialLabel;
+        }
+        public override string GetAssetPath()
+        {
+            return DataMaterialLitTransparent_Rc.AssetPath;
+        }
+    }
+}
