@@ -5,7 +5,6 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 
-using Ookii.Dialogs;
 using Debug = UnityEngine.Debug;
 
 using io = System.IO;

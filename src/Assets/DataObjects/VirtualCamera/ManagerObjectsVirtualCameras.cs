@@ -6,7 +6,6 @@ using UnityEngine;
 using System.Runtime.InteropServices;
 using UnityEngine.Rendering;
 using TalteTix;
-using TalteTix.ProgressionBox;
 using UnityEngine.Rendering.HighDefinition;
 
 

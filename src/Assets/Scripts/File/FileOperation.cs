@@ -1,8 +1,6 @@
 using UnityEngine;
 using SFB;
-using System.Windows.Forms;
 using System.IO;
-using Ookii.Dialogs;
 
 public static class FileOperation
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using WebSocketSharp;
-using Ookii.Dialogs;
 
 [Serializable]
 public class ResponseData

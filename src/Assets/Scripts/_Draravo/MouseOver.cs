@@ -41,7 +41,7 @@ namespace TalteTix
                 if (ray.gameObject == this.gameObject)
                 {
                     IsOver = true;
-                    managerUI.MouseOverWindow = this.GetComponent<TalteTix.Window>();
+                    managerUI.MouseOverWindow = this.GetComponent<Window>();
                     if (managerUI.MouseOverWindow != null)
                         Debug.Log(managerUI.MouseOverWindow.WindowName);
 

@@ -1,9 +1,7 @@
 using System.IO;
 using TMPro;
-using Ookii.Dialogs;
 using UnityEngine;
 using TalteTix;
-using static TalteTix.DataCommands;
 
 public class SaveTextureToFile : Manager
 {

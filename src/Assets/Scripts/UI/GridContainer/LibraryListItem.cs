@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using TMPro;
+using TalteTix;
 
 public class LibraryListItem : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using TalteTix;
 
 public abstract class ParameterEditorTab : Manager
 {

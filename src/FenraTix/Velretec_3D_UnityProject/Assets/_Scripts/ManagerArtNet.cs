@@ -4,6 +4,7 @@ using System.Net;
 using ArtNet.Sockets;
 using ArtNet.Packets;
 using ArtNet.Enums;
+using TalteTix;
 
 public class ManagerArtNet : Manager
 {

@@ -4,8 +4,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.HighDefinition;
-using Velretec;
-using VelretecUnity;
 
 namespace TalteTix
 {

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering.HighDefinition;
 using TMPro;
+using TalteTix;
 
 public class ManagerUI : Manager
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Velretec;
-using Tools;
 using UnityEngine;
 using UnityEngine.UIElements;
 

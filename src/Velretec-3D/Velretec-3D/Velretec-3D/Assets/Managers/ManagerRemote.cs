@@ -2,6 +2,7 @@ using SocketUtilities;
 using System;
 using System.Collections.Concurrent;
 using UnityEngine;
+using TalteTix;
 
 /// <summary>
 /// Class ManagerRemote.

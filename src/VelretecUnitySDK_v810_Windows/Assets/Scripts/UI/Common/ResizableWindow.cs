@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TalteTix.DataUILayout;
+using static TalteTix.DataUILayout;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -66,7 +66,7 @@ public class TextureSelector : ContextualMenu
     {
         CloseItems();
 
-        foreach (TalteTix.DataTexture textureData in TalteTix.ManagerTextures.Textures)
+        foreach (TalteTix.DataTexture textureData in ManagerTextures.Textures)
         {
             GameObject listItemObject = null;
 
@@ -126,7 +126,7 @@ public class TextureSelector : ContextualMenu
         
         CloseItems();
 
-        foreach (TalteTix.DataTexture textureData in TalteTix.ManagerTextures.Textures)
+        foreach (TalteTix.DataTexture textureData in ManagerTextures.Textures)
         {
             GameObject listItemObject = null;
 

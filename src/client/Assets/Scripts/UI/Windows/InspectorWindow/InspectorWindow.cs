@@ -51,7 +51,7 @@ public class InspectorWindow : Window
 
         buttonDuplicate.onClick.AddListener(() =>
         {
-            ManagerCommands.AddCommand(new ManagerCommands.DuplicateObject(TalteTix.ManagerObjects.GetDataObjectSelected().Id));
+            ManagerCommands.AddCommand(new ManagerCommands.DuplicateObject(ManagerObjects.GetDataObjectSelected().Id));
         });
 
         dataObject = ManagerObjects.GetDataObjectSelected();

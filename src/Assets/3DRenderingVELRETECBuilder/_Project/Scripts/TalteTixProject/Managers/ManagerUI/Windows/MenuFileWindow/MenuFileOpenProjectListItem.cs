@@ -5,6 +5,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using TMPro;
 using System.IO;
+using TalteTix;
 
 /// <summary>
 /// A item in the open project list
