@@ -83,8 +83,13 @@ namespace RenderHeads.Media.AVProVideo
         {
             base.OnFinished();
 
-            if (AutoProgress && !NextItem())
-                Raise(MediaPlayerEvent.EventType.PlaylistFinished);
+            if (AutoProgress)
+            {
+                if (NextItem())
+                    Play();
+                else
+                    Raise(MediaPlayerEvent.EventType.PlaylistFinished);
+            }
         }
     }
 }
