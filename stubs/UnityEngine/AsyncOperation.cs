@@ -1,0 +1,32 @@
+// Stand-in for Unity's UnityEngine.AsyncOperation: yieldable in coroutines; other stand-ins finish it through Complete/SetProgress.
+using System;
+
+namespace UnityEngine
+{
+    public partial class AsyncOperation : YieldInstruction
+    {
+        Action<AsyncOperation> completedHandlers;
+        public bool isDone { get; private set; }
+        public float progress { get; private set; }
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed
+        {
+            add { if (isDone) value(this); else completedHandlers += value; }
+            remove { completedHandlers -= value; }
+        }
+
+        // Host-facing: used by the stand-ins that run the operation.
+        public void SetProgress(float value) { progress = value; }
+        public void Complete()
+        {
+            if (isDone) return;
+            progress = 1f;
+            isDone = true;
+            var h = completedHandlers;
+            completedHandlers = null;
+            h?.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for Unity's UnityEngine.Debug: each message is one line on standard output.
+using System;
+
+namespace UnityEngine
+{
+    public static partial class Debug
+    {
+        static readonly object gate = new object();
+        static void Write(string level, object message)
+        {
+            lock (gate)
+            {
+                Console.Out.WriteLine(level + (message == null ? "Null" : message.ToString()));
+                Console.Out.Flush();
+            }
+        }
+        public static void Log(object message) { Write("", message); }
+        public static void Log(object message, Object context) { Write("", message); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
+        public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogError(object message, Object context) { Write("Error: ", message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write("Exception: ", exception); }
+        public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
+    }
+}

@@ -1,0 +1,142 @@
+// Stand-in for Unity's UnityEngine.RectTransform and RectTransformUtility: UI rectangles computed from anchors, pivot and the parent's rect.
+using System;
+
+namespace UnityEngine
+{
+    public partial class RectTransform : Transform
+    {
+        Vector2 anchorMinValue = new Vector2(0.5f, 0.5f), anchorMaxValue = new Vector2(0.5f, 0.5f);
+        Vector2 anchoredPos, sizeDeltaValue = new Vector2(100f, 100f), pivotValue = new Vector2(0.5f, 0.5f);
+
+        public enum Edge { Left, Right, Top, Bottom }
+        public enum Axis { Horizontal, Vertical }
+
+        internal override void CopyValues(Transform t)
+        {
+            base.CopyValues(t);
+            if (t is RectTransform r)
+            {
+                anchorMinValue = r.anchorMinValue; anchorMaxValue = r.anchorMaxValue;
+                anchoredPos = r.anchoredPos; sizeDeltaValue = r.sizeDeltaValue; pivotValue = r.pivotValue;
+            }
+            else anchoredPos = new Vector2(t.localPos.x, t.localPos.y);
+        }
+
+        Rect ParentRect()
+        {
+            if (parentTransform is RectTransform p) return p.rect;
+            if (gameObject != null && gameObject.GetComponent<Canvas>() != null) return new Rect(0, 0, Screen.width, Screen.height);
+            return new Rect(0, 0, 0, 0);
+        }
+        bool IsRootCanvas { get { return !(parentTransform is RectTransform) && gameObject != null && gameObject.GetComponent<Canvas>() != null; } }
+
+        Vector2 AnchorReference()
+        {
+            var pr = ParentRect();
+            var a = new Vector2(Mathf.Lerp(anchorMinValue.x, anchorMaxValue.x, pivotValue.x), Mathf.Lerp(anchorMinValue.y, anchorMaxValue.y, pivotValue.y));
+            return new Vector2(pr.x + pr.width * a.x, pr.y + pr.height * a.y);
+        }
+
+        public override Vector3 localPosition
+        {
+            get { var r = AnchorReference() + anchoredPos; return new Vector3(r.x, r.y, localPos.z); }
+            set { anchoredPos = new Vector2(value.x, value.y) - AnchorReference(); localPos = value; hasChanged = true; }
+        }
+
+        public Vector2 anchorMin { get { return anchorMinValue; } set { anchorMinValue = value; } }
+        public Vector2 anchorMax { get { return anchorMaxValue; } set { anchorMaxValue = value; } }
+        public Vector2 anchoredPosition { get { return anchoredPos; } set { anchoredPos = value; } }
+        public Vector3 anchoredPosition3D { get { return new Vector3(anchoredPos.x, anchoredPos.y, localPos.z); } set { anchoredPos = value; localPos.z = value.z; } }
+        public Vector2 sizeDelta { get { return IsRootCanvas ? new Vector2(Screen.width, Screen.height) : sizeDeltaValue; } set { sizeDeltaValue = value; } }
+        public Vector2 pivot { get { return pivotValue; } set { pivotValue = value; } }
+
+        public Rect rect
+        {
+            get
+            {
+                var pr = ParentRect();
+                var sd = sizeDelta;
+                float w = IsRootCanvas ? Screen.width : pr.width * (anchorMaxValue.x - anchorMinValue.x) + sd.x;
+                float h = IsRootCanvas ? Screen.height : pr.height * (anchorMaxValue.y - anchorMinValue.y) + sd.y;
+                return new Rect(-pivotValue.x * w, -pivotValue.y * h, w, h);
+            }
+        }
+
+        public Vector2 offsetMin
+        {
+            get { return anchoredPos - Vector2.Scale(sizeDeltaValue, pivotValue); }
+            set
+            {
+                var d = value - offsetMin;
+                sizeDeltaValue -= d;
+                anchoredPos += Vector2.Scale(d, Vector2.one - pivotValue);
+            }
+        }
+        public Vector2 offsetMax
+        {
+            get { return anchoredPos + Vector2.Scale(sizeDeltaValue, Vector2.one - pivotValue); }
+            set
+            {
+                var d = value - offsetMax;
+                sizeDeltaValue += d;
+                anchoredPos += Vector2.Scale(d, pivotValue);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var pr = ParentRect();
+            int i = (int)axis;
+            var sd = sizeDeltaValue;
+            sd[i] = size - (i == 0 ? pr.width : pr.height) * (anchorMaxValue[i] - anchorMinValue[i]);
+            sizeDeltaValue = sd;
+        }
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            int i = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
+            bool end = edge == Edge.Right || edge == Edge.Top;
+            var a = anchorMinValue; a[i] = end ? 1f : 0f; anchorMinValue = a;
+            a = anchorMaxValue; a[i] = end ? 1f : 0f; anchorMaxValue = a;
+            var sd = sizeDeltaValue; sd[i] = size; sizeDeltaValue = sd;
+            var p = anchoredPos; p[i] = end ? -inset - size * (1f - pivotValue[i]) : inset + size * pivotValue[i]; anchoredPos = p;
+        }
+
+        public void GetLocalCorners(Vector3[] corners)
+        {
+            var r = rect;
+            corners[0] = new Vector3(r.xMin, r.yMin, 0f);
+            corners[1] = new Vector3(r.xMin, r.yMax, 0f);
+            corners[2] = new Vector3(r.xMax, r.yMax, 0f);
+            corners[3] = new Vector3(r.xMax, r.yMin, 0f);
+        }
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            GetLocalCorners(corners);
+            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+        }
+        public void ForceUpdateRectTransforms() { }
+    }
+
+    public static partial class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            var p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
+            localPoint = new Vector2(p.x, p.y);
+            return true;
+        }
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            return true;
+        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Vector2 local;
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local);
+            return rect.rect.Contains(local);
+        }
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint); }
+    }
+}

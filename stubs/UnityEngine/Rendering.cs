@@ -1,0 +1,397 @@
+// Stand-in for Unity's rendering objects: Shader, Material, Mesh, MeshFilter, Renderer, MeshRenderer, SkinnedMeshRenderer,
+// Graphics, Camera, Light, AudioListener, Canvas, CanvasGroup. They keep their settings and draw nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public partial class Shader : Object
+    {
+        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        public static Shader Find(string name) { return new Shader { name = name }; }
+        public static int PropertyToID(string name)
+        {
+            if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
+            return id;
+        }
+        internal static string NameOf(int id) { return ids.FirstOrDefault(p => p.Value == id).Key; }
+        public int renderQueue { get { return 2000; } }
+        public bool isSupported { get { return true; } }
+    }
+
+    public partial class Material : Object
+    {
+        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        readonly HashSet<string> keywords = new HashSet<string>();
+        int queue = -1;
+
+        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); shader = source.shader; }
+
+        public Shader shader { get; set; }
+        public int renderQueue { get { return queue >= 0 ? queue : shader != null ? shader.renderQueue : 2000; } set { queue = value; } }
+        public string[] shaderKeywords { get { return keywords.ToArray(); } set { keywords.Clear(); foreach (var k in value) keywords.Add(k); } }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+        public bool enableInstancing { get; set; }
+
+        T Get<T>(string n, T fallback) { return props.TryGetValue(n, out var v) && v is T t ? t : fallback; }
+        static string N(int id) { return Shader.NameOf(id) ?? id.ToString(); }
+
+        public bool HasProperty(string n) { return props.ContainsKey(n); }
+        public bool HasProperty(int id) { return HasProperty(N(id)); }
+        public void SetFloat(string n, float v) { props[n] = v; }
+        public void SetFloat(int id, float v) { SetFloat(N(id), v); }
+        public float GetFloat(string n) { return props.TryGetValue(n, out var v) ? v is int i ? i : v is float f ? f : 0f : 0f; }
+        public float GetFloat(int id) { return GetFloat(N(id)); }
+        public void SetInt(string n, int v) { props[n] = (float)v; }
+        public void SetInt(int id, int v) { SetInt(N(id), v); }
+        public int GetInt(string n) { return (int)GetFloat(n); }
+        public int GetInt(int id) { return GetInt(N(id)); }
+        public void SetInteger(string n, int v) { SetInt(n, v); }
+        public int GetInteger(string n) { return GetInt(n); }
+        public void SetColor(string n, Color v) { props[n] = v; }
+        public void SetColor(int id, Color v) { SetColor(N(id), v); }
+        public Color GetColor(string n) { return props.TryGetValue(n, out var v) ? v is Color c ? c : v is Vector4 w ? (Color)w : default : default; }
+        public Color GetColor(int id) { return GetColor(N(id)); }
+        public void SetVector(string n, Vector4 v) { props[n] = v; }
+        public void SetVector(int id, Vector4 v) { SetVector(N(id), v); }
+        public Vector4 GetVector(string n) { return props.TryGetValue(n, out var v) ? v is Vector4 w ? w : v is Color c ? (Vector4)c : default : default; }
+        public Vector4 GetVector(int id) { return GetVector(N(id)); }
+        public void SetTexture(string n, Texture v) { props[n] = v; }
+        public void SetTexture(int id, Texture v) { SetTexture(N(id), v); }
+        public Texture GetTexture(string n) { return Get<Texture>(n, null); }
+        public Texture GetTexture(int id) { return GetTexture(N(id)); }
+        public void SetTextureOffset(string n, Vector2 v) { props[n + "_ST.offset"] = v; }
+        public Vector2 GetTextureOffset(string n) { return Get(n + "_ST.offset", Vector2.zero); }
+        public void SetTextureScale(string n, Vector2 v) { props[n + "_ST.scale"] = v; }
+        public Vector2 GetTextureScale(string n) { return Get(n + "_ST.scale", Vector2.one); }
+        public void SetFloatArray(string n, float[] v) { props[n] = v; }
+        public void SetFloatArray(string n, List<float> v) { props[n] = v.ToArray(); }
+        public void SetColorArray(string n, Color[] v) { props[n] = v; }
+        public void SetVectorArray(string n, Vector4[] v) { props[n] = v; }
+        public void SetMatrix(string n, object v) { props[n] = v; }
+
+        public void EnableKeyword(string k) { keywords.Add(k); }
+        public void DisableKeyword(string k) { keywords.Remove(k); }
+        public bool IsKeywordEnabled(string k) { return keywords.Contains(k); }
+        public void CopyPropertiesFromMaterial(Material m)
+        {
+            props.Clear(); foreach (var p in m.props) props[p.Key] = p.Value;
+            keywords.Clear(); foreach (var k in m.keywords) keywords.Add(k);
+            queue = m.queue;
+        }
+        protected internal override Object CloneAsset() { var m = new Material(this); return m; }
+    }
+
+    public partial class Mesh : Object
+    {
+        Vector3[] verts = new Vector3[0];
+        public Mesh() { }
+        public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
+        public int[] triangles { get; set; } = new int[0];
+        public Vector3[] normals { get; set; } = new Vector3[0];
+        public Vector4[] tangents { get; set; } = new Vector4[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Vector2[] uv2 { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public Bounds bounds { get; set; }
+        public int vertexCount { get { return verts.Length; } }
+        public int subMeshCount { get; set; } = 1;
+        public bool isReadable { get { return true; } }
+
+        public void Clear() { verts = new Vector3[0]; triangles = new int[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; bounds = default; }
+        public void SetVertices(List<Vector3> v) { vertices = v.ToArray(); }
+        public void SetTriangles(int[] t, int submesh) { triangles = t; }
+        public void SetTriangles(List<int> t, int submesh) { triangles = t.ToArray(); }
+        public void SetUVs(int channel, List<Vector2> u) { if (channel == 0) uv = u.ToArray(); else uv2 = u.ToArray(); }
+        public void RecalculateBounds()
+        {
+            if (verts.Length == 0) { bounds = default; return; }
+            var b = new Bounds(verts[0], Vector3.zero);
+            foreach (var v in verts) b.Encapsulate(v);
+            bounds = b;
+        }
+        public void RecalculateNormals()
+        {
+            var n = new Vector3[verts.Length];
+            var t = triangles;
+            for (int i = 0; i + 2 < t.Length; i += 3)
+            {
+                var f = Vector3.Cross(verts[t[i + 1]] - verts[t[i]], verts[t[i + 2]] - verts[t[i]]);
+                n[t[i]] += f; n[t[i + 1]] += f; n[t[i + 2]] += f;
+            }
+            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+            normals = n;
+        }
+        public void RecalculateTangents() { tangents = new Vector4[verts.Length]; }
+        public void UploadMeshData(bool markNoLongerReadable) { }
+        protected internal override Object CloneAsset()
+        {
+            var m = (Mesh)base.CloneAsset();
+            m.verts = (Vector3[])verts.Clone();
+            return m;
+        }
+
+        // Simple real meshes for GameObject.CreatePrimitive.
+        internal static Mesh Primitive(PrimitiveType type)
+        {
+            var m = new Mesh { name = type.ToString() };
+            switch (type)
+            {
+                case PrimitiveType.Quad:
+                    m.vertices = new[] { new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(-0.5f, 0.5f, 0), new Vector3(0.5f, 0.5f, 0) };
+                    m.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
+                    m.triangles = new[] { 0, 3, 1, 3, 0, 2 };
+                    break;
+                case PrimitiveType.Plane:
+                    m.vertices = new[] { new Vector3(-5, 0, -5), new Vector3(5, 0, -5), new Vector3(-5, 0, 5), new Vector3(5, 0, 5) };
+                    m.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
+                    m.triangles = new[] { 0, 2, 3, 0, 3, 1 };
+                    break;
+                default:
+                    var v = new List<Vector3>(); var t = new List<int>(); var uv = new List<Vector2>();
+                    Vector3[] dirs = { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back };
+                    foreach (var d in dirs)
+                    {
+                        var u = Mathf.Abs(d.y) > 0.5f ? Vector3.right : Vector3.up;
+                        var s = Vector3.Cross(d, u);
+                        int b = v.Count;
+                        v.Add((d - s - u) * 0.5f); v.Add((d + s - u) * 0.5f); v.Add((d + s + u) * 0.5f); v.Add((d - s + u) * 0.5f);
+                        uv.Add(new Vector2(0, 0)); uv.Add(new Vector2(1, 0)); uv.Add(new Vector2(1, 1)); uv.Add(new Vector2(0, 1));
+                        t.AddRange(new[] { b, b + 2, b + 1, b, b + 3, b + 2 });
+                    }
+                    if (type != PrimitiveType.Cube)
+                    {
+                        float sy = type == PrimitiveType.Sphere ? 1f : 2f;
+                        for (int i = 0; i < v.Count; i++) { var p = v[i].normalized * 0.5f; v[i] = new Vector3(p.x, p.y * sy, p.z); }
+                    }
+                    m.vertices = v.ToArray(); m.triangles = t.ToArray(); m.uv = uv.ToArray();
+                    break;
+            }
+            m.RecalculateNormals();
+            m.RecalculateBounds();
+            return m;
+        }
+    }
+
+    public partial class MeshFilter : Component
+    {
+        Mesh shared;
+        public Mesh sharedMesh { get { return shared; } set { shared = value; } }
+        public Mesh mesh
+        {
+            get { if (shared != null && !instanced) { shared = (Mesh)shared.CloneAsset(); instanced = true; } return shared; }
+            set { shared = value; instanced = true; }
+        }
+        bool instanced;
+    }
+
+    public partial class Renderer : Component
+    {
+        Material[] shared = new Material[0];
+        bool instanced;
+        public bool enabled { get; set; } = true;
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        public int sortingOrder { get; set; }
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public bool receiveShadows { get; set; } = true;
+        public uint renderingLayerMask { get; set; } = 1;
+
+        public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { if (shared.Length == 0) shared = new Material[1]; else shared = (Material[])shared.Clone(); shared[0] = value; instanced = false; } }
+        public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); instanced = false; } }
+        public Material material
+        {
+            get { Instance(); return shared.Length > 0 ? shared[0] : null; }
+            set { if (shared.Length == 0) shared = new Material[1]; else shared = (Material[])shared.Clone(); shared[0] = value; }
+        }
+        public Material[] materials { get { Instance(); return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); instanced = true; } }
+        void Instance()
+        {
+            if (instanced) return;
+            shared = shared.Select(m => m == null ? null : (Material)Instantiate(m)).ToArray();
+            foreach (var m in shared) if (m != null) m.name = m.name.Replace("(Clone)", " (Instance)");
+            instanced = true;
+        }
+        public Bounds bounds
+        {
+            get
+            {
+                var mf = GetComponent<MeshFilter>();
+                var local = mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
+                return WorldBounds(transform, local);
+            }
+        }
+        internal static Bounds WorldBounds(Transform t, Bounds local)
+        {
+            var min = local.min; var max = local.max;
+            var b = new Bounds(t.TransformPoint(min), Vector3.zero);
+            for (int i = 1; i < 8; i++)
+                b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
+            return b;
+        }
+    }
+
+    public partial class MeshRenderer : Renderer { }
+
+    public partial class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+        public Transform rootBone { get; set; }
+        public Transform[] bones { get; set; } = new Transform[0];
+        public void BakeMesh(Mesh mesh) { if (sharedMesh != null) { mesh.vertices = sharedMesh.vertices; mesh.triangles = sharedMesh.triangles; mesh.uv = sharedMesh.uv; } }
+    }
+
+    public static partial class Graphics
+    {
+        // No drawing: a blit only carries real pixels from a Texture2D into a render texture, so ReadPixels can read them back.
+        public static void Blit(Texture source, RenderTexture dest) { Carry(source, dest); }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { Carry(source, dest); }
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Carry(source, dest); }
+        public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { Carry(source, dest); }
+        public static void CopyTexture(Texture src, Texture dst) { if (dst is RenderTexture rt) Carry(src, rt); else if (src is Texture2D a && dst is Texture2D b && a.data.Length == b.data.Length) Array.Copy(a.data, b.data, a.data.Length); }
+        static void Carry(Texture source, RenderTexture dest)
+        {
+            if (dest == null) return;
+            dest.pixels = source is Texture2D t ? t : source is RenderTexture r ? r.pixels : null;
+        }
+    }
+
+    public partial class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get { return World.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+        }
+        public static Camera[] allCameras { get { return World.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray(); } }
+        public static int allCamerasCount { get { return allCameras.Length; } }
+
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float depth { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public RenderTexture targetTexture { get; set; }
+        public int targetDisplay { get; set; }
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public bool allowHDR { get; set; } = true;
+        public bool allowMSAA { get; set; } = true;
+        public bool usePhysicalProperties { get; set; }
+        public Vector2 sensorSize { get; set; } = new Vector2(36f, 24f);
+        public Vector2 lensShift { get; set; }
+        public float focalLength { get; set; } = 50f;
+        public int iso { get; set; } = 200;
+        public float shutterSpeed { get; set; } = 0.005f;
+        public float aperture { get; set; } = 16f;
+        public float focusDistance { get; set; } = 10f;
+        public int bladeCount { get; set; } = 5;
+        public GateFitMode gateFit { get; set; } = GateFitMode.Horizontal;
+        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+        public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } set { } }
+        public Rect pixelRect { get { return new Rect(0, 0, pixelWidth, pixelHeight); } }
+
+        public void Render() { }
+
+        public Ray ScreenPointToRay(Vector3 p)
+        {
+            var near = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
+            var far = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane + 1f));
+            return new Ray(orthographic ? near : transform.position, orthographic ? transform.forward : far - near);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            float nx = p.x / pixelWidth * 2f - 1f, ny = p.y / pixelHeight * 2f - 1f;
+            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z;
+            return transform.TransformPoint(new Vector3(nx * h * aspect, ny * h, p.z)) - transform.TransformPoint(Vector3.zero) + transform.position;
+        }
+        public Vector3 WorldToScreenPoint(Vector3 w)
+        {
+            var l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
+            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
+            if (h == 0f) return new Vector3(0, 0, l.z);
+            return new Vector3((l.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (l.y / h + 1f) * 0.5f * pixelHeight, l.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
+        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
+        public Ray ViewportPointToRay(Vector3 p) { return ScreenPointToRay(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
+        public void CopyFrom(Camera other)
+        {
+            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
+            orthographic = other.orthographic; orthographicSize = other.orthographicSize; depth = other.depth;
+            cullingMask = other.cullingMask; backgroundColor = other.backgroundColor; clearFlags = other.clearFlags; rect = other.rect;
+            usePhysicalProperties = other.usePhysicalProperties; sensorSize = other.sensorSize; lensShift = other.lensShift; focalLength = other.focalLength;
+            iso = other.iso; shutterSpeed = other.shutterSpeed; aperture = other.aperture; focusDistance = other.focusDistance; gateFit = other.gateFit;
+            transform.position = other.transform.position; transform.rotation = other.transform.rotation;
+        }
+
+        public enum GateFitMode { Vertical = 1, Horizontal = 2, Fill = 3, Overscan = 4, None = 0 }
+    }
+
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public partial class Light : Behaviour
+    {
+        public LightType type { get; set; } = LightType.Point;
+        public Color color { get; set; } = Color.white;
+        public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f;
+        public float spotAngle { get; set; } = 30f;
+        public float innerSpotAngle { get; set; } = 21.8f;
+        public float colorTemperature { get; set; } = 6570f;
+        public bool useColorTemperature { get; set; }
+        public LightShadows shadows { get; set; }
+        public float shadowStrength { get; set; } = 1f;
+        public float shadowNearPlane { get; set; } = 0.2f;
+        public float bounceIntensity { get; set; } = 1f;
+        public int cullingMask { get; set; } = -1;
+        public Texture cookie { get; set; }
+    }
+
+    public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }
+    public enum LightShadows { None, Hard, Soft }
+
+    public partial class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public partial class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+        public int sortingOrder { get; set; }
+        public int targetDisplay { get; set; }
+        public Camera worldCamera { get; set; }
+        public float planeDistance { get; set; } = 100f;
+        public float scaleFactor { get; set; } = 1f;
+        public bool overrideSorting { get; set; }
+        public bool pixelPerfect { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
+        public Canvas rootCanvas
+        {
+            get { var c = this; for (var t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; }
+        }
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public partial class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+}
