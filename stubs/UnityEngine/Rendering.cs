@@ -24,6 +24,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         readonly HashSet<string> keywords = new HashSet<string>();
+        readonly Dictionary<string, string> tags = new Dictionary<string, string>();
         int queue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
@@ -74,6 +75,10 @@ namespace UnityEngine
         public void SetColorArray(string n, Color[] v) { props[n] = v; }
         public void SetVectorArray(string n, Vector4[] v) { props[n] = v; }
         public void SetMatrix(string n, object v) { props[n] = v; }
+
+        public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
+        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return tags.TryGetValue(tag, out var v) ? v : defaultValue; }
+        public void SetOverrideTag(string tag, string val) { tags[tag] = val; }
 
         public void EnableKeyword(string k) { keywords.Add(k); }
         public void DisableKeyword(string k) { keywords.Remove(k); }
@@ -277,6 +282,7 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
+        public int eventMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public int targetDisplay { get; set; }
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
@@ -377,6 +383,10 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public bool pixelPerfect { get; set; }
         public string sortingLayerName { get; set; } = "Default";
+        public Vector2 renderingDisplaySize
+        {
+            get { var d = Display.displays[Math.Clamp(targetDisplay, 0, Display.displays.Length - 1)]; return new Vector2(d.renderingWidth, d.renderingHeight); }
+        }
         public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
         public Canvas rootCanvas
         {
