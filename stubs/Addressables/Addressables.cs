@@ -1,0 +1,142 @@
+// Stand-in for Unity's UnityEngine.AddressableAssets.Addressables: reads content catalogues from disk; finds no engine
+// scenes or assets in them, so a scene loads empty and an asset list is empty.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Text.Json;
+using UnityEngine.AddressableAssets.ResourceLocators;
+using UnityEngine.ResourceManagement;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using UnityEngine.ResourceManagement.ResourceProviders;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine.AddressableAssets
+{
+    public class InvalidKeyException : Exception
+    {
+        public object Key { get; }
+        public InvalidKeyException(object key) : base("No Location found for Key=" + key) { Key = key; }
+    }
+
+    public static class Addressables
+    {
+        static readonly List<IResourceLocator> locators = new List<IResourceLocator>();
+        static bool hooked;
+
+        public static IEnumerable<IResourceLocator> ResourceLocators { get { return locators; } }
+
+        public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, string providerSuffix = null)
+        {
+            return Start<IResourceLocator>("LoadContentCatalog(" + catalogPath + ")", () =>
+            {
+                var locator = ReadCatalog(catalogPath);
+                locators.Add(locator);
+                return locator;
+            });
+        }
+
+        public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, bool autoReleaseHandle, string providerSuffix = null)
+        {
+            return LoadContentCatalogAsync(catalogPath, providerSuffix);
+        }
+
+        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
+        {
+            return Start("Scene(" + key + ")", () =>
+            {
+                CheckKey(key);
+                return new SceneInstance { Scene = SceneManager.AddScene(key.ToString(), key.ToString()) };
+            });
+        }
+
+        public static AsyncOperationHandle<SceneInstance> UnloadSceneAsync(AsyncOperationHandle<SceneInstance> handle, bool autoReleaseHandle = true)
+        {
+            var scene = handle.Result.Scene;
+            if (autoReleaseHandle) handle.Release();
+            return Start("UnloadScene(" + scene.name + ")", () =>
+            {
+                SceneManager.RemoveScene(scene);
+                return new SceneInstance { Scene = scene };
+            });
+        }
+
+        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
+        {
+            return Start<IList<TObject>>("LoadAssets(" + key + ")", () =>
+            {
+                CheckKey(key);
+                return new List<TObject>();
+            });
+        }
+
+        static void CheckKey(object key)
+        {
+            foreach (var locator in locators)
+                if (locator is ResourceLocationMap map && map.ContainsKey(key)) return;
+            throw new InvalidKeyException(key);
+        }
+
+        // The work runs at the start of the next frame, then the handle completes.
+        static AsyncOperationHandle<T> Start<T>(string debugName, Func<T> work)
+        {
+            if (!hooked)
+            {
+                hooked = true;
+                EngineLoop.Resetting += locators.Clear;
+            }
+            var operation = new AsyncOperation<T> { debugName = debugName };
+            PendingOperations.Add(() =>
+            {
+                T result = default;
+                Exception failure = null;
+                try { result = work(); }
+                catch (Exception e) { failure = e; }
+                operation.Finish(result, failure);
+                if (failure != null) Debug.LogError(failure.Message);
+                return true;
+            });
+            return new AsyncOperationHandle<T>(operation);
+        }
+
+        // A catalogue is the JSON file Addressables builds: its keys are the strings in m_KeyDataString, plus m_InternalIds.
+        static ResourceLocationMap ReadCatalog(string path)
+        {
+            using var json = JsonDocument.Parse(File.ReadAllText(path));
+            var root = json.RootElement;
+            var keys = new List<object>();
+            if (root.TryGetProperty("m_InternalIds", out var ids))
+                foreach (var id in ids.EnumerateArray()) keys.Add(id.GetString());
+            if (root.TryGetProperty("m_KeyDataString", out var keyData))
+                keys.AddRange(ReadKeys(Convert.FromBase64String(keyData.GetString())));
+            string locatorId = root.TryGetProperty("m_LocatorId", out var locatorIdValue) ? locatorIdValue.GetString() : path;
+            return new ResourceLocationMap(locatorId, keys);
+        }
+
+        // Each key is a type byte then its value; strings (0 ASCII, 1 UTF-16) and integers are read, other kinds end the list.
+        static List<object> ReadKeys(byte[] data)
+        {
+            var keys = new List<object>();
+            int count = BitConverter.ToInt32(data, 0), at = 4;
+            for (int i = 0; i < count && at < data.Length; i++)
+            {
+                byte kind = data[at++];
+                switch (kind)
+                {
+                    case 0:
+                    case 1:
+                        int length = BitConverter.ToInt32(data, at);
+                        at += 4;
+                        keys.Add(kind == 0 ? Encoding.ASCII.GetString(data, at, length) : Encoding.Unicode.GetString(data, at, length));
+                        at += length;
+                        break;
+                    case 2: keys.Add(BitConverter.ToUInt16(data, at)); at += 2; break;
+                    case 3: keys.Add(BitConverter.ToUInt32(data, at)); at += 4; break;
+                    case 4: keys.Add(BitConverter.ToInt32(data, at)); at += 4; break;
+                    default: return keys;
+                }
+            }
+            return keys;
+        }
+    }
+}
