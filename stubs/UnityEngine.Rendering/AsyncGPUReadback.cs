@@ -32,12 +32,18 @@ namespace UnityEngine.Rendering
 
     public static class AsyncGPUReadback
     {
-        // Nothing is drawn here, so a render texture holds black pixels (4 bytes each); the callback runs at once.
+        // The pixels a texture holds (4 bytes each): those of a Texture2D, or those blitted into a render texture,
+        // else black since nothing is drawn. The callback runs at once.
         public static AsyncGPUReadbackRequest Request(Texture src, int mipIndex = 0, Action<AsyncGPUReadbackRequest> callback = null)
         {
-            var request = src == null
-                ? new AsyncGPUReadbackRequest(Array.Empty<byte>(), 0, 0, true)
-                : new AsyncGPUReadbackRequest(new byte[Math.Max(1, src.width >> mipIndex) * Math.Max(1, src.height >> mipIndex) * 4], Math.Max(1, src.width >> mipIndex), Math.Max(1, src.height >> mipIndex), false);
+            AsyncGPUReadbackRequest request;
+            var pixels = src as Texture2D ?? (src as RenderTexture)?.pixels;
+            if (src == null)
+                request = new AsyncGPUReadbackRequest(Array.Empty<byte>(), 0, 0, true);
+            else if (pixels != null && pixels.width == src.width && pixels.height == src.height)
+                request = new AsyncGPUReadbackRequest(pixels.GetRawTextureData(), src.width, src.height, false);
+            else
+                request = new AsyncGPUReadbackRequest(new byte[src.width * src.height * 4], src.width, src.height, false);
             callback?.Invoke(request);
             return request;
         }
