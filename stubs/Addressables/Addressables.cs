@@ -46,7 +46,7 @@ namespace UnityEngine.AddressableAssets
             return Start("Scene(" + key + ")", () =>
             {
                 CheckKey(key);
-                return new SceneInstance { Scene = SceneManager.AddScene(key.ToString(), key.ToString()) };
+                return new SceneInstance { Scene = SceneManager.AddScene(key.ToString()) };
             });
         }
 

@@ -41,7 +41,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public TObject Result { get { return operation == null ? default : operation.result; } }
         public Exception OperationException { get { return operation?.exception; } }
         public string DebugName { get { return operation == null ? "InvalidHandle" : operation.debugName; } }
-        public float PercentComplete { get { return IsDone ? 1f : 0f; } }
 
         // As in Unity, a handler added after completion runs at once.
         public event Action<AsyncOperationHandle<TObject>> Completed

@@ -4,14 +4,9 @@ using System.Runtime.InteropServices;
 
 namespace Unity.Collections
 {
-    public enum Allocator { Invalid, None, Temp, TempJob, Persistent }
-
     public struct NativeArray<T> : IDisposable where T : struct
     {
         T[] items;
-
-        public NativeArray(int length, Allocator allocator) { items = new T[length]; }
-        public NativeArray(T[] array, Allocator allocator) { items = (T[])array.Clone(); }
 
         internal static NativeArray<T> FromBytes(byte[] bytes)
         {
@@ -19,7 +14,6 @@ namespace Unity.Collections
         }
 
         public int Length { get { return items == null ? 0 : items.Length; } }
-        public bool IsCreated { get { return items != null; } }
         public T this[int index] { get { return items[index]; } set { items[index] = value; } }
 
         public T[] ToArray() { return items == null ? Array.Empty<T>() : (T[])items.Clone(); }

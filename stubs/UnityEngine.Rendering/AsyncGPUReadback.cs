@@ -12,8 +12,6 @@ namespace UnityEngine.Rendering
         public bool hasError { get; private set; }
         public int width { get; private set; }
         public int height { get; private set; }
-        public int depth { get { return 1; } }
-        public int layerCount { get { return 1; } }
 
         internal AsyncGPUReadbackRequest(byte[] data, int width, int height, bool hasError)
         {

@@ -8,7 +8,6 @@ namespace UnityEngine.Rendering
     public class VolumeComponent : ScriptableObject
     {
         public bool active = true;
-        public string displayName { get; protected set; } = "";
 
         ReadOnlyCollection<VolumeParameter> parameterList;
 

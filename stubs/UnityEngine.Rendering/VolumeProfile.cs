@@ -7,7 +7,6 @@ namespace UnityEngine.Rendering
     public class VolumeProfile : ScriptableObject
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
-        public bool isDirty = true;
 
         public T Add<T>(bool overrides = false) where T : VolumeComponent
         {
@@ -22,7 +21,6 @@ namespace UnityEngine.Rendering
             component.name = type.Name;
             component.SetAllOverridesTo(overrides);
             components.Add(component);
-            isDirty = true;
             return component;
         }
 
@@ -31,11 +29,7 @@ namespace UnityEngine.Rendering
         public void Remove(Type type)
         {
             int index = components.FindIndex(c => c.GetType() == type);
-            if (index >= 0)
-            {
-                components.RemoveAt(index);
-                isDirty = true;
-            }
+            if (index >= 0) components.RemoveAt(index);
         }
 
         public bool Has<T>() where T : VolumeComponent { return Has(typeof(T)); }
@@ -50,10 +44,6 @@ namespace UnityEngine.Rendering
             return component != null;
         }
 
-        public void Reset()
-        {
-            components.Clear();
-            isDirty = true;
-        }
+        public void Reset() { components.Clear(); }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
         internal SceneData data;
 
         public string name { get { return data?.name; } }
-        public string path { get { return data?.path; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
         public bool IsValid() { return data != null; }
 
@@ -23,7 +22,6 @@ namespace UnityEngine.SceneManagement
     internal class SceneData
     {
         public string name;
-        public string path;
         public bool loaded;
         public readonly List<GameObject> roots = new List<GameObject>();
     }
@@ -33,24 +31,20 @@ namespace UnityEngine.SceneManagement
         static readonly List<SceneData> scenes = new List<SceneData>();
         static bool hooked;
 
-        public static int sceneCount { get { return scenes.Count; } }
-
-        public static Scene GetSceneAt(int index) { return new Scene { data = scenes[index] }; }
-
         public static Scene GetSceneByName(string name)
         {
             return new Scene { data = scenes.Find(s => s.name == name) };
         }
 
         // Host-facing: used by the stand-ins that load and unload scenes.
-        internal static Scene AddScene(string name, string path)
+        internal static Scene AddScene(string name)
         {
             if (!hooked)
             {
                 hooked = true;
                 EngineLoop.Resetting += scenes.Clear;
             }
-            var data = new SceneData { name = name, path = path, loaded = true };
+            var data = new SceneData { name = name, loaded = true };
             scenes.Add(data);
             return new Scene { data = data };
         }
