@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
         public bool TryGetComponent<T>(out T component) { return go.TryGetComponent(out component); }
         public bool TryGetComponent(Type type, out Component component) { return go.TryGetComponent(type, out component); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
@@ -34,8 +33,6 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) { return go.GetComponentInParent(type); }
         public T[] GetComponentsInParent<T>() { return go.GetComponentsInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return go.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
     }
 
     public partial class Behaviour : Component

@@ -136,11 +136,5 @@ namespace UnityEngine
         internal static void Stop(MonoBehaviour owner, IEnumerator routine) { foreach (var c in running.ToArray()) if (c.owner == owner && c.routine == routine) Finish(c); }
         internal static void Stop(MonoBehaviour owner, string name) { foreach (var c in running.ToArray()) if (c.owner == owner && c.methodName == name) Finish(c); }
         internal static void StopAll(MonoBehaviour owner) { foreach (var c in running.ToArray()) if (c.owner == owner) Finish(c); }
-
-        internal static IEnumerator Delayed(MonoBehaviour owner, string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            World.Call(owner, methodName);
-        }
     }
 }

@@ -60,6 +60,7 @@ namespace UnityEngine
                     if (c is Behaviour b && b.awoken && !b.destroyed) World.Call(b, "OnApplicationQuit");
             foreach (var g in World.gameObjects.ToArray())
                 if (!g.destroyed && g.transform.parent == null) World.DestroyNow(g);
+            PlayerPrefs.Flush();
         }
 
         public static void Reset()

@@ -64,11 +64,6 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && (object)component is Component c && c; }
         public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
@@ -111,16 +106,6 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return SelfAndAncestors(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (var c in components.ToArray())
-            {
-                var m = c.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-        }
-
         // Find
         public static GameObject Find(string name)
         {
@@ -140,9 +125,7 @@ namespace UnityEngine
             }
             return World.gameObjects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return World.gameObjects.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return World.gameObjects.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray(); }
+        public static GameObject FindWithTag(string tag) { return World.gameObjects.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy); }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
@@ -22,10 +20,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
-        public void Invoke(string methodName, float time) { StartCoroutine(Coroutines.Delayed(this, methodName, time)); }
-        public void CancelInvoke() { }
-        public bool IsInvoking() { return false; }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -81,13 +81,9 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type, bool includeInactive) { return World.FindObjects(type, includeInactive).ToArray(); }
         public static T FindFirstObjectByType<T>() where T : Object { return FindObjectOfType<T>(); }
         public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object { return FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include); }
-        public static T FindAnyObjectByType<T>() where T : Object { return FindObjectOfType<T>(); }
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object { return FindObjectsOfType<T>(); }
-        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object { return FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include); }
     }
 
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
 
     [Flags]
     public enum HideFlags

@@ -45,6 +45,7 @@ namespace UnityEngine
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllLines(FilePath, Values.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value)));
         }
+        internal static void Flush() { if (values != null) Save(); }
         internal static void Reset() { values = null; }
     }
 }

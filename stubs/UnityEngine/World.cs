@@ -186,7 +186,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var fi in t.GetFields(All))
                 {
-                    if (fi.IsStatic || fi.IsLiteral || fi.IsNotSerialized) continue;
+                    if (fi.IsStatic || fi.IsLiteral || (fi.Attributes & FieldAttributes.NotSerialized) != 0) continue;
                     bool inStub = fi.DeclaringType.Assembly == stubs;
                     if (!(fi.IsPublic || fi.IsDefined(typeof(SerializeField), true) || inStub)) continue;
                     if (typeof(Delegate).IsAssignableFrom(fi.FieldType)) continue;
@@ -247,7 +247,7 @@ namespace UnityEngine
             if (depth > 8 || !IsPlainSerializable(ft) || ft.Assembly == stubs) return null;
             var o = Activator.CreateInstance(ft, true);
             foreach (var f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && f.GetValue(o) == null)
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && f.GetValue(o) == null)
                 {
                     var v = NewSerializable(f.FieldType, depth + 1);
                     if (v != null) f.SetValue(o, v);
