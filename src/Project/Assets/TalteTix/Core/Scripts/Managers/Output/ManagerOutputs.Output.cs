@@ -4,7 +4,7 @@ using System.Linq;
 using Decklink;
 using DeckLinkAPI;
 using UnityEngine;
-using VideoUtilities.VideoStandards;
+using static VideoUtilities.VideoStandards;
 using TalteTix;
 
 public partial class ManagerOutputs : Manager
@@ -279,6 +279,8 @@ public partial class ManagerOutputs : Manager
         {
             UpdateDeviceList();
         }
+
+        private void OnDeviceRemoved(object obj, EventArgs args) => UpdateDeviceList();
 
         private void OnDeviceStatusChanged(object obj, DeckLinkDeviceStatusChangedEventArgs args)
         {
