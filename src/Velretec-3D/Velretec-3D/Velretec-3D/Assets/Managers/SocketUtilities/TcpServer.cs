@@ -86,8 +86,9 @@ namespace SocketUtilities
                 return;
             }
 
-            tcpListener.Stop();
+            TcpListener stoppedListener = tcpListener;
             tcpListener = null;
+            stoppedListener.Stop();
             foreach (Guid clientId in clients.Keys)
             {
                 if (clients.TryRemove(clientId, out TcpClient client))
@@ -144,17 +145,18 @@ namespace SocketUtilities
             TcpClient client = (TcpClient)tcpClient;
             Guid clientId = Guid.NewGuid();
             clients[clientId] = client;
+            string clientName = client.Client.RemoteEndPoint + " (" + clientId + ")";
             byte[] buffer = new byte[bufferSize];
             try
             {
-                RaiseEvent(TcpServerEventArgs.TcpServerEventTypes.Info, "Client connected: " + client.Client.RemoteEndPoint);
+                RaiseEvent(TcpServerEventArgs.TcpServerEventTypes.Info, "Client connected: " + clientName);
                 NetworkStream stream = client.GetStream();
                 int length;
                 while ((length = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     dataReceived(clientId, Encoding.UTF8.GetString(buffer, 0, length).TrimEnd('\r', '\n'));
                 }
-                RaiseEvent(TcpServerEventArgs.TcpServerEventTypes.Info, "Client disconnected: " + clientId);
+                RaiseEvent(TcpServerEventArgs.TcpServerEventTypes.Info, "Client disconnected: " + clientName);
             }
             catch (Exception exception)
             {
