@@ -53,6 +53,9 @@ namespace TalteTix.Player
                 typeof(ManagerOutputs), typeof(ManagerRenderSettings), typeof(ManagerAnimations), typeof(ManagerControlPanel),
                 typeof(ManagerLinks), typeof(ManagerArtNet), typeof(ManagerMidi), typeof(ManagerTrackings) })
                 system.AddComponent(manager);
+            DeckLinkManager deckLinkManager = system.AddComponent<DeckLinkManager>();
+            system.GetComponent<ManagerInputs>().DeckLinkManager = deckLinkManager;
+            system.GetComponent<ManagerOutputs>().DeckLinkManager = deckLinkManager;
             system.SetActive(true);
             return system;
         }
