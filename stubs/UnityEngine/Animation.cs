@@ -37,7 +37,6 @@ namespace UnityEngine
 
         public Keyframe[] keys { get { return list.ToArray(); } set { list = value.OrderBy(k => k.time).ToList(); } }
         public int length { get { return list.Count; } }
-        public Keyframe this[int index] { get { return list[index]; } }
         public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
         public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
 
@@ -50,7 +49,6 @@ namespace UnityEngine
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) { return Linear(timeStart, value, timeEnd, value); }
 
         public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
         public int AddKey(Keyframe key)
@@ -60,9 +58,6 @@ namespace UnityEngine
             list = list.OrderBy(k => k.time).ToList();
             return list.IndexOf(key);
         }
-        public int MoveKey(int index, Keyframe key) { list.RemoveAt(index); return AddKey(key); }
-        public void RemoveKey(int index) { list.RemoveAt(index); }
-        public void ClearKeys() { list.Clear(); }
         public void SmoothTangents(int index, float weight)
         {
             if (index < 0 || index >= list.Count) return;
@@ -101,7 +96,6 @@ namespace UnityEngine
     public partial class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; }
         public WrapMode wrapMode { get; set; }
     }
@@ -113,10 +107,8 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public float time { get; set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
     }
 
     public partial class Animation : Behaviour, IEnumerable
@@ -133,7 +125,6 @@ namespace UnityEngine
             states.RemoveAll(s => s.name == newName);
             states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
         }
-        public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
         public int GetClipCount() { return states.Count; }
         public bool Play() { return clip != null && Play(clip.name); }
         public bool Play(string animation)
@@ -142,15 +133,13 @@ namespace UnityEngine
             if (s == null && clip != null && clip.name == animation) { AddClip(clip, animation); s = this[animation]; }
             if (s == null) return false;
             foreach (var o in states) o.enabled = false;
-            s.enabled = true; s.weight = 1f; s.time = 0f;
+            s.enabled = true; s.time = 0f;
             return true;
         }
         public void CrossFade(string animation) { Play(animation); }
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (var s in states) s.time = 0f; }
-        public void Sample() { }
         public bool IsPlaying(string name) { return this[name]?.enabled == true; }
         public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
     }
@@ -158,34 +147,16 @@ namespace UnityEngine
     public partial struct AnimatorStateInfo
     {
         internal string stateName;
-        internal float time;
         public bool IsName(string name) { return stateName == name; }
-        public float normalizedTime { get { return time; } }
     }
 
     public partial class Animator : Behaviour
     {
         string state;
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration) { state = stateName; }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { state = stateName; }
         public void Play(string stateName) { state = stateName; }
-        public void Play(string stateName, int layer) { state = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { stateName = state }; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
-    }
-
-    public partial class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 }

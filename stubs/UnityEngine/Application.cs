@@ -10,21 +10,17 @@ namespace UnityEngine
         public static string companyName { get { return "Velretec"; } }
         public static string productName { get { return "TalteTix"; } }
         public static string version { get; set; } = "1.0.0";
-        public static string unityVersion { get { return "2022.3"; } }
         public static string dataPath { get { return Path.Combine(Home, ".local", "share", companyName, productName, productName + "_Data"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string persistentDataPath { get { return Path.Combine(Home, ".config", "unity3d", companyName, productName); } }
         public static string temporaryCachePath { get { return Path.Combine(Home, ".cache", companyName, productName); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isFocused { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() { EngineLoop.QuitRequested = true; }
-        public static void Quit(int exitCode) { Quit(); }
 
         internal static void Reset() { targetFrameRate = -1; runInBackground = false; }
     }
@@ -36,51 +32,30 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static float dpi { get { return 96f; } }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
         internal static void Reset() { width = 1920; height = 1080; fullScreen = true; }
-    }
-
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
-    public partial struct Resolution
-    {
-        public int width;
-        public int height;
-        public int refreshRate;
     }
 
     public partial class Display
     {
         public static Display[] displays { get; } = { new Display() };
-        public static Display main { get { return displays[0]; } }
         public bool active { get; private set; } = true;
         public int renderingWidth { get { return 1920; } }
         public int renderingHeight { get { return 1080; } }
-        public int systemWidth { get { return 1920; } }
-        public int systemHeight { get { return 1080; } }
         public void Activate() { active = true; }
-        public void Activate(int width, int height, int refreshRate) { active = true; }
     }
 
     public static partial class Cursor
     {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; Cursor.hotspot = hotspot; }
     }
 
     public enum CursorMode { Auto, ForceSoftware }
-    public enum CursorLockMode { None, Locked, Confined }
 
     public static partial class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
     }
 }

@@ -32,12 +32,6 @@ namespace UnityEngine
             get { return i == 0 ? r : i == 1 ? g : i == 2 ? b : i == 3 ? a : throw new IndexOutOfRangeException(); }
             set { if (i == 0) r = value; else if (i == 1) g = value; else if (i == 2) b = value; else if (i == 3) a = value; else throw new IndexOutOfRangeException(); }
         }
-        [XmlIgnore] public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-        [XmlIgnore] public float maxColorComponent { get { return MathF.Max(r, MathF.Max(g, b)); } }
-        [XmlIgnore] public Color linear { get { return new Color(ToLinear(r), ToLinear(g), ToLinear(b), a); } }
-        [XmlIgnore] public Color gamma { get { return new Color(ToGamma(r), ToGamma(g), ToGamma(b), a); } }
-        static float ToLinear(float c) { return c <= 0.04045f ? c / 12.92f : MathF.Pow((c + 0.055f) / 1.055f, 2.4f); }
-        static float ToGamma(float c) { return c <= 0.0031308f ? c * 12.92f : 1.055f * MathF.Pow(c, 1f / 2.4f) - 0.055f; }
 
         public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Color LerpUnclamped(Color a, Color b, float t) { return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
@@ -100,7 +94,6 @@ namespace UnityEngine
         static byte ToByte(float f) { return (byte)MathF.Round(Mathf.Clamp01(f) * 255f); }
         public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
         public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-        public static Color32 Lerp(Color32 a, Color32 b, float t) { return Color.Lerp(a, b, t); }
 
         public bool Equals(Color32 o) { return r == o.r && g == o.g && b == o.b && a == o.a; }
         public override bool Equals(object o) { return o is Color32 c && Equals(c); }

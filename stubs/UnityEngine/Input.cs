@@ -39,10 +39,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
         public static Vector3 mousePosition { get { return mouse; } }
         public static Vector2 mouseScrollDelta { get { return scroll; } }
-        public static bool mousePresent { get { return true; } }
 
         public static float GetAxis(string axisName)
         {
@@ -56,7 +54,6 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-        public static float GetAxisRaw(string axisName) { return Mathf.Round(GetAxis(axisName)); }
     }
 
     public enum KeyCode

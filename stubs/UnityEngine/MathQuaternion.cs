@@ -34,18 +34,12 @@ namespace UnityEngine
         public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = MathF.Min(MathF.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : MathF.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
         internal Quaternion Normalized()
         {
             float m = MathF.Sqrt(Dot(this, this));
             return m < 1e-10f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
         }
         [XmlIgnore] public Quaternion normalized { get { return Normalized(); } }
-        public static Quaternion Normalize(Quaternion q) { return q.Normalized(); }
         public static Quaternion Inverse(Quaternion q)
         {
             float n = Dot(q, q);
@@ -150,11 +144,6 @@ namespace UnityEngine
             float wa = MathF.Sin((1f - t) * th) / s, wb = MathF.Sin(t * th) / s;
             return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb).Normalized();
         }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
-        }
 
         public bool Equals(Quaternion o) { return x == o.x && y == o.y && z == o.z && w == o.w; }
         public override bool Equals(object o) { return o is Quaternion q && Equals(q); }
@@ -169,6 +158,5 @@ namespace UnityEngine
         public Quaternion rotation;
         public Pose(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
         public static Pose identity { get { return new Pose(Vector3.zero, Quaternion.identity); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
     }
 }

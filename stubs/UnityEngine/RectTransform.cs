@@ -8,7 +8,6 @@ namespace UnityEngine
         Vector2 anchorMinValue = new Vector2(0.5f, 0.5f), anchorMaxValue = new Vector2(0.5f, 0.5f);
         Vector2 anchoredPos, sizeDeltaValue = new Vector2(100f, 100f), pivotValue = new Vector2(0.5f, 0.5f);
 
-        public enum Edge { Left, Right, Top, Bottom }
         public enum Axis { Horizontal, Vertical }
 
         internal override void CopyValues(Transform t)
@@ -46,7 +45,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get { return anchorMinValue; } set { anchorMinValue = value; } }
         public Vector2 anchorMax { get { return anchorMaxValue; } set { anchorMaxValue = value; } }
         public Vector2 anchoredPosition { get { return anchoredPos; } set { anchoredPos = value; } }
-        public Vector3 anchoredPosition3D { get { return new Vector3(anchoredPos.x, anchoredPos.y, localPos.z); } set { anchoredPos = value; localPos.z = value.z; } }
         public Vector2 sizeDelta { get { return IsRootCanvas ? new Vector2(Screen.width, Screen.height) : sizeDeltaValue; } set { sizeDeltaValue = value; } }
         public Vector2 pivot { get { return pivotValue; } set { pivotValue = value; } }
 
@@ -91,30 +89,15 @@ namespace UnityEngine
             sd[i] = size - (i == 0 ? pr.width : pr.height) * (anchorMaxValue[i] - anchorMinValue[i]);
             sizeDeltaValue = sd;
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int i = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
-            bool end = edge == Edge.Right || edge == Edge.Top;
-            var a = anchorMinValue; a[i] = end ? 1f : 0f; anchorMinValue = a;
-            a = anchorMaxValue; a[i] = end ? 1f : 0f; anchorMaxValue = a;
-            var sd = sizeDeltaValue; sd[i] = size; sizeDeltaValue = sd;
-            var p = anchoredPos; p[i] = end ? -inset - size * (1f - pivotValue[i]) : inset + size * pivotValue[i]; anchoredPos = p;
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
+        public void GetWorldCorners(Vector3[] corners)
         {
             var r = rect;
             corners[0] = new Vector3(r.xMin, r.yMin, 0f);
             corners[1] = new Vector3(r.xMin, r.yMax, 0f);
             corners[2] = new Vector3(r.xMax, r.yMax, 0f);
             corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
-        public void ForceUpdateRectTransforms() { }
     }
 
     public static partial class RectTransformUtility
@@ -125,18 +108,5 @@ namespace UnityEngine
             localPoint = new Vector2(p.x, p.y);
             return true;
         }
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
-            return true;
-        }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 local;
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local);
-            return rect.rect.Contains(local);
-        }
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint); }
     }
 }

@@ -8,16 +8,7 @@ namespace UnityEngine
 {
     public partial class Shader : Object
     {
-        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name)
-        {
-            if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
-            return id;
-        }
-        internal static string NameOf(int id) { return ids.FirstOrDefault(p => p.Value == id).Key; }
-        public int renderQueue { get { return 2000; } }
-        public bool isSupported { get { return true; } }
     }
 
     public partial class Material : Object
@@ -31,50 +22,26 @@ namespace UnityEngine
         public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); shader = source.shader; }
 
         public Shader shader { get; set; }
-        public int renderQueue { get { return queue >= 0 ? queue : shader != null ? shader.renderQueue : 2000; } set { queue = value; } }
-        public string[] shaderKeywords { get { return keywords.ToArray(); } set { keywords.Clear(); foreach (var k in value) keywords.Add(k); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public int renderQueue { get { return queue >= 0 ? queue : 2000; } set { queue = value; } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public bool enableInstancing { get; set; }
 
         T Get<T>(string n, T fallback) { return props.TryGetValue(n, out var v) && v is T t ? t : fallback; }
-        static string N(int id) { return Shader.NameOf(id) ?? id.ToString(); }
 
         public bool HasProperty(string n) { return props.ContainsKey(n); }
-        public bool HasProperty(int id) { return HasProperty(N(id)); }
         public void SetFloat(string n, float v) { props[n] = v; }
-        public void SetFloat(int id, float v) { SetFloat(N(id), v); }
         public float GetFloat(string n) { return props.TryGetValue(n, out var v) ? v is int i ? i : v is float f ? f : 0f : 0f; }
-        public float GetFloat(int id) { return GetFloat(N(id)); }
         public void SetInt(string n, int v) { props[n] = (float)v; }
-        public void SetInt(int id, int v) { SetInt(N(id), v); }
         public int GetInt(string n) { return (int)GetFloat(n); }
-        public int GetInt(int id) { return GetInt(N(id)); }
-        public void SetInteger(string n, int v) { SetInt(n, v); }
-        public int GetInteger(string n) { return GetInt(n); }
         public void SetColor(string n, Color v) { props[n] = v; }
-        public void SetColor(int id, Color v) { SetColor(N(id), v); }
         public Color GetColor(string n) { return props.TryGetValue(n, out var v) ? v is Color c ? c : v is Vector4 w ? (Color)w : default : default; }
-        public Color GetColor(int id) { return GetColor(N(id)); }
         public void SetVector(string n, Vector4 v) { props[n] = v; }
-        public void SetVector(int id, Vector4 v) { SetVector(N(id), v); }
         public Vector4 GetVector(string n) { return props.TryGetValue(n, out var v) ? v is Vector4 w ? w : v is Color c ? (Vector4)c : default : default; }
-        public Vector4 GetVector(int id) { return GetVector(N(id)); }
         public void SetTexture(string n, Texture v) { props[n] = v; }
-        public void SetTexture(int id, Texture v) { SetTexture(N(id), v); }
         public Texture GetTexture(string n) { return Get<Texture>(n, null); }
-        public Texture GetTexture(int id) { return GetTexture(N(id)); }
         public void SetTextureOffset(string n, Vector2 v) { props[n + "_ST.offset"] = v; }
         public Vector2 GetTextureOffset(string n) { return Get(n + "_ST.offset", Vector2.zero); }
         public void SetTextureScale(string n, Vector2 v) { props[n + "_ST.scale"] = v; }
         public Vector2 GetTextureScale(string n) { return Get(n + "_ST.scale", Vector2.one); }
-        public void SetFloatArray(string n, float[] v) { props[n] = v; }
-        public void SetFloatArray(string n, List<float> v) { props[n] = v.ToArray(); }
-        public void SetColorArray(string n, Color[] v) { props[n] = v; }
-        public void SetVectorArray(string n, Vector4[] v) { props[n] = v; }
-        public void SetMatrix(string n, object v) { props[n] = v; }
 
         public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
         public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return tags.TryGetValue(tag, out var v) ? v : defaultValue; }
@@ -99,20 +66,9 @@ namespace UnityEngine
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
         public int[] triangles { get; set; } = new int[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector4[] tangents { get; set; } = new Vector4[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
-        public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return verts.Length; } }
-        public int subMeshCount { get; set; } = 1;
-        public bool isReadable { get { return true; } }
 
-        public void Clear() { verts = new Vector3[0]; triangles = new int[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; bounds = default; }
-        public void SetVertices(List<Vector3> v) { vertices = v.ToArray(); }
-        public void SetTriangles(int[] t, int submesh) { triangles = t; }
-        public void SetTriangles(List<int> t, int submesh) { triangles = t.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> u) { if (channel == 0) uv = u.ToArray(); else uv2 = u.ToArray(); }
         public void RecalculateBounds()
         {
             if (verts.Length == 0) { bounds = default; return; }
@@ -132,8 +88,6 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             normals = n;
         }
-        public void RecalculateTangents() { tangents = new Vector4[verts.Length]; }
-        public void UploadMeshData(bool markNoLongerReadable) { }
         protected internal override Object CloneAsset()
         {
             var m = (Mesh)base.CloneAsset();
@@ -159,7 +113,7 @@ namespace UnityEngine
                     break;
                 default:
                     var v = new List<Vector3>(); var t = new List<int>(); var uv = new List<Vector2>();
-                    Vector3[] dirs = { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back };
+                    Vector3[] dirs = { Vector3.right, -Vector3.right, Vector3.up, -Vector3.up, Vector3.forward, -Vector3.forward };
                     foreach (var d in dirs)
                     {
                         var u = Mathf.Abs(d.y) > 0.5f ? Vector3.right : Vector3.up;
@@ -200,12 +154,6 @@ namespace UnityEngine
         Material[] shared = new Material[0];
         bool instanced;
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool receiveShadows { get; set; } = true;
-        public uint renderingLayerMask { get; set; } = 1;
 
         public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { if (shared.Length == 0) shared = new Material[1]; else shared = (Material[])shared.Clone(); shared[0] = value; instanced = false; } }
         public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); instanced = false; } }
@@ -246,9 +194,6 @@ namespace UnityEngine
     public partial class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform rootBone { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public void BakeMesh(Mesh mesh) { if (sharedMesh != null) { mesh.vertices = sharedMesh.vertices; mesh.triangles = sharedMesh.triangles; mesh.uv = sharedMesh.uv; } }
     }
 
     public static partial class Graphics
@@ -258,7 +203,6 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat) { Carry(source, dest); }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Carry(source, dest); }
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { Carry(source, dest); }
-        public static void CopyTexture(Texture src, Texture dst) { if (dst is RenderTexture rt) Carry(src, rt); else if (src is Texture2D a && dst is Texture2D b && a.data.Length == b.data.Length) Array.Copy(a.data, b.data, a.data.Length); }
         static void Carry(Texture source, RenderTexture dest)
         {
             if (dest == null) return;
@@ -273,11 +217,9 @@ namespace UnityEngine
             get { return World.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
         }
         public static Camera[] allCameras { get { return World.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
@@ -286,24 +228,16 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         public int targetDisplay { get; set; }
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
         public bool usePhysicalProperties { get; set; }
         public Vector2 sensorSize { get; set; } = new Vector2(36f, 24f);
-        public Vector2 lensShift { get; set; }
         public float focalLength { get; set; } = 50f;
         public int iso { get; set; } = 200;
         public float shutterSpeed { get; set; } = 0.005f;
         public float aperture { get; set; } = 16f;
         public float focusDistance { get; set; } = 10f;
-        public int bladeCount { get; set; } = 5;
-        public GateFitMode gateFit { get; set; } = GateFitMode.Horizontal;
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
-        public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } set { } }
-        public Rect pixelRect { get { return new Rect(0, 0, pixelWidth, pixelHeight); } }
+        public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
 
         public void Render() { }
 
@@ -316,33 +250,10 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             float nx = p.x / pixelWidth * 2f - 1f, ny = p.y / pixelHeight * 2f - 1f;
-            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z;
+            float h = orthographic ? orthographicSize : MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z;
             return transform.TransformPoint(new Vector3(nx * h * aspect, ny * h, p.z)) - transform.TransformPoint(Vector3.zero) + transform.position;
         }
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            var l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
-            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
-            if (h == 0f) return new Vector3(0, 0, l.z);
-            return new Vector3((l.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (l.y / h + 1f) * 0.5f * pixelHeight, l.z);
-        }
-        public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
-        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-        public Ray ViewportPointToRay(Vector3 p) { return ScreenPointToRay(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
-        public void CopyFrom(Camera other)
-        {
-            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; depth = other.depth;
-            cullingMask = other.cullingMask; backgroundColor = other.backgroundColor; clearFlags = other.clearFlags; rect = other.rect;
-            usePhysicalProperties = other.usePhysicalProperties; sensorSize = other.sensorSize; lensShift = other.lensShift; focalLength = other.focalLength;
-            iso = other.iso; shutterSpeed = other.shutterSpeed; aperture = other.aperture; focusDistance = other.focusDistance; gateFit = other.gateFit;
-            transform.position = other.transform.position; transform.rotation = other.transform.rotation;
-        }
-
-        public enum GateFitMode { Vertical = 1, Horizontal = 2, Fill = 3, Overscan = 4, None = 0 }
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public partial class Light : Behaviour
     {
@@ -351,15 +262,8 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
         public float spotAngle { get; set; } = 30f;
-        public float innerSpotAngle { get; set; } = 21.8f;
-        public float colorTemperature { get; set; } = 6570f;
-        public bool useColorTemperature { get; set; }
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
         public float shadowNearPlane { get; set; } = 0.2f;
-        public float bounceIntensity { get; set; } = 1f;
-        public int cullingMask { get; set; } = -1;
-        public Texture cookie { get; set; }
     }
 
     public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }
@@ -378,16 +282,11 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public int targetDisplay { get; set; }
         public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
-        public bool overrideSorting { get; set; }
-        public bool pixelPerfect { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Vector2 renderingDisplaySize
         {
             get { var d = Display.displays[Math.Clamp(targetDisplay, 0, Display.displays.Length - 1)]; return new Vector2(d.renderingWidth, d.renderingHeight); }
         }
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
         public Canvas rootCanvas
         {
             get { var c = this; for (var t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; }
@@ -396,12 +295,4 @@ namespace UnityEngine
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public partial class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
-    }
 }

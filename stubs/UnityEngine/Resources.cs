@@ -42,15 +42,6 @@ namespace UnityEngine
             var o = Load(path);
             return systemTypeInstance.IsInstanceOfType(o) ? o : null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir, "*.prefab").OrderBy(f => f)
-                .Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)).Replace('\\', '/'))).Where(o => o != null).ToArray();
-        }
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
         internal static Object Placeholder(Type t, string name)
         {

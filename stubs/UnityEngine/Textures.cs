@@ -12,10 +12,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public int mipmapCount { get { return 1; } }
-        public bool isReadable { get { return true; } }
-        public Vector2 texelSize { get { return new Vector2(width == 0 ? 0 : 1f / width, height == 0 ? 0 : 1f / height); } }
     }
 
     public partial class Texture2D : Texture
@@ -39,10 +35,6 @@ namespace UnityEngine
         public override int width { get { return base.width; } set { } }
         public override int height { get { return base.height; } set { } }
 
-        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.Fill(new Color32(255, 255, 255, 255)); return t; } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.Fill(new Color32(0, 0, 0, 255)); return t; } }
-        void Fill(Color32 c) { for (int i = 0; i < data.Length; i += 4) { data[i] = c.r; data[i + 1] = c.g; data[i + 2] = c.b; data[i + 3] = c.a; } }
-
         int Index(int x, int y)
         {
             x = Math.Clamp(x, 0, Math.Max(width - 1, 0));
@@ -56,7 +48,6 @@ namespace UnityEngine
             int i = Index(x, y);
             return new Color32(data[i], data[i + 1], data[i + 2], data[i + 3]);
         }
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= width || y >= height) return;
@@ -172,19 +163,13 @@ namespace UnityEngine
         {
             this.width = width; this.height = height; this.depth = depth; this.format = format;
         }
-        public RenderTexture(RenderTexture other) : this(other.width, other.height, other.depth, other.format) { }
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool enableRandomWrite { get; set; }
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
 
         public bool Create() { created = true; return true; }
         public void Release() { created = false; pixels = null; }
         public bool IsCreated() { return created; }
-        public void DiscardContents() { pixels = null; }
 
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
@@ -208,10 +193,7 @@ namespace UnityEngine
             for (int i = 0; i < 6; i++) faces[i] = new Color[width * width];
         }
         public void SetPixels(Color[] colors, CubemapFace face) { faces[(int)face] = (Color[])colors.Clone(); }
-        public void SetPixels(Color[] colors, CubemapFace face, int miplevel) { SetPixels(colors, face); }
         public Color[] GetPixels(CubemapFace face) { return (Color[])faces[(int)face].Clone(); }
-        public void SetPixel(CubemapFace face, int x, int y, Color color) { faces[(int)face][y * width + x] = color; }
-        public Color GetPixel(CubemapFace face, int x, int y) { return faces[(int)face][y * width + x]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
     }
@@ -233,7 +215,6 @@ namespace UnityEngine
         public int requestedHeight { get; set; }
         public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
-        public bool didUpdateThisFrame { get { return false; } }
         public void Play() { Debug.LogWarning("WebCamTexture: no camera device '" + deviceName + "'"); }
         public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; }
@@ -244,14 +225,10 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Rect textureRect { get { return rect; } }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
         }
     }
 

@@ -284,7 +284,7 @@ namespace UnityEngine
         static GameObject CloneObject(GameObject src, Dictionary<object, object> map)
         {
             var g = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : null);
-            g.tag = src.tag; g.layer = src.layer; g.isStatic = src.isStatic;
+            g.tag = src.tag; g.layer = src.layer;
             if (!src.activeSelf) g.SetActive(false);
             g.transform.CopyValues(src.transform);
             map[src] = g;
