@@ -198,7 +198,7 @@ namespace UnityEngine
         static bool IsPlainSerializable(Type t)
         {
             return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && !t.IsArray
-                && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Delegate).IsAssignableFrom(t) && (t.Assembly == stubs || (!t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)))
                 && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
         static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
@@ -229,6 +229,7 @@ namespace UnityEngine
                         v = child.GetComponent(ft) ?? child.AddComponent(ct);
                     }
                 }
+                else if (typeof(Object).IsAssignableFrom(ft)) v = ft == typeof(Texture) ? Resources.Placeholder(typeof(Texture2D), f.Name) : Resources.Placeholder(ft, f.Name);
                 else if (f.GetValue(c) == null) v = NewSerializable(ft, 0);
                 if (v != null) f.SetValue(c, v);
             }
@@ -244,8 +245,9 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (IsList(ft)) return Activator.CreateInstance(ft);
-            if (depth > 8 || !IsPlainSerializable(ft) || ft.Assembly == stubs) return null;
+            if (depth > 8 || !IsPlainSerializable(ft)) return null;
             var o = Activator.CreateInstance(ft, true);
+            if (ft.Assembly == stubs) return o;
             foreach (var f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && f.GetValue(o) == null)
                 {
