@@ -50,6 +50,7 @@ namespace UnityEngine
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; Cursor.hotspot = hotspot; }
+        internal static void Reset() { texture = null; hotspot = Vector2.zero; }
     }
 
     public enum CursorMode { Auto, ForceSoftware }
@@ -57,5 +58,6 @@ namespace UnityEngine
     public static partial class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
+        internal static void Reset() { vSyncCount = 1; }
     }
 }

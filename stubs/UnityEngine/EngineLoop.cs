@@ -74,6 +74,8 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Screen.Reset();
             Application.Reset();
+            Cursor.Reset();
+            QualitySettings.Reset();
             RenderTexture.active = null;
             QuitRequested = false;
             Resetting?.Invoke();

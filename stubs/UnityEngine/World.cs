@@ -274,10 +274,10 @@ namespace UnityEngine
             Quaternion wr = srcGo.transform.rotation;
             if (parent != null) { t.parentTransform = parent; parent.children.Add(t); }
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
-            else if (parent != null && worldStays)
+            else if (parent == null || worldStays)
             {
                 t.position = wp; t.rotation = wr;
-                var ps = parent.lossyScale;
+                var ps = parent == null ? Vector3.one : parent.lossyScale;
                 t.localScale = new Vector3(ps.x == 0 ? 0 : ws.x / ps.x, ps.y == 0 ? 0 : ws.y / ps.y, ps.z == 0 ? 0 : ws.z / ps.z);
             }
             if (!clone.template) Wake(clone);
