@@ -77,13 +77,9 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type, bool includeInactive) { return World.FindObjects(type, includeInactive).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return World.FindObjects(typeof(T), false).Cast<T>().ToArray(); }
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return World.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return World.FindObjects(type, false).ToArray(); }
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) { return World.FindObjects(type, includeInactive).ToArray(); }
         public static T FindFirstObjectByType<T>() where T : Object { return FindObjectOfType<T>(); }
-        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object { return FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include); }
     }
 
-    public enum FindObjectsInactive { Exclude, Include }
 
     [Flags]
     public enum HideFlags
