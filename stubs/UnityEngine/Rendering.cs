@@ -23,6 +23,7 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int renderQueue { get { return queue >= 0 ? queue : 2000; } set { queue = value; } }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string n, T fallback) { return props.TryGetValue(n, out var v) && v is T t ? t : fallback; }
@@ -251,7 +252,14 @@ namespace UnityEngine
         {
             float nx = p.x / pixelWidth * 2f - 1f, ny = p.y / pixelHeight * 2f - 1f;
             float h = orthographic ? orthographicSize : MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z;
-            return transform.TransformPoint(new Vector3(nx * h * aspect, ny * h, p.z)) - transform.TransformPoint(Vector3.zero) + transform.position;
+            return transform.position + transform.rotation * new Vector3(nx * h * aspect, ny * h, p.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 w)
+        {
+            var l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
+            float h = orthographic ? orthographicSize : MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
+            if (h == 0f) return new Vector3(0, 0, l.z);
+            return new Vector3((l.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (l.y / h + 1f) * 0.5f * pixelHeight, l.z);
         }
     }
 
@@ -295,4 +303,12 @@ namespace UnityEngine
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public partial class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
 }
