@@ -38,6 +38,7 @@ namespace UnityEngine
         bool isEnabled = true;
         internal bool awoken;
         internal bool started;
+        internal bool startQueued;
         internal bool enabledCalled;
 
         public bool enabled

@@ -36,6 +36,7 @@ namespace UnityEngine
                 World.pendingStarts.Clear();
                 foreach (var b in list)
                 {
+                    b.startQueued = false;
                     if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
                     b.started = true;
                     World.Call(b, "Start");

@@ -48,7 +48,7 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             if (t > 0f) World.delayedDestroys.Add((obj, Time.time + t));
-            else if (!World.pendingDestroys.Contains(obj)) World.pendingDestroys.Add(obj);
+            else World.pendingDestroys.Add(obj);
         }
         public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { World.DestroyNow(obj); }

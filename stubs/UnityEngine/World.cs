@@ -58,7 +58,7 @@ namespace UnityEngine
         {
             if (b.enabledCalled || b.destroyed) return;
             b.enabledCalled = true;
-            if (!b.started && !pendingStarts.Contains(b)) pendingStarts.Add(b);
+            if (!b.started && !b.startQueued) { b.startQueued = true; pendingStarts.Add(b); }
             Call(b, "OnEnable");
         }
         internal static void CallDisable(Behaviour b)
@@ -127,9 +127,9 @@ namespace UnityEngine
                 if (delayedDestroys[i].time <= Time.time) { pendingDestroys.Add(delayedDestroys[i].obj); delayedDestroys.RemoveAt(i); }
             while (pendingDestroys.Count > 0)
             {
-                var o = pendingDestroys[0];
-                pendingDestroys.RemoveAt(0);
-                DestroyNow(o);
+                var list = pendingDestroys.ToArray();
+                pendingDestroys.Clear();
+                foreach (var o in list) DestroyNow(o);
             }
         }
         internal static void DestroyNow(Object obj)
@@ -145,7 +145,8 @@ namespace UnityEngine
                     foreach (var c in g.components.ToArray()) { if (c is Behaviour b && b.awoken) Call(b, "OnDestroy"); c.destroyed = true; }
                 go.transform.parentTransform?.children.Remove(go.transform);
                 go.transform.parentTransform = null;
-                foreach (var g in subtree) { g.destroyed = true; gameObjects.Remove(g); }
+                foreach (var g in subtree) g.destroyed = true;
+                gameObjects.RemoveAll(g => g.destroyed);
             }
             else if (obj is Transform t) DestroyNow(t.gameObject);
             else if (obj is Component c)
