@@ -187,7 +187,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var fi in t.GetFields(All))
                 {
-                    if (fi.IsStatic || fi.IsLiteral || (fi.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+                    if (fi.IsStatic || fi.IsLiteral || fi.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     bool inStub = fi.DeclaringType.Assembly == stubs;
                     if (!(fi.IsPublic || fi.IsDefined(typeof(SerializeField), true) || inStub)) continue;
                     if (typeof(Delegate).IsAssignableFrom(fi.FieldType)) continue;
@@ -250,7 +250,7 @@ namespace UnityEngine
             var o = Activator.CreateInstance(ft, true);
             if (ft.Assembly == stubs) return o;
             foreach (var f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && f.GetValue(o) == null)
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && f.GetValue(o) == null)
                 {
                     var v = NewSerializable(f.FieldType, depth + 1);
                     if (v != null) f.SetValue(o, v);
