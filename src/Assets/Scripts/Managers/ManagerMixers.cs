@@ -771,8 +771,8 @@ public class ManagerMixers : Manager
                 else if (dataParameter.Name == "rotation")
                 {
                     // rotation is converted into eulerAngles as Vector3
-                    Quaternion rotation = Quaternion.Lerp(Quaternion.Euler((dataParameter as TalteTix.DataParameterVector3).Value), end.GameObject.transform.rotation, transitionPercentage);
-                    mixerVirtualCamera.SetObjectProperty(new TalteTix.DataParameterVector3("rotation", rotation.eulerAngles));
+                    Quaternion lerpRotation = Quaternion.Lerp(Quaternion.Euler((dataParameter as TalteTix.DataParameterVector3).Value), end.GameObject.transform.rotation, transitionPercentage);
+                    mixerVirtualCamera.SetObjectProperty(new TalteTix.DataParameterVector3("rotation", lerpRotation.eulerAngles));
                 }
                 else
                 {

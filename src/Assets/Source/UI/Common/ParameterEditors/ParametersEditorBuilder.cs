@@ -69,7 +69,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         {
             DataParameterGroup dataParameterGroup = (dataParameter as DataParameterGroup);
 
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorHeader"), transformParent).GetComponent<ParameterEditorHeader>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorHeader"), transformParent) as GameObject).GetComponent<ParameterEditorHeader>();
             (parameterEditor as ParameterEditorHeader).Initialize(dataParameterGroup.Label, true, false, dataParameterGroup.ResetEnable, false, false, false, dataParameterGroup.ShowContent, default);
 
             parameterEditor.Name = dataParameterGroup.Name;
@@ -89,7 +89,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterBoolean))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorBoolean"), transformParent).GetComponent<ParameterEditorBoolean>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorBoolean"), transformParent) as GameObject).GetComponent<ParameterEditorBoolean>();
 
             DataParameterBoolean dataParameterBooleanResult = new DataParameterBoolean()
             {
@@ -112,7 +112,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterColor))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorColor"), transformParent).GetComponent<ParameterEditorColor>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorColor"), transformParent) as GameObject).GetComponent<ParameterEditorColor>();
 
             DataParameterColor dataParameterColorResult = new DataParameterColor
             {
@@ -135,7 +135,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterList))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorDropdown"), transformParent).GetComponent<ParameterEditorDropdown>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorDropdown"), transformParent) as GameObject).GetComponent<ParameterEditorDropdown>();
 
             DataParameterList dataParameterListResult = new DataParameterList
             {
@@ -152,7 +152,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterString))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInputField"), transformParent).GetComponent<ParameterEditorInputField>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInputField"), transformParent) as GameObject).GetComponent<ParameterEditorInputField>();
 
             DataParameterString dataParameterStringResult = new DataParameterString
             {
@@ -171,7 +171,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         {
             if ((dataParameter as DataParameterInt).SliderEnable == true)
             {
-                parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorIntSlider"), transformParent).GetComponent<ParameterEditorIntSlider>();
+                parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorIntSlider"), transformParent) as GameObject).GetComponent<ParameterEditorIntSlider>();
 
                 DataParameterInt dataParameterIntResult = new DataParameterInt
                 {
@@ -194,7 +194,7 @@ public class ParametersEditorBuilder : MonoBehaviour
             }
             else
             {
-                parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInt"), transformParent).GetComponent<ParameterEditorInt>();
+                parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInt"), transformParent) as GameObject).GetComponent<ParameterEditorInt>();
 
                 DataParameterInt dataParameterIntResult = new DataParameterInt
                 {
@@ -214,7 +214,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         {
             if ((dataParameter as DataParameterFloat).SliderEnable == true)
             {
-                parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorFloatSlider"), transformParent).GetComponent<ParameterEditorFloatSlider>();
+                parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorFloatSlider"), transformParent) as GameObject).GetComponent<ParameterEditorFloatSlider>();
 
                 DataParameterFloat dataParameterFloatResult = new DataParameterFloat
                 {
@@ -237,7 +237,7 @@ public class ParametersEditorBuilder : MonoBehaviour
             }
             else
             {
-                parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorFloat"), transformParent).GetComponent<ParameterEditorFloat>();
+                parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorFloat"), transformParent) as GameObject).GetComponent<ParameterEditorFloat>();
 
                 DataParameterFloat dataParameterFloatResult = new DataParameterFloat
                 {
@@ -255,7 +255,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterMap))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorMap"), transformParent).GetComponent<ParameterEditorMap>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorMap"), transformParent) as GameObject).GetComponent<ParameterEditorMap>();
 
             DataParameterMap dataParameterMapResult = new DataParameterMap
             {
@@ -272,7 +272,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterVector2))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector2"), transformParent).GetComponent<ParameterEditorVector2>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector2"), transformParent) as GameObject).GetComponent<ParameterEditorVector2>();
 
             DataParameterVector2 dataParameterEditorVector2Result = new DataParameterVector2
             {
@@ -295,7 +295,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterVector3))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector3"), transformParent).GetComponent<ParameterEditorVector3>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector3"), transformParent) as GameObject).GetComponent<ParameterEditorVector3>();
 
             DataParameterVector3 dataParameterEditorVector3Result = new DataParameterVector3
             {
@@ -321,10 +321,10 @@ public class ParametersEditorBuilder : MonoBehaviour
             switch ((dataParameter as DataParameterVector4).EditorType)
             {
                 case DataParameterVector4.EditorTypes.Slider:
-                    parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector4Slider"), transformParent).GetComponent<ParameterEditorVector4>();
+                    parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector4Slider"), transformParent) as GameObject).GetComponent<ParameterEditorVector4>();
                     break;
                 case DataParameterVector4.EditorTypes.Coordinates:
-                    parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector4Coordinates"), transformParent).GetComponent<ParameterEditorVector4>();
+                    parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorVector4Coordinates"), transformParent) as GameObject).GetComponent<ParameterEditorVector4>();
                     break;
             }
 
@@ -349,7 +349,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         }
         else if (dataParameter.GetType() == typeof(DataParameterCurve))
         {
-            parameterEditor = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorCurve"), transformParent).GetComponent<ParameterEditorCurve>();
+            parameterEditor = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorCurve"), transformParent) as GameObject).GetComponent<ParameterEditorCurve>();
 
             DataParameterCurve dataParameterEditorCurveResult = new DataParameterCurve
             {
@@ -411,7 +411,7 @@ public class ParametersEditorBuilder : MonoBehaviour
             transformParent = ListContent;
         }
 
-        ParameterEditorButton parameterButton = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorButton"), transformParent).GetComponent<ParameterEditorButton>();
+        ParameterEditorButton parameterButton = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorButton"), transformParent) as GameObject).GetComponent<ParameterEditorButton>();
 
         editors.Add((null, parameterButton));
 
@@ -452,7 +452,7 @@ public class ParametersEditorBuilder : MonoBehaviour
             transformParent = ListContent;
         }
 
-        ParameterEditorMapViewer parameterEditorMapViewer = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorMapViewer"), transformParent).GetComponent<ParameterEditorMapViewer>();
+        ParameterEditorMapViewer parameterEditorMapViewer = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorMapViewer"), transformParent) as GameObject).GetComponent<ParameterEditorMapViewer>();
 
         parameterEditorMapViewer.Initialize(dataParameterMap);
 
@@ -485,7 +485,7 @@ public class ParametersEditorBuilder : MonoBehaviour
             transformParent = ListContent;
         }
 
-        ParameterEditorInfos parameterInfos = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInfos"), transformParent).GetComponent<ParameterEditorInfos>();
+        ParameterEditorInfos parameterInfos = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInfos"), transformParent) as GameObject).GetComponent<ParameterEditorInfos>();
 
         parameterInfos.Initialize(dataParameterString);
 
@@ -518,7 +518,7 @@ public class ParametersEditorBuilder : MonoBehaviour
             transformParent = ListContent;
         }
 
-        ParameterEditorInputField parameterInputField = GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInputField"), transformParent).GetComponent<ParameterEditorInputField>();
+        ParameterEditorInputField parameterInputField = (GameObject.Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorInputField"), transformParent) as GameObject).GetComponent<ParameterEditorInputField>();
 
         parameterInputField.Initialize(dataParameter, dataItemId);
         parameterInputField.RemovePressedCallBack = removePressedCallback;
