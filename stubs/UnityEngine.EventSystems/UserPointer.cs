@@ -1,0 +1,100 @@
+// Part of the UnityEngine.EventSystems stand-in (host-facing): the user's pointer. Hover, Click, Drag and Select raise the
+// pointer and selection events on the target's handlers, bubbling up the hierarchy as Unity's input module does.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.InputSystem;
+
+namespace UnityEngine.EventSystems
+{
+    public static class UserPointer
+    {
+        static readonly List<GameObject> hovered = new List<GameObject>();
+
+        static UserPointer() { EngineLoop.Resetting += () => hovered.Clear(); }
+
+        // The object the pointer is over, null when it is over none.
+        public static GameObject Over { get { return hovered.Count > 0 && hovered[0] != null && hovered[0].activeInHierarchy ? hovered[0] : null; } }
+
+        // Moves the pointer onto the target (null: off every object): exit, enter and move events.
+        public static PointerEventData Hover(GameObject target)
+        {
+            var data = NewData(target);
+            var chain = new List<GameObject>();
+            for (var t = target != null ? target.transform : null; t != null; t = t.parent) chain.Add(t.gameObject);
+            foreach (var old in hovered.ToArray())
+                if (old != null && !chain.Contains(old)) ExecuteEvents.Execute<IPointerExitHandler>(old, h => h.OnPointerExit(data));
+            var before = hovered.ToList();
+            hovered.Clear();
+            hovered.AddRange(chain);
+            data.hovered.AddRange(chain);
+            data.pointerEnter = target;
+            for (int i = chain.Count - 1; i >= 0; i--)
+                if (!before.Contains(chain[i])) ExecuteEvents.Execute<IPointerEnterHandler>(chain[i], h => h.OnPointerEnter(data));
+            foreach (var g in chain) ExecuteEvents.Execute<IPointerMoveHandler>(g, h => h.OnPointerMove(data));
+            return data;
+        }
+
+        // A left click on the target: enter, down (which selects a Selectable), up, click.
+        public static void Click(GameObject target)
+        {
+            var data = Press(target);
+            ExecuteEvents.Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+            ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+        }
+
+        // A left-button drag that starts on the target at 'from' and ends at 'to': enter, down, begin drag, drag, up, end drag.
+        public static void Drag(GameObject target, Vector2 from, Vector2 to)
+        {
+            var data = Press(target, from);
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            data.position = to;
+            data.delta = to - from;
+            SetPosition(to);
+            data.dragging = true;
+            ExecuteEvents.Execute<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
+            ExecuteEvents.Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+            foreach (var g in hovered.ToArray()) ExecuteEvents.Execute<IPointerMoveHandler>(g, h => h.OnPointerMove(data));
+            ExecuteEvents.Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+            ExecuteEvents.Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
+            data.dragging = false;
+        }
+
+        // Gives the target the selection of the current event system (deselect the old one, select the new one).
+        public static void Select(GameObject target)
+        {
+            var system = EventSystem.current;
+            if (system != null) system.SetSelectedGameObject(target, new BaseEventData(system));
+        }
+
+        static PointerEventData Press(GameObject target, Vector2? at = null)
+        {
+            if (at.HasValue) SetPosition(at.Value);
+            else if (target != null) SetPosition(target.transform.position);
+            var data = Hover(target);
+            data.pressPosition = data.position;
+            data.clickCount = 1;
+            // Pressing elsewhere than on the selection clears it; a Selectable then selects itself on pointer down.
+            var system = EventSystem.current;
+            if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
+                system.SetSelectedGameObject(null, data);
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data)) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            return data;
+        }
+
+        static PointerEventData NewData(GameObject target)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            data.position = Mouse.current.position.ReadValue();
+            data.button = PointerEventData.InputButton.Left;
+            if (target != null)
+                data.pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = data.position, module = target.GetComponentInParent<BaseRaycaster>() };
+            return data;
+        }
+
+        static void SetPosition(Vector2 position)
+        {
+            Mouse.current.position.value = position;
+            Input.SetMousePosition(position);
+        }
+    }
+}
