@@ -33,7 +33,7 @@ namespace TMPro
         void Set(int input, bool sendCallback)
         {
             if (input == m_Value || options.Count == 0) return;
-            m_Value = Mathf.Clamp(input, 0, options.Count - 1);
+            m_Value = System.Math.Clamp(input, 0, options.Count - 1);
             RefreshShownValue();
             if (sendCallback) onValueChanged.Invoke(m_Value);
         }

@@ -46,15 +46,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual bool IsInteractable()
-        {
-            foreach (var group in GetComponentsInParent<CanvasGroup>())
-            {
-                if (!group.interactable) return false;
-                if (group.ignoreParentGroups) break;
-            }
-            return m_Interactable;
-        }
+        public virtual bool IsInteractable() { return m_Interactable; }
 
         // Without a layout engine the selectables lie in hierarchy order, as the layout groups place them: left is the
         // previous interactable one, right the next.
@@ -183,11 +175,6 @@ namespace UnityEngine.UI
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get { return m_Value; } set { Set(value, true); } }
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
 
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
