@@ -70,3 +70,71 @@ public class ActorDataM
     public int _tiecolorIndex_M;
     public int _tieIndex_M;
 }
+
+[System.Serializable]
+public class ActorData
+{
+    public bool _TPFemaleAActive;
+    public bool _CHESTActive;
+    public bool _FEETActive;
+    public bool _HEADActive;
+    public bool _HEADsimpleActive;
+    public bool _LEGSActive;
+    public bool _GlassesActive;
+    public bool _TPFBowtieActive;
+    public bool _TPFDressLActive;
+    public bool _TPFDressSActive;
+    public bool _TPFFeetAActive;
+    public bool _TPFFeetBActive;
+    public bool _TPFFeetCActive;
+    public bool _TPFHairAActive;
+    public bool _TPFHairBActive;
+    public bool _TPFHairCActive;
+    public bool _TPFHairDActive;
+    public bool _TPFHairEActive;
+    public bool _TPFHairFActive;
+    public bool _TPFHairGActive;
+    public bool _TPFHatAActive;
+    public bool _TPFHatBActive;
+    public bool _TPFHatCActive;
+    public bool _TPFLegginsActive;
+    public bool _TPFLegsLActive;
+    public bool _TPFLegsSActive;
+    public bool _TPFShirtALActive;
+    public bool _TPFShirtBLActive;
+    public bool _TPFShirtASActive;
+    public bool _TPFShirtBSActive;
+    public bool _TPFSkirtActive;
+    public bool _TPFSuitActive;
+    public bool _TPFSweaterActive;
+    public bool _TPFTieLActive;
+    public bool _TPFTieSActive;
+    public bool _TPFTshirtBActive;
+    public bool _TPFTshirtLActive;
+    public bool _TPFTshirtSActive;
+    public bool _ElderActive;
+    public bool _jacketactive;
+    public bool _tieactive;
+    public bool _tieactivecolor;
+    public bool _hatactive;
+    public bool _legsactive;
+
+    public bool _haircoloractive;
+
+    public int _hatcolorIndex;
+    public int _hatIndex;
+    public int _skincolorIndex;
+    public int _haircolorIndex;
+    public int _hairIndex;
+    public int _glasseIndex;
+    public int _eyescolorIndex;
+    public int _chestcolorIndex;
+    public int _chestIndex;
+    public int _jacketcolorIndex;
+    public int _legscolorIndex;
+    public int _legsIndex;
+    public int _feetcolorIndex;
+    public int _feetIndex;
+    public int _tiecolorIndex;
+    public int _tieIndex;
+}

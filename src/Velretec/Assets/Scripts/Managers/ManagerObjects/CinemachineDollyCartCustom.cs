@@ -1,0 +1,40 @@
+// The cart of a dolly: runs along its Cinemachine path by m_Speed each second, m_Position in normalized path units (0 start, 1 end), round and round on a looped path; Bank turns it along the path.
+using Cinemachine;
+using UnityEngine;
+
+public class CinemachineDollyCartCustom : MonoBehaviour
+{
+    public CinemachinePathBase m_Path;
+    public float m_Position;
+    public float m_Speed;
+    public bool Bank = true;
+
+    private void Start()
+    {
+        // The path of the same dolly, as the prefab wires it in the editor
+        for (Transform parent = transform; m_Path == null && parent != null; parent = parent.parent)
+        {
+            m_Path = parent.GetComponentInChildren<CinemachinePathBase>();
+        }
+    }
+
+    private void Update()
+    {
+        if (m_Path == null) return;
+
+        m_Position += m_Speed * Time.deltaTime;
+        m_Position = m_Path.Looped ? Mathf.Repeat(m_Position, 1f) : Mathf.Clamp01(m_Position);
+
+        transform.position = m_Path.EvaluatePositionAtUnit(m_Position, CinemachinePathBase.PositionUnits.Normalized);
+
+        if (Bank)
+        {
+            Vector3 direction = m_Path.EvaluatePositionAtUnit(Mathf.Min(m_Position + 0.01f, 1f), CinemachinePathBase.PositionUnits.Normalized)
+                - m_Path.EvaluatePositionAtUnit(Mathf.Max(m_Position - 0.01f, 0f), CinemachinePathBase.PositionUnits.Normalized);
+            if (direction != Vector3.zero)
+            {
+                transform.rotation = Quaternion.LookRotation(direction);
+            }
+        }
+    }
+}
