@@ -8,7 +8,7 @@ public class StatusDisplay : MonoBehaviour
 
     [SerializeField] private TMP_InputField textMessage;
 
-    public void DisplayMessage(string message, bool error)
+    public void DisplayMessage(string message, bool error = false)
     {
         textMessage.text = message;
         if (gameObject.activeSelf)

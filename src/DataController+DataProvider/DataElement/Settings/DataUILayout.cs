@@ -29,6 +29,7 @@ namespace TalteTix
                 Main,
                 Box,
                 Resizable,
+                Hidden,
             }
 
             public string Name { get; set; }
@@ -83,7 +84,7 @@ namespace TalteTix
 
             GetSettingName().Value = "Default";
 
-            Windows.Add(new WindowProperties("MainWindow", WindowProperties.WindowTypes.Main, "Main", new Vector2(0, 0), new Vector2(600, 600), WindowProperties.States.Fullscreen, true));
+            Windows.Add(new WindowProperties("MainWindow", WindowProperties.WindowTypes.Hidden, "Main", new Vector2(0, 0), new Vector2(600, 600), WindowProperties.States.Fullscreen, true));
             Windows.Add(new WindowProperties("ProgressionBox", WindowProperties.WindowTypes.Box, "Progression", new Vector2(0, 0), new Vector2(650, 145), WindowProperties.States.Minimized, true));
             Windows.Add(new WindowProperties("AnimationWindow", WindowProperties.WindowTypes.Resizable, "Animations", new Vector2(50, 50), new Vector2(320, 300), WindowProperties.States.DockedBottom, false));
             Windows.Add(new WindowProperties("CameraRemoteWindow", WindowProperties.WindowTypes.Resizable, "Camera remote", new Vector2(320, 220), new Vector2(320, 210), WindowProperties.States.BottomLeft, false));

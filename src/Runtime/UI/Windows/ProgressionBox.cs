@@ -94,7 +94,7 @@ public class ProgressionBox : Window
         }
     }
 
-    public void SetStepPercentageCompleted(string stepName, float percentage)
+    public void SetStepPercentageCompleted(string stepName, float percentage = 1f)
     {
         var progressionStep = progressionSteps.Find(progressStep => progressStep.Name == stepName);
 
@@ -109,7 +109,7 @@ public class ProgressionBox : Window
         }
     }
 
-    public void SetSubStepPercentageCompleted(string stepName, string subStepName, float percentage)
+    public void SetSubStepPercentageCompleted(string stepName, string subStepName, float percentage = 1f)
     {
         var progressionStep = progressionSteps.Find(progressStep => progressStep.Name == stepName);
 

@@ -87,6 +87,7 @@ public class Window : Manager, IPointerDownHandler
 
             switch (windowProperties.WindowType)
             {
+                case DataUILayout.WindowProperties.WindowTypes.Hidden:
                 case DataUILayout.WindowProperties.WindowTypes.Main:
 
                     rectTransform.anchorMin = Vector2.zero;

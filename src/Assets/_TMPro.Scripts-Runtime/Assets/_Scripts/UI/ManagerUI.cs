@@ -315,7 +315,7 @@ public class ManagerUI : Manager
         UpdateWindowsCanvasOrder();
     }
 
-    public void ModalBox(string title, string message, bool error)
+    public void ModalBox(string title, string message, bool error = true)
     {
         var modalBox = (Instantiate(Resources.Load("UI/Common/ModalBox"), transform) as GameObject).GetComponent<ModalBox>();
 
