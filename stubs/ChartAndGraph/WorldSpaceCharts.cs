@@ -6,10 +6,12 @@ namespace ChartAndGraph
     public class WorldSpaceBarChart : MonoBehaviour
     {
         public Camera TextCamera { get; set; }
+        public BarDataSource DataSource { get; } = new BarDataSource();
     }
 
     public class WorldSpacePieChart : MonoBehaviour
     {
         public Camera TextCamera { get; set; }
+        public PieDataSource DataSource { get; } = new PieDataSource();
     }
 }

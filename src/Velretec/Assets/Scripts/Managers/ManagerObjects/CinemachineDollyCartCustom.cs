@@ -1,4 +1,4 @@
-// The cart of a dolly: runs along its Cinemachine path by m_Speed each second, m_Position in normalized path units (0 start, 1 end), round and round on a looped path; Bank turns it along the path.
+// The cart of a dolly: runs along its Cinemachine path by m_Speed each second, m_Position in normalized path units (0 start, 1 end), round and round on a looped path, held at the ends otherwise; Bank turns it with the path.
 using Cinemachine;
 using UnityEngine;
 
@@ -22,19 +22,12 @@ public class CinemachineDollyCartCustom : MonoBehaviour
     {
         if (m_Path == null) return;
 
-        m_Position += m_Speed * Time.deltaTime;
-        m_Position = m_Path.Looped ? Mathf.Repeat(m_Position, 1f) : Mathf.Clamp01(m_Position);
+        m_Position = m_Path.StandardizeUnit(m_Position + m_Speed * Time.deltaTime, CinemachinePathBase.PositionUnits.Normalized);
 
         transform.position = m_Path.EvaluatePositionAtUnit(m_Position, CinemachinePathBase.PositionUnits.Normalized);
-
         if (Bank)
         {
-            Vector3 direction = m_Path.EvaluatePositionAtUnit(Mathf.Min(m_Position + 0.01f, 1f), CinemachinePathBase.PositionUnits.Normalized)
-                - m_Path.EvaluatePositionAtUnit(Mathf.Max(m_Position - 0.01f, 0f), CinemachinePathBase.PositionUnits.Normalized);
-            if (direction != Vector3.zero)
-            {
-                transform.rotation = Quaternion.LookRotation(direction);
-            }
+            transform.rotation = m_Path.EvaluateOrientationAtUnit(m_Position, CinemachinePathBase.PositionUnits.Normalized);
         }
     }
 }
