@@ -72,6 +72,7 @@ namespace UnityEngine.EventSystems
             else if (target != null) SetPosition(target.transform.position);
             var data = Hover(target);
             data.pressPosition = data.position;
+            data.pointerPressRaycast = data.pointerCurrentRaycast;
             data.clickCount = 1;
             // Pressing elsewhere than on the selection clears it; a Selectable then selects itself on pointer down.
             var system = EventSystem.current;
