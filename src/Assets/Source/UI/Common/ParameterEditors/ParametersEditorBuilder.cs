@@ -29,7 +29,7 @@ public class ParametersEditorBuilder : MonoBehaviour
         editors = new List<(DataParameter, ParameterEditor)>();
     }
 
-    public ParameterEditor BuildParameterEditor(DataParameter dataParameter, ParameterEditorValueChanging callBackValueChanging, ParameterEditorValueChanged callBackValueChanged, Guid dataItemId, ParameterEditorGroupReset groupResetCallback = null)
+    public ParameterEditor BuildParameterEditor(DataParameter dataParameter, ParameterEditorValueChanging callBackValueChanging, ParameterEditorValueChanged callBackValueChanged, Guid dataItemId = default, ParameterEditorGroupReset groupResetCallback = null)
     {
         this.dataItemId = dataItemId;
 

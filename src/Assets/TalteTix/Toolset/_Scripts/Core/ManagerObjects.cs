@@ -929,7 +929,7 @@ public class ManagerObjects : Manager
             dataOject.RemoveAnimation(dataAnimationId);
         }
     }
-    public void OnObjectListModified(object obj, System.EventArgs args)
+    public void OnObjectListModified(object obj, System.EventArgs args = null)
     {
         ObjectsListChanged?.Invoke(obj, args);
     }
