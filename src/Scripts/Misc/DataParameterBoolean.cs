@@ -41,7 +41,7 @@ namespace TalteTix
             NumberOfChannels = 1;
         }
 
-        public DataParameterBoolean(string label, string name, bool value, bool showOnEditor = true, string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterBoolean(string label, string name, bool value = false, bool showOnEditor = true, string groupName = "", bool unlockable = false, string associatedGroup = "", string mGroupId = "") : base(label, name, showOnEditor, groupName + associatedGroup + mGroupId)
         {
             Value = value;
 

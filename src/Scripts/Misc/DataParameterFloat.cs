@@ -96,15 +96,15 @@ namespace TalteTix
             NumberOfChannels = 1;
         }
 
-        public DataParameterFloat(string label, string name, float minValue, float maxValue, float value, bool sliderEnable = true, bool showOnEditor = true, string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterFloat(string label, string name, float minValue, float maxValue, float? value = null, bool sliderEnable = true, bool showOnEditor = true, string groupName = "", bool animatable = false, bool unlockable = false, string associatedGroup = "", string mGroupId = "") : base(label, name, showOnEditor, groupName + associatedGroup + mGroupId)
         {
             MinValue = minValue;
             MaxValue = maxValue;
-            Value = value;
+            Value = value ?? minValue;
 
             SliderEnable = sliderEnable;
 
-            DefaultValue = value;
+            DefaultValue = Value;
 
             NumberOfChannels = 1;
         }

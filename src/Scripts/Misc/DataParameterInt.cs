@@ -56,15 +56,15 @@ namespace TalteTix
             NumberOfChannels = 1;
         }
 
-        public DataParameterInt(string label, string name, int minValue, int maxValue, int value, bool sliderEnable = true, bool showOnEditor = true, string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterInt(string label, string name, int minValue, int maxValue, int? value = null, bool sliderEnable = true, bool showOnEditor = true, string groupName = "") : base(label, name, showOnEditor, groupName)
         {
             MinValue = minValue;
             MaxValue = maxValue;
-            Value = value;
+            Value = value ?? minValue;
 
             SliderEnable = sliderEnable;
 
-            DefaultValue = value;
+            DefaultValue = Value;
 
             NumberOfChannels = 1;
         }

@@ -115,7 +115,7 @@ namespace TalteTix
             DefaultValue = value;
         }
 
-        public DataParameterList(string label, string name, List<string> values, int value, bool showOnEditor = true, string nullValueName = "", string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterList(string label, string name, List<string> values, int value = 0, bool showOnEditor = true, string nullValueName = "", string groupName = "", string mGroupId = "") : base(label, name, showOnEditor, groupName + mGroupId)
         {
             itemImages = new List<Sprite>();
 

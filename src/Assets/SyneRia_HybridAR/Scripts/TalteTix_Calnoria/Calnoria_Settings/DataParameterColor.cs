@@ -61,7 +61,7 @@ namespace TalteTix
             DefaultValue = value;
             NumberOfChannels = 3;
         }
-        public DataParameterColor(string label, string name, Color value, bool showOnEditor = true, string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterColor(string label, string name, Color value, bool showOnEditor = true, string groupName = "", bool animatable = false, string associatedGroup = "", string mGroupId = "") : base(label, name, showOnEditor, groupName + associatedGroup + mGroupId)
         {
             this.value = value;
             DefaultValue = value;

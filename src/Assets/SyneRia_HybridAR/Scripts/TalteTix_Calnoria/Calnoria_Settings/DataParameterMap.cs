@@ -56,7 +56,7 @@ namespace TalteTix
             this.value = value;
             DefaultValue = value;
         }
-        public DataParameterMap(string label, string name, Guid value, bool showOnEditor = true, string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterMap(string label, string name, Guid value, bool showOnEditor = true, string groupName = "", bool unlockable = false, string associatedGroup = "") : base(label, name, showOnEditor, groupName + associatedGroup)
         {
             this.value = value;
             DefaultValue = value;

@@ -122,7 +122,7 @@ namespace TalteTix
         /// <param name="nameX">Label displayed on interface for X coordinate.</param>
         /// <param name="nameY">Label displayed on interface for Y coordinate.</param>
         /// <param name="showOnEditor">Indicates whether the parameter is shown on interface .</param>
-        public DataParameterVector2(string label, string name, Vector2 value, bool showOnEditor = true, string nameX = "x", string nameY = "y", string groupName = "") : base(label, name, showOnEditor, groupName)
+        public DataParameterVector2(string label, string name, Vector2 value, bool showOnEditor = true, string nameX = "x", string nameY = "y", string groupName = "", string associatedGroup = "", string mGroupId = "") : base(label, name, showOnEditor, groupName + associatedGroup + mGroupId)
         {
             this.value = value;
             NameX = nameX;
