@@ -1,0 +1,67 @@
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using TalteTix;
+using Xunit;
+
+namespace TalteTix.Tests
+{
+    public class BootTests
+    {
+        [Fact]
+        public void StartsEveryManagerAndATemporaryProject()
+        {
+            using Program program = new Program().Start();
+
+            // ManagerRemote, ManagerTrackings and ManagerObjectsLightFixtures never set Initialized themselves
+            Manager[] managers = program.System.GetComponents<Manager>();
+            Assert.Equal(27, managers.Length);
+            Assert.All(managers.Where(m => !(m is ManagerRemote || m is ManagerTrackings || m is ManagerObjectsLightFixtures)), m => Assert.True(m.Initialized, m.GetType().Name));
+            Assert.True(program.Get<ManagerRemote>().Started);
+            Assert.True(program.Get<ManagerProject>().DataProject.TempProject);
+            Assert.True(File.Exists(Path.Combine(program.Get<ManagerApplication>().CommonFilePath, "UILayouts.xml")));
+        }
+
+        [Fact]
+        public void SettingsSavedAtQuitAreReadAtTheNextStart()
+        {
+            using Program program = new Program().Start();
+            program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = 7123;
+            program.Quit();
+
+            program.Start();
+            Assert.Equal(7123, program.Get<ManagerApplication>().DataApplication.GetRemotePort());
+        }
+
+        [Fact]
+        public void StaysUnlicensedWhateverTheSettingsFileHolds()
+        {
+            using Program program = new Program().Start();
+            ManagerApplication managerApplication = program.Get<ManagerApplication>();
+            string settings = Path.Combine(managerApplication.CommonFilePath, "Settings.xml");
+            program.Quit();
+            File.WriteAllText(settings, File.ReadAllText(settings)
+                .Replace("<DemoMode>true</DemoMode>", "<DemoMode>false</DemoMode>")
+                .Replace("<AnimationEnable>false</AnimationEnable>", "<AnimationEnable>true</AnimationEnable>"));
+
+            program.Start();
+            DataApplication dataApplication = program.Get<ManagerApplication>().DataApplication;
+            Assert.True(dataApplication.DemoMode);
+            Assert.False(dataApplication.AnimationEnable);
+        }
+
+        [Fact]
+        public void TheRemoteAcknowledgesALineAndQueuesItForTheCommands()
+        {
+            using Program program = new Program().Start();
+            using TcpClient client = new TcpClient("127.0.0.1", program.Get<ManagerApplication>().DataApplication.GetRemotePort());
+            client.GetStream().Write(Encoding.UTF8.GetBytes("dolly: 1 play\n"));
+            byte[] reply = new byte[3];
+            client.GetStream().ReadExactly(reply);
+            Assert.Equal("ack", Encoding.UTF8.GetString(reply));
+
+            program.RunUntil(() => program.Get<ManagerRemote>().Buffer.IsEmpty);
+        }
+    }
+}

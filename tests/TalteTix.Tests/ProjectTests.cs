@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Linq;
+using TalteTix;
+using Xunit;
+
+namespace TalteTix.Tests
+{
+    public class ProjectTests
+    {
+        [Fact]
+        public void AShortcutLayoutWrittenToXmlReadsBackEqual()
+        {
+            using Program program = new Program();
+            string path = Path.Combine(program.Home, "Shortcuts.xml");
+            DataShortcutLayout layout = new DataShortcutLayout();
+            layout.GetShortcut("NumPad1").CommandLine = "setpreview: 1";
+
+            XmlFileOperation.Serialize(layout, path);
+            DataShortcutLayout read = XmlFileOperation.Deserialize<DataShortcutLayout>(path);
+
+            Assert.Equal(layout.Id, read.Id);
+            Assert.Equal(layout.Shortcuts.Select(s => (s.Name, s.Binding, s.CommandLine)), read.Shortcuts.Select(s => (s.Name, s.Binding, s.CommandLine)));
+        }
+
+        [Fact]
+        public void AnAnimationSavedWithTheProjectReadsBackWithItsKeyFrames()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            ManagerAnimations animations = program.Get<ManagerAnimations>();
+            commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshCameraFacingPlane)));
+            DataObject plane = program.Get<ManagerObjects>().GetDataObjects().Single(o => o is DataObjectMeshCameraFacingPlane);
+            DataAnimation animation = animations.AddAnimation(plane.Id);
+            animations.AddKeyFrame(animation.Id, "position", plane.Id, 0f);
+            animations.AddKeyFrame(animation.Id, "position", plane.Id, 2.5f);
+
+            string directory = Path.Combine(program.Home, "Saved Project");
+            bool saved = false;
+            program.Get<ManagerProject>().SaveProjectAs(directory, () => saved = true);
+            program.RunUntil(() => saved);
+            program.Get<ManagerProject>().LoadProject(directory);
+            program.RunUntil(() => animations.Animations.Count == 1 && program.Get<ManagerProject>().Initialized);
+
+            DataAnimation read = animations.Animations[0];
+            Assert.Equal(animation.Id, read.Id);
+            Assert.Equal(new[] { 0f, 2.5f }, read.GetAnimatedProperty("position").KeyFrames.Select(k => k.GetTime()));
+        }
+    }
+}
