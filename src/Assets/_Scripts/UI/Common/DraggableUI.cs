@@ -11,7 +11,7 @@ public class DraggableUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     public bool Enable { get; set; } = true;
     public bool MouseOver { get; private set; }
 
-    // Pointer position in screen pixels, and its move since the drag began (in pixels, and in canvas units)
+    // Pointer position in screen pixels, and its move since the press that began the drag (in pixels, and in canvas units)
     public Vector2 Position { get; private set; }
     public Vector2 DeltaStartPosition { get; private set; }
     public Vector2 DeltaStartPositionScaled { get; private set; }
@@ -34,10 +34,10 @@ public class DraggableUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         if (Enable)
         {
             dragging = true;
+            startPosition = eventData.pressPosition;
             Position = eventData.position;
-            startPosition = Position;
-            DeltaStartPosition = Vector2.zero;
-            DeltaStartPositionScaled = Vector2.zero;
+            DeltaStartPosition = Position - startPosition;
+            DeltaStartPositionScaled = DeltaStartPosition / GetComponentInParent<Canvas>().rootCanvas.scaleFactor;
 
             BeginDrag?.Invoke(this, null);
         }

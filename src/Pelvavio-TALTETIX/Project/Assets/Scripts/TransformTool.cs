@@ -29,7 +29,7 @@ public abstract class TransformTool : MonoBehaviour, IBeginDragHandler, IDragHan
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        Transform handle = eventData.pointerPressRaycast.gameObject.transform;
+        Transform handle = eventData.pointerCurrentRaycast.gameObject.transform;
 
         if (handle.IsChildOf(handleX)) handleDragged = handleX;
         else if (handle.IsChildOf(handleY)) handleDragged = handleY;
