@@ -74,6 +74,8 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Screen.Reset();
             Application.Reset();
+            Cursor.Reset();
+            QualitySettings.Reset();
             RenderTexture.active = null;
             QuitRequested = false;
             Resetting?.Invoke();
@@ -87,12 +89,9 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-        public static double timeAsDouble { get { return time; } }
 
         internal static void Advance()
         {

@@ -198,7 +198,7 @@ namespace UnityEngine
         static bool IsPlainSerializable(Type t)
         {
             return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && !t.IsArray
-                && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Delegate).IsAssignableFrom(t) && (t.Assembly == stubs || (!t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)))
                 && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
         static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
@@ -229,6 +229,7 @@ namespace UnityEngine
                         v = child.GetComponent(ft) ?? child.AddComponent(ct);
                     }
                 }
+                else if (typeof(Object).IsAssignableFrom(ft)) v = ft == typeof(Texture) ? Resources.Placeholder(typeof(Texture2D), f.Name) : Resources.Placeholder(ft, f.Name);
                 else if (f.GetValue(c) == null) v = NewSerializable(ft, 0);
                 if (v != null) f.SetValue(c, v);
             }
@@ -244,8 +245,9 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (IsList(ft)) return Activator.CreateInstance(ft);
-            if (depth > 8 || !IsPlainSerializable(ft) || ft.Assembly == stubs) return null;
+            if (depth > 8 || !IsPlainSerializable(ft)) return null;
             var o = Activator.CreateInstance(ft, true);
+            if (ft.Assembly == stubs) return o;
             foreach (var f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && f.GetValue(o) == null)
                 {
@@ -272,10 +274,10 @@ namespace UnityEngine
             Quaternion wr = srcGo.transform.rotation;
             if (parent != null) { t.parentTransform = parent; parent.children.Add(t); }
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
-            else if (parent != null && worldStays)
+            else if (parent == null || worldStays)
             {
                 t.position = wp; t.rotation = wr;
-                var ps = parent.lossyScale;
+                var ps = parent == null ? Vector3.one : parent.lossyScale;
                 t.localScale = new Vector3(ps.x == 0 ? 0 : ws.x / ps.x, ps.y == 0 ? 0 : ws.y / ps.y, ps.z == 0 ? 0 : ws.z / ps.z);
             }
             if (!clone.template) Wake(clone);
@@ -284,7 +286,7 @@ namespace UnityEngine
         static GameObject CloneObject(GameObject src, Dictionary<object, object> map)
         {
             var g = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : null);
-            g.tag = src.tag; g.layer = src.layer; g.isStatic = src.isStatic;
+            g.tag = src.tag; g.layer = src.layer;
             if (!src.activeSelf) g.SetActive(false);
             g.transform.CopyValues(src.transform);
             map[src] = g;
