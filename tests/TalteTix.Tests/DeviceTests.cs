@@ -27,7 +27,8 @@ namespace TalteTix.Tests
         [Fact]
         public void AFreeDPacketDecodesToTheValuesSent()
         {
-            int port = ((IPEndPoint)new UdpClient(0).Client.LocalEndPoint).Port;
+            int port;
+            using (UdpClient free = new UdpClient(0)) port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
             FreeDReceiver receiver = new FreeDReceiver(port);
             try
             {

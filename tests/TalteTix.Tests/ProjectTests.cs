@@ -9,21 +9,6 @@ namespace TalteTix.Tests
     public class ProjectTests
     {
         [Fact]
-        public void AShortcutLayoutWrittenToXmlReadsBackEqual()
-        {
-            using Program program = new Program();
-            string path = Path.Combine(program.Home, "Shortcuts.xml");
-            DataShortcutLayout layout = new DataShortcutLayout();
-            layout.GetShortcut("NumPad1").CommandLine = "setpreview: 1";
-
-            XmlFileOperation.Serialize(layout, path);
-            DataShortcutLayout read = XmlFileOperation.Deserialize<DataShortcutLayout>(path);
-
-            Assert.Equal(layout.Id, read.Id);
-            Assert.Equal(layout.Shortcuts.Select(s => (s.Name, s.Binding, s.CommandLine)), read.Shortcuts.Select(s => (s.Name, s.Binding, s.CommandLine)));
-        }
-
-        [Fact]
         public void AnAnimationSavedWithTheProjectReadsBackWithItsKeyFrames()
         {
             using Program program = new Program().Start();

@@ -94,6 +94,7 @@ public class ManagerArtNet : Manager
 
         ManagerApplication.DataApplication.GetSettingArtNetInterface().ValueChanged -= OnArtNetInterfaceValueChanged;
         ManagerApplication.DataApplication.GetSettingArtNetMask().ValueChanged -= OnArtNetMaskValueChanged;
+        StopArtNet();
     }
 
     void OnDestroy()

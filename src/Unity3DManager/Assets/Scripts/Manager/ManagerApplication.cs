@@ -131,6 +131,12 @@ namespace TalteTix
             DataApplication.TrackingEnable = unlicensed.TrackingEnable;
         }
 
+        // The settings changed during the session are kept for the next one
+        private void OnDestroy()
+        {
+            SaveSettings();
+        }
+
         public void SaveSettings()
         {
             try
