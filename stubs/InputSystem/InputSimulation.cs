@@ -109,7 +109,7 @@ namespace UnityEngine.InputSystem
             }
             lock (pending) pending.Clear();
             held.Clear();
-            actions.Clear();
+            foreach (var action in actions.ToArray()) action.Disable();
             pendingDelta = pendingScroll = Vector2.zero;
         }
     }

@@ -50,7 +50,7 @@ namespace TMPro
         {
             var args = new[] { arg0, arg1, arg2 };
             text = Regex.Replace(sourceText, @"\{([0-2])(?::(\d))?\}", m =>
-                args[m.Groups[1].Value[0] - '0'].ToString("F" + (m.Groups[2].Success ? m.Groups[2].Value : "0"), CultureInfo.InvariantCulture));
+                ((decimal)args[m.Groups[1].Value[0] - '0']).ToString("F" + (m.Groups[2].Success ? m.Groups[2].Value : "0"), CultureInfo.InvariantCulture));
         }
 
         // No font is loaded: an average glyph is half the font size wide and a line 1.2 times as high.

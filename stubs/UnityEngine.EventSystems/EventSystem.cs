@@ -19,6 +19,8 @@ namespace UnityEngine.EventSystems
         static readonly List<EventSystem> systems = new List<EventSystem>();
         GameObject selected;
 
+        static EventSystem() { EngineLoop.Resetting += systems.Clear; }
+
         public static EventSystem current { get { return systems.FirstOrDefault(s => s != null); } }
         public GameObject currentSelectedGameObject { get { return selected; } }
         public bool alreadySelecting { get; private set; }
