@@ -8,7 +8,6 @@ namespace UnityEngine.InputSystem.Controls
     {
         public string name { get; internal set; }
         public InputDevice device { get; internal set; }
-        public string path { get { return "/" + device.name + "/" + name; } }
         internal abstract object ReadValueAsObject();
         internal abstract bool IsActuated();
     }

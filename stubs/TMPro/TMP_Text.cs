@@ -61,8 +61,6 @@ namespace TMPro
             foreach (var line in lines) longest = Mathf.Max(longest, line.Length);
             return new Vector2(longest * fontSize * 0.5f, lines.Length * fontSize * 1.2f);
         }
-        public float preferredWidth { get { return GetPreferredValues(text).x; } }
-        public float preferredHeight { get { return GetPreferredValues(text).y; } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

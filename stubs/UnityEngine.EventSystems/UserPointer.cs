@@ -26,37 +26,31 @@ namespace UnityEngine.EventSystems
             var before = hovered.ToList();
             hovered.Clear();
             hovered.AddRange(chain);
-            data.hovered.AddRange(chain);
-            data.pointerEnter = target;
             for (int i = chain.Count - 1; i >= 0; i--)
                 if (!before.Contains(chain[i])) ExecuteEvents.Execute<IPointerEnterHandler>(chain[i], h => h.OnPointerEnter(data));
             foreach (var g in chain) ExecuteEvents.Execute<IPointerMoveHandler>(g, h => h.OnPointerMove(data));
             return data;
         }
 
-        // A left click on the target: enter, down (which selects a Selectable), up, click.
+        // A left click on the target: enter, down (which selects a Selectable), click.
         public static void Click(GameObject target)
         {
             var data = Press(target);
-            ExecuteEvents.Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
             ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));
         }
 
-        // A left-button drag that starts on the target at 'from' and ends at 'to': enter, down, begin drag, drag, up, end drag.
+        // A left-button drag that starts on the target at 'from' and ends at 'to': enter, down, begin drag, drag, end drag.
         public static void Drag(GameObject target, Vector2 from, Vector2 to)
         {
             var data = Press(target, from);
-            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            var dragged = ExecuteEvents.GetEventHandler<IDragHandler>(target);
             data.position = to;
             data.delta = to - from;
             SetPosition(to);
-            data.dragging = true;
-            ExecuteEvents.Execute<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
-            ExecuteEvents.Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+            ExecuteEvents.Execute<IBeginDragHandler>(dragged, h => h.OnBeginDrag(data));
+            ExecuteEvents.Execute<IDragHandler>(dragged, h => h.OnDrag(data));
             foreach (var g in hovered.ToArray()) ExecuteEvents.Execute<IPointerMoveHandler>(g, h => h.OnPointerMove(data));
-            ExecuteEvents.Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
-            ExecuteEvents.Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
-            data.dragging = false;
+            ExecuteEvents.Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(data));
         }
 
         // Gives the target the selection of the current event system (deselect the old one, select the new one).
@@ -71,14 +65,12 @@ namespace UnityEngine.EventSystems
             if (at.HasValue) SetPosition(at.Value);
             else if (target != null) SetPosition(target.transform.position);
             var data = Hover(target);
-            data.pressPosition = data.position;
             data.pointerPressRaycast = data.pointerCurrentRaycast;
-            data.clickCount = 1;
             // Pressing elsewhere than on the selection clears it; a Selectable then selects itself on pointer down.
             var system = EventSystem.current;
             if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
                 system.SetSelectedGameObject(null, data);
-            data.pointerPress = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data)) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             return data;
         }
 

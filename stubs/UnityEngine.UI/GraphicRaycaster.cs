@@ -19,7 +19,7 @@ namespace UnityEngine.UI
             {
                 resultAppendList.Add(new RaycastResult
                 {
-                    gameObject = t.gameObject, module = this, depth = --depth, index = resultAppendList.Count,
+                    gameObject = t.gameObject, module = this, depth = --depth,
                     sortingOrder = canvas != null ? canvas.sortingOrder : 0, screenPosition = eventData.position
                 });
                 if (t == transform) break;
