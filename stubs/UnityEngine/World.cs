@@ -58,7 +58,7 @@ namespace UnityEngine
         {
             if (b.enabledCalled || b.destroyed) return;
             b.enabledCalled = true;
-            if (!b.started && !pendingStarts.Contains(b)) pendingStarts.Add(b);
+            if (!b.started && !b.startQueued) { b.startQueued = true; pendingStarts.Add(b); }
             Call(b, "OnEnable");
         }
         internal static void CallDisable(Behaviour b)
@@ -127,9 +127,9 @@ namespace UnityEngine
                 if (delayedDestroys[i].time <= Time.time) { pendingDestroys.Add(delayedDestroys[i].obj); delayedDestroys.RemoveAt(i); }
             while (pendingDestroys.Count > 0)
             {
-                var o = pendingDestroys[0];
-                pendingDestroys.RemoveAt(0);
-                DestroyNow(o);
+                var list = pendingDestroys.ToArray();
+                pendingDestroys.Clear();
+                foreach (var o in list) DestroyNow(o);
             }
         }
         internal static void DestroyNow(Object obj)
@@ -145,7 +145,8 @@ namespace UnityEngine
                     foreach (var c in g.components.ToArray()) { if (c is Behaviour b && b.awoken) Call(b, "OnDestroy"); c.destroyed = true; }
                 go.transform.parentTransform?.children.Remove(go.transform);
                 go.transform.parentTransform = null;
-                foreach (var g in subtree) { g.destroyed = true; gameObjects.Remove(g); }
+                foreach (var g in subtree) g.destroyed = true;
+                gameObjects.RemoveAll(g => g.destroyed);
             }
             else if (obj is Transform t) DestroyNow(t.gameObject);
             else if (obj is Component c)
@@ -186,7 +187,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var fi in t.GetFields(All))
                 {
-                    if (fi.IsStatic || fi.IsLiteral || (fi.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+                    if (fi.IsStatic || fi.IsLiteral || fi.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     bool inStub = fi.DeclaringType.Assembly == stubs;
                     if (!(fi.IsPublic || fi.IsDefined(typeof(SerializeField), true) || inStub)) continue;
                     if (typeof(Delegate).IsAssignableFrom(fi.FieldType)) continue;
@@ -249,7 +250,7 @@ namespace UnityEngine
             var o = Activator.CreateInstance(ft, true);
             if (ft.Assembly == stubs) return o;
             foreach (var f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && f.GetValue(o) == null)
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && f.GetValue(o) == null)
                 {
                     var v = NewSerializable(f.FieldType, depth + 1);
                     if (v != null) f.SetValue(o, v);
