@@ -65,6 +65,7 @@ namespace UnityEngine.EventSystems
             if (at.HasValue) SetPosition(at.Value);
             else if (target != null) SetPosition(target.transform.position);
             var data = Hover(target);
+            data.pressPosition = data.position;
             data.pointerPressRaycast = data.pointerCurrentRaycast;
             // Pressing elsewhere than on the selection clears it; a Selectable then selects itself on pointer down.
             var system = EventSystem.current;
