@@ -39,13 +39,13 @@ namespace UnityEngine.InputSystem
 
         public static void MoveMouse(Vector2 delta)
         {
-            pendingDelta += delta;
+            lock (pending) pendingDelta += delta;
             Input.SetMousePosition(Mouse.current.position.ReadValue() + pendingDelta);
         }
 
         public static void ScrollMouse(Vector2 delta)
         {
-            pendingScroll += delta;
+            lock (pending) pendingScroll += delta;
             Input.Scroll(delta);
         }
 
@@ -87,14 +87,17 @@ namespace UnityEngine.InputSystem
                 Keyboard.current.SyncModifiers();
                 UpdateActions();
             }
-            lock (pending) if (pending.Count > 0) held.AddRange(pending.Dequeue());
+            var mouse = Mouse.current;
+            lock (pending)
+            {
+                if (pending.Count > 0) held.AddRange(pending.Dequeue());
+                mouse.delta.value = pendingDelta;
+                mouse.scroll.value = pendingScroll;
+                pendingDelta = pendingScroll = Vector2.zero;
+            }
             foreach (var control in held) control.Set(true);
             Keyboard.current.SyncModifiers();
-            var mouse = Mouse.current;
-            mouse.delta.value = pendingDelta;
-            mouse.position.value += pendingDelta;
-            mouse.scroll.value = pendingScroll;
-            pendingDelta = pendingScroll = Vector2.zero;
+            mouse.position.value += mouse.delta.value;
             UpdateActions();
         }
 
