@@ -50,7 +50,7 @@ namespace TMPro
         {
             var args = new[] { arg0, arg1, arg2 };
             text = Regex.Replace(sourceText, @"\{([0-2])(?::(\d))?\}", m =>
-                args[m.Groups[1].Value[0] - '0'].ToString("F" + (m.Groups[2].Success ? m.Groups[2].Value : "0"), CultureInfo.InvariantCulture));
+                ((decimal)args[m.Groups[1].Value[0] - '0']).ToString("F" + (m.Groups[2].Success ? m.Groups[2].Value : "0"), CultureInfo.InvariantCulture));
         }
 
         // No font is loaded: an average glyph is half the font size wide and a line 1.2 times as high.
@@ -61,8 +61,6 @@ namespace TMPro
             foreach (var line in lines) longest = Mathf.Max(longest, line.Length);
             return new Vector2(longest * fontSize * 0.5f, lines.Length * fontSize * 1.2f);
         }
-        public float preferredWidth { get { return GetPreferredValues(text).x; } }
-        public float preferredHeight { get { return GetPreferredValues(text).y; } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
