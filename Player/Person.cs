@@ -70,7 +70,7 @@ namespace TalteTix.Player
 
         static Transform[] Roots() => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
 
-        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
         public static GameObject Find(string path)
         {

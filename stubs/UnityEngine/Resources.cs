@@ -198,6 +198,19 @@ namespace UnityEngine
                 if (type == typeof(Rect)) return new Rect(At(0), At(1), At(2), At(3));
                 throw new FormatException(where + "cannot make " + type.Name + " from " + v);
             }
+            if (v.StartsWith("{") && !type.IsArray && !type.IsGenericType)
+            {
+                // a serializable struct or class: {fieldName-or-fieldType value; ...}
+                object item = Activator.CreateInstance(type);
+                foreach (var pair in v.Trim('{', '}').Split(';'))
+                {
+                    var words = pair.Trim().Split(' ', 2);
+                    var field = type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                        .First(f => f.Name == words[0] || f.FieldType.Name == words[0]);
+                    field.SetValue(item, Value(go, words[1].Trim(), field.FieldType, where));
+                }
+                return item;
+            }
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 var et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];

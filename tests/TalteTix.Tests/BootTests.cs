@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using TalteTix;
+using TMPro;
 using Xunit;
 
 namespace TalteTix.Tests
@@ -62,6 +63,8 @@ namespace TalteTix.Tests
             Assert.Equal("ack", Encoding.UTF8.GetString(reply));
 
             program.RunUntil(() => program.Get<ManagerRemote>().Buffer.IsEmpty);
+            program.Frames(1);
+            Assert.Equal("dolly: 1 play", program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>().text);
         }
     }
 }
