@@ -12,10 +12,11 @@ namespace TalteTix.Tests
         public void AnAnimationSavedWithTheProjectReadsBackWithItsKeyFrames()
         {
             using Program program = new Program().Start();
-            ManagerCommands commands = program.Get<ManagerCommands>();
             ManagerAnimations animations = program.Get<ManagerAnimations>();
-            commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshCameraFacingPlane)));
-            DataObject plane = program.Get<ManagerObjects>().GetDataObjects().Single(o => o is DataObjectMeshCameraFacingPlane);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObject plane = objects.AddDataObject(typeof(DataObjectMeshCameraFacingPlane));
+            objects.LoadObject(plane, loaded => { });
+            program.RunUntil(() => plane.Loaded);
             DataAnimation animation = animations.AddAnimation(plane.Id);
             animations.AddKeyFrame(animation.Id, "position", plane.Id, 0f);
             animations.AddKeyFrame(animation.Id, "position", plane.Id, 2.5f);
