@@ -17,6 +17,9 @@ namespace TalteTix.Player
     {
         public static GameObject Load()
         {
+            // "My Documents" exists on the machines the program was made for
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
+
             // Layers of the project settings that the code names.
             LayerMask.SetLayerName(6, "Selection");
             LayerMask.SetLayerName(8, "Outputs");
