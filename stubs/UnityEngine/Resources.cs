@@ -165,7 +165,7 @@ namespace UnityEngine
             for (var t = comp.GetType(); t != null; t = t.BaseType)
             {
                 var f = t.GetField(member, Members | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(comp, Value(go, value, f.FieldType, where)); return; }
+                if (f != null) { f.SetValue(comp, Value(go, value, f.FieldType, where)); if (value == "null") (comp.leftEmpty ??= new HashSet<string>()).Add(member); return; }
                 var p = t.GetProperty(member, Members | BindingFlags.DeclaredOnly);
                 if (p != null && p.CanWrite) { p.SetValue(comp, Value(go, value, p.PropertyType, where)); return; }
             }

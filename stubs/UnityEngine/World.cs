@@ -52,6 +52,7 @@ namespace UnityEngine
         {
             if (b.awoken) return;
             b.awoken = true;
+            Wire(b);
             Call(b, "Awake");
         }
         internal static void CallEnable(Behaviour b)
@@ -88,11 +89,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = go;
             go.components.Add(c);
-            if (lifecycle && !go.template)
-            {
-                Wire(c);
-                if (go.activeInHierarchy) Activate(c);
-            }
+            if (lifecycle && !go.template && go.activeInHierarchy) Activate(c);
             return c;
         }
 
@@ -210,7 +207,7 @@ namespace UnityEngine
             if (c.GetType().Assembly == stubs) return;
             foreach (var f in SerializedFields(c.GetType()))
             {
-                if (f.DeclaringType.Assembly == stubs) continue;
+                if (f.DeclaringType.Assembly == stubs || (c.leftEmpty != null && c.leftEmpty.Contains(f.Name))) continue;
                 if (f.GetValue(c) != null) { if (!(f.GetValue(c) is Object o) || o) continue; }
                 var ft = f.FieldType;
                 object v = null;
@@ -299,6 +296,7 @@ namespace UnityEngine
                 nc.gameObject = g;
                 g.components.Add(nc);
                 if (c is Behaviour b) ((Behaviour)nc).enabled = b.enabled;
+                nc.leftEmpty = c.leftEmpty;
                 map[c] = nc;
             }
             foreach (var child in src.transform.children)
@@ -325,7 +323,7 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
             var t = v.GetType();
-            if (t.IsValueType || v is string) return v;
+            if (v is string || t.IsPrimitive || t.IsEnum || (t.IsValueType && (t.Assembly == stubs || t.IsGenericType))) return v;
             if (v is Delegate) return current;
             if (map.TryGetValue(v, out var done)) return done;
             if (v is Array arr)
@@ -344,9 +342,9 @@ namespace UnityEngine
                 return nl;
             }
             if (t.IsGenericType || depth > 8) return current;
-            if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return v;
+            if (!t.IsValueType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return v;
             var n = Activator.CreateInstance(t, true);
-            map[v] = n;
+            if (!t.IsValueType) map[v] = n;
             foreach (var f in SerializedFields(t))
             {
                 var ft = f.FieldType;
