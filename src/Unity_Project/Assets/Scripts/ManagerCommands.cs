@@ -3717,7 +3717,7 @@ public class ManagerCommands : Manager
             DataAnimation dataAnimation = ManagerCommands.ManagerAnimations.GetDataAnimation(animationId);
             DoCommandName = "Reset animation " + (dataAnimation.GetSetting("name") as DataParameterString).Value;
             UndoCommandName = "Restore animation" + (dataAnimation.GetSetting("name") as DataParameterString).Value;
-            previousAnimation = dataAnimation;
+            previousAnimation = dataAnimation.Clone() as DataAnimation;
             DoCommand();
         }
 

@@ -261,7 +261,7 @@ public class ManagerAnimations : Manager
                         }
                     }
 
-                    keyFrame.Value = copyBuffer.Value;
+                    keyFrame.Value = copyBuffer.Value.Clone();
                 }
             }
         }
