@@ -3365,7 +3365,7 @@ public class ManagerCommands : Manager
         }
         public override void DoCommand()
         {
-            ManagerCommands.ManagerControlPanel.AddItem(itemType);
+            itemId = ManagerCommands.ManagerControlPanel.AddItem(itemType).Id;
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
         }
         public override void UndoCommand()

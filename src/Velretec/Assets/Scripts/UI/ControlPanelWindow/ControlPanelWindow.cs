@@ -216,6 +216,8 @@ public class ControlPanelWindow : Window
 
     private void OnLayoutChanged(object obj, System.EventArgs args)
     {
+        ManagerControlPanel.Layouts.ForEach(layout => layout.LayoutContentChanged -= OnLayoutContentChanged);
+        ManagerControlPanel.GetCurrentLayout().LayoutContentChanged += OnLayoutContentChanged;
         BuildControlPanelLayout();
     }
 
