@@ -299,5 +299,27 @@ namespace TalteTix.Tests
             program.Frames(3);
             Assert.False(animated.Player.IsPaused);
         }
+
+        [Fact]
+        public void AnAnimationSetToStartByItselfPlaysWhenItsProjectIsOpened()
+        {
+            using Program program = new Program().Start();
+            Animated animated = new Animated(program);
+            animated.KeySize();
+            animated.Person.Run("type \"Auto start/toggleValue\" true");
+            Assert.True(animated.Animation.GetAutoStart());
+
+            string directory = System.IO.Path.Combine(program.Home, "Auto");
+            bool saved = false;
+            program.Get<ManagerProject>().SaveProjectAs(directory, () => saved = true);
+            program.RunUntil(() => saved);
+            program.Get<ManagerProject>().LoadProject(directory);
+            program.RunUntil(() => program.Get<ManagerProject>().Initialized && program.Get<ManagerAnimations>().Animations.Count == 1 && program.Get<ManagerAnimations>().Animations[0].Loaded);
+            AnimationPlayer player = program.Get<ManagerAnimations>().Animations[0].AnimationPlayers.Single();
+            float time = player.CurrentTime;
+            program.Frames(3);
+            Assert.False(player.IsPaused);
+            Assert.True(player.CurrentTime > time);
+        }
     }
 }

@@ -61,6 +61,10 @@ namespace TalteTix.Tests
             manager.Layouts.Add(show);
             person.Run("click buttonControlPanelWindow");
             program.Frames(3);
+            person.Run("click ControlPanelWindow(Clone)/toggleEdit");
+            person.Run("click ControlPanelWindow(Clone)/toggleEdit");
+            Assert.False(Object.FindObjectOfType<ControlPanelWindow>().EditMode);
+            Assert.False(Person.Find("ControlPanelWindow(Clone)/contentNormal/content").transform.Find("contentEditMenu").gameObject.activeSelf);
             ControlPanelItem macro = Add(program, person, "buttonAddTriggerMacro");
 
             person.Run("type ControlPanelWindow(Clone)/dropdownLayout Show");
@@ -139,6 +143,28 @@ namespace TalteTix.Tests
         }
 
         [Fact]
+        public void ATriggersSourceGivesItsCommandLineAndItsNameWhichFollowsTheSource()
+        {
+            using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
+            DataAnimation animation = Animation(program, person);
+            person.Run("click buttonControlPanelWindow");
+            program.Frames(3);
+            ControlPanelItem trigger = Add(program, person, "buttonAddTriggerAnimation");
+            Assert.Equal("", trigger.Item.GetCommandLine());
+
+            Set(person, Settings(program, person, trigger), "Source/dropdown", animation.GetName());
+            Assert.Equal("animation: 0 play", trigger.Item.GetCommandLine());
+            Assert.Equal(animation.GetName(), trigger.Item.GetName());
+            // The trigger the layout added with the animation follows its name
+            animation.GetSettingName().Value = "Opening";
+            Assert.Equal("Opening", program.Get<ManagerControlPanel>().GetCurrentLayout().Items.OfType<DataControlPanelTriggerAnimation>().First().ControlPanelItem.transform.Find("label").GetComponent<TMP_Text>().text);
+            Set(person, Settings(program, person, trigger), "Source/dropdown", "None");
+            Assert.Equal("", trigger.Item.GetCommandLine());
+            Assert.Equal("---", trigger.Item.GetName());
+        }
+
+        [Fact]
         public void AMacroJoinsTheCommandsChosenAndEditedAndRunsThemInOrder()
         {
             using Program program = new Program().Start();
@@ -147,7 +173,7 @@ namespace TalteTix.Tests
             person.Run("click buttonControlPanelWindow");
             program.Frames(3);
             ControlPanelItem macro = Add(program, person, "buttonAddTriggerMacro");
-            Transform settings = Settings(program, person, macro);
+            Settings(program, person, macro);
             Transform Commands()
             {
                 program.Frames(1);
