@@ -1745,7 +1745,7 @@ public class ManagerCommands : Manager
             previousSettings = new List<DataParameter>();
             foreach (DataParameter dataParameter in dataObject.Settings)
             {
-                previousSettings.Add(dataObject.GetProperty(dataParameter.Name).Clone());
+                previousSettings.Add(dataObject.GetSetting(dataParameter.Name).Clone());
             }
 
             DoCommand();
