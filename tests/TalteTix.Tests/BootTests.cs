@@ -62,9 +62,9 @@ namespace TalteTix.Tests
             client.GetStream().ReadExactly(reply);
             Assert.Equal("ack", Encoding.UTF8.GetString(reply));
 
-            program.RunUntil(() => program.Get<ManagerRemote>().Buffer.IsEmpty);
-            program.Frames(1);
-            Assert.Equal("dolly: 1 play", program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>().text);
+            TMP_InputField statusDisplay = program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>();
+            program.RunUntil(() => statusDisplay.text == "dolly: 1 play");
+            Assert.True(program.Get<ManagerRemote>().Buffer.IsEmpty);
         }
     }
 }
