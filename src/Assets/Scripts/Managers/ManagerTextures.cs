@@ -84,7 +84,7 @@ public class ManagerTextures : Manager
         {
             loopCounter++;
             destFilePath = Path.Combine(
-                ManagerProject.ProjectDirectory,
+                ManagerProject.ProjectDirectory, ManagerProject.ImportedTexturesSubfolderName,
                 Path.GetFileNameWithoutExtension(dataTextureBitmap.GetFileName()) + "-" + loopCounter.ToString("000") + Path.GetExtension(dataTextureBitmap.GetFileName())
                 );
         }

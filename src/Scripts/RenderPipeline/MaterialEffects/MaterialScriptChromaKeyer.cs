@@ -621,6 +621,7 @@ public class MaterialScriptChromaKeyer : Manager
             dataTextureBitMap = new DataTextureBitmap();
             dataTextureBitMap.Initialize();
             dataTextureBitMap.GetSettingName().Value = fileName;
+            dataTextureBitMap.GetSettingFileName().Value = fileName;
             dataTextureBitMap.GetSettingSourceFilePath().Value = filePath;
             dataTextureBitMap.SourceId = DataMaterialChromaKeyer.Id;
             ManagerTextures.AddDataTexture(dataTextureBitMap);

@@ -2349,7 +2349,10 @@ public class ManagerCommands : Manager
         }
         public override void DoCommand()
         {
-            ManagerCommands.ManagerMaterials.GetDataMaterial(dataMaterialId).ResetProperties();
+            foreach (DataParameter dataParameter in previousDataProperties)
+            {
+                ManagerCommands.ManagerMaterials.GetDataMaterial(dataMaterialId).ResetProperty(dataParameter.Name);
+            }
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
 
         }
@@ -2388,7 +2391,7 @@ public class ManagerCommands : Manager
 
         public override void UndoCommand()
         {
-            ManagerCommands.ManagerRenderSettings.DataRenderSettings.DeleteRenderingPreset(newCustomPresetId);
+            ManagerCommands.ManagerRenderSettings.DeleteRenderingPreset(newCustomPresetId);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
     }
@@ -2501,6 +2504,7 @@ public class ManagerCommands : Manager
         public override void DoCommand()
         {
             dataVolumeOverride.ResetProperties();
+            dataVolumeOverride.SetVolumeOverrideProperties(dataVolumeProfile.VolumeProfile);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
         }
         public override void UndoCommand()
@@ -2532,6 +2536,7 @@ public class ManagerCommands : Manager
         public override void UndoCommand()
         {
             ManagerCommands.ManagerRenderSettings.DataRenderSettings.AddRenderingPreset(previousDataVolumeProfile);
+            ManagerCommands.ManagerRenderSettings.LoadVolume(previousDataVolumeProfile);
             ManagerCommands.ManagerRenderSettings.DataRenderSettings.RenderingPresetActiveId = previousDataVolumeProfile.Id;
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
