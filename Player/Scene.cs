@@ -59,6 +59,7 @@ namespace TalteTix.Player
             DeckLinkManager deckLinkManager = system.AddComponent<DeckLinkManager>();
             system.GetComponent<ManagerInputs>().DeckLinkManager = deckLinkManager;
             system.GetComponent<ManagerOutputs>().DeckLinkManager = deckLinkManager;
+            system.AddComponent<RenderHeads.Media.AVProDeckLink.DeckLinkManager>();
             system.SetActive(true);
             return system;
         }

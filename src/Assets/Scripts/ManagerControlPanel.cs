@@ -319,14 +319,6 @@ public class ManagerControlPanel : Manager
 
         for (int i = 0; i < managerControlPanelItems.Count; i++)
         {
-            if (managerControlPanelItems[i].Item.GetType() == typeof(TalteTix.DataControlPanelMixer))
-            {
-                foreach (Guid subElementGuid in (managerControlPanelItems[i].Item as TalteTix.DataControlPanelMixer).SubElements)
-                {
-                    DeleteItem(subElementGuid);
-                }
-            }
-
             DeleteItem(managerControlPanelItems[i].Item.Id);
         }
     }

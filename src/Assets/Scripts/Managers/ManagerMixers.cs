@@ -120,13 +120,13 @@ public class ManagerMixers : Manager
 
     public void DeleteMixer(Guid dataMixerId)
     {
+        ManagerOutputs.DeleteOutputs(dataMixerId);
+
         UnloadMixer(dataMixerId);
 
         TalteTix.DataMixer dataMixer = GetDataMixer(dataMixerId);
 
         Mixers.Remove(dataMixer);
-
-        ManagerOutputs.DeleteOutputs(dataMixerId);
 
         MixersListChanged?.Invoke(dataMixer, null);
     }
@@ -928,7 +928,7 @@ public class ManagerMixers : Manager
             dataMixer.StartTransition -= OnStartTransition;
             int outputWindowIndex = managerMixers.Mixers.IndexOf(dataMixer);
             if (outputWindowIndex > -1)
-                managerMixers.ManagerUI.CloseWindow("OutputWindow" + outputWindowIndex);
+                managerMixers.ManagerUI.CloseWindow("OutputWindow" + (outputWindowIndex + 1));
 
             UnityEngine.Object.Destroy(dataMixer.Camera.gameObject);
 

@@ -297,11 +297,11 @@ public class ManagerCommands : Manager
 
         if (setMixerId > -1)
         {
-            ManagerMixers.SetPreview(sourceType, sourceNumber, triggerIndex);
+            ManagerMixers.SetPreview(setMixerId, sourceType, sourceNumber, triggerIndex);
         }
         else
         {
-            ManagerMixers.SetPreview(setMixerId, sourceType, sourceNumber, triggerIndex);
+            ManagerMixers.SetPreview(sourceType, sourceNumber, triggerIndex);
         }
     }
     void ProcessCommandDoTransition(string commandLine, int parametersIndex)

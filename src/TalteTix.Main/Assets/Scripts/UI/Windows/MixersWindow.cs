@@ -426,7 +426,7 @@ public class MixersWindow : Window
 
             public override void UpdateStatus()
             {
-                TalteTix.DataOutputDeckLink dataOutputDeckLink = MixersWindow.ManagerOutputs.GetDataOutput(OutputId) as TalteTix.DataOutputDeckLink;
+                TalteTix.DataOutputAvProDeckLink dataOutputDeckLink = MixersWindow.ManagerOutputs.GetDataOutput(OutputId) as TalteTix.DataOutputAvProDeckLink;
 
                 if (dataOutputDeckLink != null)
                     outputDeckLinkStatus.Value = dataOutputDeckLink.Status;

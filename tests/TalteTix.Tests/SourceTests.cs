@@ -1,0 +1,207 @@
+using System;
+using System.IO;
+using System.Linq;
+using RenderHeads.Media.AVProVideo;
+using TalteTix;
+using TalteTix.Player;
+using TMPro;
+using UnityEngine.UI;
+using Xunit;
+
+namespace TalteTix.Tests
+{
+    public class SourceTests
+    {
+        [Theory]
+        [InlineData(typeof(DataInputNDI))]
+        [InlineData(typeof(DataInputDeckLink))]
+        [InlineData(typeof(DataInputAvProDeckLink))]
+        public void AnInputWithoutItsDeviceGetsATextureAndAControlPanelSource(Type inputType)
+        {
+            using Program program = new Program().Start();
+            DataApplication dataApplication = program.Get<ManagerApplication>().DataApplication;
+            dataApplication.NdiEnable = true;
+            dataApplication.DeckLinkEnable = true;
+
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddInput(inputType));
+            program.Frames(20);
+
+            DataInput input = program.Get<ManagerInputs>().Inputs.Single();
+            Assert.IsType(inputType, input);
+            Assert.True(input.Loaded);
+            Assert.IsType<UnityEngine.RenderTexture>(program.Get<ManagerTextures>().GetDataTextureSource(input.Id).Texture);
+            Assert.Equal(input.Id, program.Get<ManagerControlPanel>().GetCurrentLayout().Items.OfType<DataControlPanelSourceInput>().Single().GetSourceId());
+        }
+
+        [Fact]
+        public void NdiAndAvProDeckLinkInputsNeedTheirLicenceAndInputsStopAtTheLimit()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            ManagerInputs inputs = program.Get<ManagerInputs>();
+
+            Assert.True(new ManagerCommands.AddInput(typeof(DataInputNDI)).Cancelled);
+            Assert.True(new ManagerCommands.AddInput(typeof(DataInputAvProDeckLink)).Cancelled);
+            Assert.Empty(inputs.Inputs);
+
+            int limit = program.Get<ManagerApplication>().DataApplication.InputsLimit;
+            for (int i = 0; i < limit; i++)
+                commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputDeckLink)));
+            Assert.True(new ManagerCommands.AddInput(typeof(DataInputDeckLink)).Cancelled);
+            Assert.Equal(limit, inputs.Inputs.Count);
+        }
+
+        [Fact]
+        public void TheNdiSourceNameReachesTheReceiverAndADeletedInputComesBackOnUndo()
+        {
+            using Program program = new Program().Start();
+            program.Get<ManagerApplication>().DataApplication.NdiEnable = true;
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            ManagerTextures textures = program.Get<ManagerTextures>();
+            commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputNDI)));
+            DataInputNDI input = program.Get<ManagerInputs>().Inputs.Single() as DataInputNDI;
+            DataParameterString sourceName = input.GetSettingSourceName().Clone() as DataParameterString;
+            sourceName.Value = "STUDIO (Camera 1)";
+
+            commands.AddCommand(new ManagerCommands.SetInputSetting(input.Id, sourceName));
+            Assert.Equal("STUDIO (Camera 1)", program.System.GetComponentInChildren<Klak.Ndi.NdiReceiver>().ndiName);
+
+            commands.AddCommand(new ManagerCommands.DeleteInput(input.Id));
+            program.Frames(1);
+            Assert.Empty(program.Get<ManagerInputs>().Inputs);
+            Assert.Null(textures.GetDataTextureSource(input.Id));
+            Assert.Null(program.System.GetComponentInChildren<Klak.Ndi.NdiReceiver>());
+            commands.Undo();
+            Assert.Equal(input, program.Get<ManagerInputs>().Inputs.Single());
+            Assert.NotNull(textures.GetDataTextureSource(input.Id));
+            Assert.Equal("STUDIO (Camera 1)", program.System.GetComponentInChildren<Klak.Ndi.NdiReceiver>().ndiName);
+        }
+
+        [Fact]
+        public void APlaylistEditedByCommandsIsWhatThePlayerPlays()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            commands.AddCommand(new ManagerCommands.AddMediaPlayer());
+            DataMediaPlayer player = program.Get<ManagerMediaPlayers>().MediaPlayers.Single();
+            string[] files = Clips(program, "a.mp4", "b.mp4", "c.mp4");
+            foreach (string file in files)
+                commands.AddCommand(new ManagerCommands.AddMediaPlayerClip(player.Id, file));
+
+            commands.AddCommand(new ManagerCommands.SetMediaPlayerClipIndex(player.Id, player.PlayList[2].Id, 0));
+            commands.AddCommand(new ManagerCommands.DeleteMediaPlayerClip(player.Id, player.PlayList[1].Id));
+            DataParameterBoolean loop = player.PlayList[1].GetSettingLoop().Clone() as DataParameterBoolean;
+            loop.Value = true;
+            commands.AddCommand(new ManagerCommands.SetMediaPlayerClipSetting(player.Id, player.PlayList[1].Id, loop));
+            DataParameterFloat volume = player.PlayList[0].GetSettingVolume().Clone() as DataParameterFloat;
+            volume.Value = 0.25f;
+            commands.AddCommand(new ManagerCommands.SetMediaPlayerClipSetting(player.Id, player.PlayList[0].Id, volume));
+            DataParameterBoolean playerLoop = player.GetSettingLoop().Clone() as DataParameterBoolean;
+            playerLoop.Value = false;
+            commands.AddCommand(new ManagerCommands.SetMediaPlayerSetting(player.Id, playerLoop));
+            commands.ProcessCommandLine("mediaplayer: 0 play");
+            program.Frames(3);
+
+            PlaylistMediaPlayer avPro = program.System.GetComponentInChildren<PlaylistMediaPlayer>();
+            Assert.Equal(new[] { files[2], files[1] }, avPro.Playlist.Items.Select(item => item.mediaPath.Path));
+            Assert.Equal(new[] { false, true }, avPro.Playlist.Items.Select(item => item.loop));
+            Assert.Equal(PlaylistMediaPlayer.PlaylistLoopMode.None, avPro.LoopMode);
+            Assert.Equal(0.25f, avPro.AudioVolume);
+            commands.Undo();
+            Assert.Equal(PlaylistMediaPlayer.PlaylistLoopMode.Loop, avPro.LoopMode);
+        }
+
+        [Fact]
+        public void MediaplayerCommandLinesDriveTheTransport()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            commands.AddCommand(new ManagerCommands.AddMediaPlayer());
+            DataMediaPlayer player = program.Get<ManagerMediaPlayers>().MediaPlayers.Single();
+            foreach (string file in Clips(program, "a.mp4", "b.mp4", "c.mp4"))
+                commands.AddCommand(new ManagerCommands.AddMediaPlayerClip(player.Id, file));
+            ManagerMediaPlayers.MediaPlayer transport = program.Get<ManagerMediaPlayers>().GetMediaPlayer(player.Id);
+            (bool, int, float) Run(string line)
+            {
+                commands.ProcessCommandLine(line);
+                program.Frames(3);
+                return (transport.IsPlaying, transport.CurrentClipIndex, MathF.Round(transport.CurrentTime, 2));
+            }
+
+            Assert.Equal((true, 0, 0.03f), Run("mediaplayer: 0 play"));
+            Assert.Equal((false, 0, 0.03f), Run("mediaplayer: 0 pause"));
+            Assert.Equal((false, 1, 0f), Run("mediaplayer: 0 next"));
+            Assert.Equal((false, 1, 2.5f), Run("mediaplayer: 0 seek 2.5"));
+            Assert.Equal((false, 1, 0f), Run("mediaplayer: 0 previous"));
+            Assert.Equal((false, 0, 0f), Run("mediaplayer: 0 previous"));
+            Assert.Equal((true, 2, 0.03f), Run("mediaplayer: 0 playclip 2"));
+            Assert.Equal((true, 2, 0.05f), Run("mediaplayer: 0 playfrombeginning"));
+        }
+
+        [Fact]
+        public void TheControlPanelTransportBarPlaysAndStopsAMediaPlayer()
+        {
+            using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            commands.AddCommand(new ManagerCommands.AddMediaPlayer());
+            DataMediaPlayer player = program.Get<ManagerMediaPlayers>().MediaPlayers.Single();
+            commands.AddCommand(new ManagerCommands.AddMediaPlayerClip(player.Id, Clips(program, "a.mp4")[0]));
+            ManagerMediaPlayers.MediaPlayer transport = program.Get<ManagerMediaPlayers>().GetMediaPlayer(player.Id);
+            person.Run("click buttonControlPanelWindow");
+            program.Frames(3);
+
+            person.Run("click mediaPlayerTransportBar/transport/togglePlay");
+            program.Frames(10);
+            Assert.True(transport.IsPlaying);
+            Assert.True(transport.CurrentTime > 0);
+            Assert.True(Person.Find("mediaPlayerTransportBar/transport/togglePlay").GetComponent<Toggle>().isOn);
+            person.Run("click mediaPlayerTransportBar/transport/toggleStop");
+            program.Frames(3);
+            Assert.False(transport.IsPlaying);
+            Assert.Equal(0f, transport.CurrentTime);
+            Assert.True(Person.Find("mediaPlayerTransportBar/transport/toggleStop").GetComponent<Toggle>().isOn);
+        }
+
+        [Fact]
+        public void AMissingClipIsReportedAndLeftOutAndADeletedMediaPlayerComesBackOnUndo()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            ManagerMediaPlayers mediaPlayers = program.Get<ManagerMediaPlayers>();
+            commands.AddCommand(new ManagerCommands.AddMediaPlayer());
+            DataMediaPlayer player = mediaPlayers.MediaPlayers.Single();
+            string[] files = Clips(program, "a.mp4");
+            commands.AddCommand(new ManagerCommands.AddMediaPlayerClip(player.Id, Path.Combine(program.Home, "missing.mp4")));
+            commands.AddCommand(new ManagerCommands.AddMediaPlayerClip(player.Id, files[0]));
+
+            Assert.Equal(2, player.PlayList.Count);
+            Assert.Equal(new[] { files[0] }, program.System.GetComponentInChildren<PlaylistMediaPlayer>().Playlist.Items.Select(item => item.mediaPath.Path));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<ModalBox>(), box => box.GetComponentsInChildren<TMP_Text>().Any(text => text.text == "File not found"));
+
+            commands.AddCommand(new ManagerCommands.DeleteMediaPlayer(player.Id));
+            program.Frames(1);
+            Assert.Empty(mediaPlayers.MediaPlayers);
+            Assert.Null(program.Get<ManagerTextures>().GetDataTextureSource(player.Id));
+            Assert.Null(program.System.GetComponentInChildren<PlaylistMediaPlayer>());
+            commands.Undo();
+            Assert.Equal(player, mediaPlayers.MediaPlayers.Single());
+            Assert.NotNull(program.Get<ManagerTextures>().GetDataTextureSource(player.Id));
+            Assert.Single(program.System.GetComponentInChildren<PlaylistMediaPlayer>().Playlist.Items);
+
+            int limit = program.Get<ManagerApplication>().DataApplication.MediaPlayersLimit;
+            for (int i = 1; i < limit; i++)
+                commands.AddCommand(new ManagerCommands.AddMediaPlayer());
+            Assert.True(new ManagerCommands.AddMediaPlayer().Cancelled);
+            Assert.Equal(limit, mediaPlayers.MediaPlayers.Count);
+        }
+
+        static string[] Clips(Program program, params string[] names)
+        {
+            string[] files = names.Select(name => Path.Combine(program.Home, name)).ToArray();
+            foreach (string file in files)
+                File.WriteAllText(file, "clip");
+            return files;
+        }
+    }
+}
