@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using TalteTix;
@@ -56,7 +57,10 @@ namespace TalteTix.Tests
         public void TheRemoteAcknowledgesALineAndQueuesItForTheCommands()
         {
             using Program program = new Program().Start();
-            using TcpClient client = new TcpClient("127.0.0.1", program.Get<ManagerApplication>().DataApplication.GetRemotePort());
+            int port;
+            using (TcpListener free = new TcpListener(IPAddress.Loopback, 0)) { free.Start(); port = ((IPEndPoint)free.LocalEndpoint).Port; }
+            program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
+            using TcpClient client = new TcpClient("127.0.0.1", port);
             client.GetStream().Write(Encoding.UTF8.GetBytes("dolly: 1 play\n"));
             byte[] reply = new byte[3];
             client.GetStream().ReadExactly(reply);
