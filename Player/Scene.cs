@@ -1,6 +1,6 @@
 // What the Unity scene holds, built in code since there is no scene here: the "System" object with
 // ManagerApplication and every manager that Manager.cs lists, the editor camera, the application's
-// PlayerInput and the EventSystem. Player and the tests build it the same way.
+// PlayerInput, the EventSystem and Antilatency's network. Player and the tests build it the same way.
 using System;
 using System.IO;
 using System.Reflection;
@@ -40,6 +40,11 @@ namespace TalteTix.Player
             GameObject eventSystem = new GameObject("EventSystem");
             eventSystem.AddComponent<EventSystem>();
             eventSystem.AddComponent<InputSystemUIInputModule>();
+
+            // The Antilatency SDK's device network and environment, which the Antilatency tracking finds in the scene
+            GameObject antilatency = new GameObject("Antilatency");
+            antilatency.AddComponent<Antilatency.SDK.DeviceNetwork>();
+            antilatency.AddComponent<Antilatency.SDK.AltEnvironment>();
 
             GameObject system = new GameObject("System");
             system.SetActive(false);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation types: AnimationCurve and Keyframe (evaluated for real with Hermite tangents),
+// Stand-in for Unity's animation types: AnimationCurve and Keyframe (evaluated for real: Hermite tangents, Bezier for weighted keys),
 // the legacy Animation with AnimationState and AnimationClip, and Animator (keeps the state it was sent to).
 using System;
 using System.Collections;
@@ -88,6 +88,17 @@ namespace UnityEngine
             if (dt <= 0f) return k1.value;
             if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
             float t = (time - k0.time) / dt, t2 = t * t, t3 = t2 * t;
+            bool weightedOut = k0.weightedMode == WeightedMode.Out || k0.weightedMode == WeightedMode.Both;
+            bool weightedIn = k1.weightedMode == WeightedMode.In || k1.weightedMode == WeightedMode.Both;
+            if (weightedOut || weightedIn)
+            {
+                // a weighted segment is a Bezier whose handles reach the weight's share of the segment: find the parameter at this time
+                float w0 = weightedOut ? k0.outWeight : 1f / 3f, w1 = weightedIn ? k1.inWeight : 1f / 3f;
+                float Bezier(float a, float b, float c, float d, float s) => (1 - s) * (1 - s) * (1 - s) * a + 3 * (1 - s) * (1 - s) * s * b + 3 * (1 - s) * s * s * c + s * s * s * d;
+                float low = 0f, high = 1f;
+                for (int n = 0; n < 32; n++) { float mid = (low + high) / 2; if (Bezier(0, w0, 1 - w1, 1, mid) < t) low = mid; else high = mid; }
+                return Bezier(k0.value, k0.value + w0 * dt * k0.outTangent, k1.value - w1 * dt * k1.inTangent, k1.value, (low + high) / 2);
+            }
             return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * dt * k0.outTangent
                  + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * dt * k1.inTangent;
         }

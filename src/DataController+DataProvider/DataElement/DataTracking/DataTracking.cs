@@ -143,6 +143,8 @@ namespace TalteTix
                 trackingParameter.Label = Label;
                 trackingParameter.Name = Name;
                 trackingParameter.ResponseCurve = ResponseCurve.Clone() as DataParameterCurve;
+                trackingParameter.Enable = Enable.Clone() as DataParameterBoolean;
+                trackingParameter.EditEnable = EditEnable;
 
                 return trackingParameter;
             }

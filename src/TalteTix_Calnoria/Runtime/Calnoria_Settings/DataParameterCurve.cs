@@ -81,7 +81,7 @@ namespace TalteTix
             value.Clear();
             foreach (float[] point in (dataParameter as DataParameterCurve).Value)
             {
-                value.Add(new float[] { point[0], point[1] });
+                value.Add(new float[] { point[0], point[1], point[2] });
             }
             SortPoints();
             curveDirty = true;

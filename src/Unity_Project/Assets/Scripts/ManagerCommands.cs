@@ -123,6 +123,10 @@ public class ManagerCommands : Manager
                     {
                         commandEndIndex = commandLine.IndexOf("\n", commandStartIndex) - commandStartIndex;
                     }
+                    else if (commandStartIndex < commandLine.Length)
+                    {
+                        commandEndIndex = commandLine.Length - commandStartIndex;
+                    }
                     else
                     {
                         commandEndIndex = 0;
