@@ -2353,7 +2353,10 @@ public class ManagerCommands : Manager
         }
         public override void DoCommand()
         {
-            ManagerCommands.ManagerMaterials.GetDataMaterial(dataMaterialId).ResetProperties();
+            foreach (DataParameter dataParameter in previousDataProperties)
+            {
+                ManagerCommands.ManagerMaterials.GetDataMaterial(dataMaterialId).ResetProperty(dataParameter.Name);
+            }
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
 
         }
@@ -2392,7 +2395,7 @@ public class ManagerCommands : Manager
 
         public override void UndoCommand()
         {
-            ManagerCommands.ManagerRenderSettings.DataRenderSettings.DeleteRenderingPreset(newCustomPresetId);
+            ManagerCommands.ManagerRenderSettings.DeleteRenderingPreset(newCustomPresetId);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
     }
@@ -2505,6 +2508,7 @@ public class ManagerCommands : Manager
         public override void DoCommand()
         {
             dataVolumeOverride.ResetProperties();
+            dataVolumeOverride.SetVolumeOverrideProperties(dataVolumeProfile.VolumeProfile);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
         }
         public override void UndoCommand()
@@ -2536,6 +2540,7 @@ public class ManagerCommands : Manager
         public override void UndoCommand()
         {
             ManagerCommands.ManagerRenderSettings.DataRenderSettings.AddRenderingPreset(previousDataVolumeProfile);
+            ManagerCommands.ManagerRenderSettings.LoadVolume(previousDataVolumeProfile);
             ManagerCommands.ManagerRenderSettings.DataRenderSettings.RenderingPresetActiveId = previousDataVolumeProfile.Id;
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
