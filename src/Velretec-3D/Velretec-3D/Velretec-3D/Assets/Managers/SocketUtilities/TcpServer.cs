@@ -72,8 +72,6 @@ namespace SocketUtilities
             this.bufferSize = bufferSize;
 
             tcpListener = new TcpListener(IPAddress.Parse(HostInfos.GetIpV4CardAddresse(interfaceIndex)), port);
-            // a restart must not wait for the connections of the last run to leave TIME_WAIT
-            tcpListener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             tcpListener.Start();
             new Thread(AcceptClients) { IsBackground = true }.Start(tcpListener);
 
