@@ -1,11 +1,13 @@
 // Stand-in for TriLib 2's model importer (TriLibCore): loads a model file into a game-object hierarchy.
 // Reads OBJ files for real (see ObjReader); any other file, or a missing one, ends in the error callback.
+// As TriLib loads on a worker and answers on the main thread, the file is read and the callbacks run at the next frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using TriLibCore.Extensions;
 using TriLibCore.General;
 using UnityEngine;
+using UnityEngine.ResourceManagement;
 
 namespace TriLibCore
 {
@@ -52,6 +54,19 @@ namespace TriLibCore
             Action<AssetLoaderContext, float> onProgress, Action<IContextualizedError> onError, GameObject wrapperGameObject = null, AssetLoaderOptions assetLoaderOptions = null)
         {
             AssetLoaderContext context = new AssetLoaderContext { WrapperGameObject = wrapperGameObject };
+            PendingOperations.Add(() =>
+            {
+                try { Load(context, path, onLoad, onMaterialsLoad, onProgress, onError); }
+                catch (Exception e) { Debug.LogException(e); }
+                return true;
+            });
+            return context;
+        }
+
+        static void Load(AssetLoaderContext context, string path, Action<AssetLoaderContext> onLoad, Action<AssetLoaderContext> onMaterialsLoad,
+            Action<AssetLoaderContext, float> onProgress, Action<IContextualizedError> onError)
+        {
+            GameObject wrapperGameObject = context.WrapperGameObject;
             List<ObjReader.Group> groups;
             try
             {
@@ -62,7 +77,7 @@ namespace TriLibCore
             catch (Exception e)
             {
                 onError?.Invoke(new ContextualizedError(e));
-                return context;
+                return;
             }
 
             GameObject root = new GameObject(Path.GetFileNameWithoutExtension(path));
@@ -89,7 +104,6 @@ namespace TriLibCore
 
             onLoad?.Invoke(context);
             onMaterialsLoad?.Invoke(context);
-            return context;
         }
     }
 }

@@ -6,7 +6,7 @@
 //   + Type                         a component added to the object one level up (short or full type name)
 //   = Type.member value            after the tree is built: set a field/property of that component; value is a relative
 //                                  path (".", "Child/Grandchild", "../Sibling"; comma-separated for arrays and lists),
-//                                  a literal (number, true/false, enum name, "string", (x, y, z[, w]), null) or new (blank art)
+//                                  a literal (number, true/false, enum name, "string", (x, y, z[, w]), null) or new [Name] (blank art, named)
 //   < Other/View [Name]            a child made from another view's template
 using System;
 using System.Collections.Generic;
@@ -180,7 +180,7 @@ namespace UnityEngine
         {
             var inv = CultureInfo.InvariantCulture;
             if (v == "null") return null;
-            if (v == "new") return Placeholder(type, type.Name) ?? throw new FormatException(where + "no placeholder for " + type.Name);
+            if (v == "new" || v.StartsWith("new ")) return Placeholder(type, v == "new" ? type.Name : v.Substring(4)) ?? throw new FormatException(where + "no placeholder for " + type.Name);
             if (v.StartsWith("\"")) return v.Length >= 2 && v.EndsWith("\"") ? v.Substring(1, v.Length - 2).Replace("\\n", "\n") : v.Substring(1);
             if (type == typeof(string)) return v;
             if (type == typeof(bool)) return bool.Parse(v);

@@ -345,6 +345,8 @@ namespace TalteTix
           ManagerUI.MainWindow.StatusDisplay.DisplayMessage("Erreur lors du chargement de l'objet de la librairie " + sceneHandle.OperationException.ToString(), true);
         else
           ManagerUI.MainWindow.StatusDisplay.DisplayMessage("Error while loading library " + sceneHandle.OperationException.ToString(), true);
+
+        IsLoading = false;
       }
     }    
 

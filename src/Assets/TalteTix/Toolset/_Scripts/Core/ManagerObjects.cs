@@ -109,7 +109,7 @@ public class ManagerObjects : Manager
             }
             else if (dataObject.GetType().IsSubclassOf(typeof(DataObjectLight)))
             {
-                ManagerUI.ProgressionBox.SubStepCompleted();
+                if (ManagerUI.ProgressionBox != null) ManagerUI.ProgressionBox.SubStepCompleted();
                 yield return null;
                 ManagerObjectsLightFixtures.LoadLightFixture(dataObject as DataObjectLight, objectLoadedCallBack);
             }

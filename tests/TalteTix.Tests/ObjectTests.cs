@@ -1,0 +1,411 @@
+// Scene-object jobs (O1-O11): add from the menu and by command, import, library, arrays, lights, dolly, gizmo, delete, duplicate.
+using System;
+using System.IO;
+using System.Linq;
+using TalteTix;
+using TalteTix.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace TalteTix.Tests
+{
+    public class ObjectTests
+    {
+        static string Status(Program program) => program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMPro.TMP_InputField>().text;
+
+        static T Add<T>(Program program, ManagerCommands.AddObject command) where T : DataObject
+        {
+            program.Get<ManagerCommands>().AddCommand(command);
+            program.Frames(3);
+            return program.Get<ManagerObjects>().GetDataObjects().OfType<T>().Last();
+        }
+
+        static DataObjectMeshPrimitive AddCube(Program program) =>
+            Add<DataObjectMeshPrimitive>(program, new ManagerCommands.AddObject(typeof(DataObjectMeshPrimitive), DataObjectMeshPrimitive.PrimitiveTypes.Cube, Vector3.one, Vector3.one));
+
+        static Vector3 PositionOf(DataObject dataObject) => (dataObject.GetProperty("position") as DataParameterVector3).Value;
+
+        [Fact]
+        public void TheMenuPlaneShowsMixerOneAndItsUndoTakesItsMaterialAway()
+        {
+            using Program program = new Program().Start();
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddMixer());
+            new Person(Console.Out).Run("click buttonAddObjectMeshCameraFacingPlane");
+            program.Frames(3);
+            DataObjectMeshCameraFacingPlane plane = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectMeshCameraFacingPlane>().Single();
+            ManagerMaterials materials = program.Get<ManagerMaterials>();
+
+            Assert.Equal(program.Get<ManagerMixers>().Mixers[0].Id, plane.GetSettingTargetMixerId().Value);
+            Assert.IsType<DataMaterialChromaKeyer>(materials.GetDataMaterial(plane.MaterialIds.Single()));
+            Assert.NotNull(plane.GameObject.GetComponent<MaterialScriptChromaKeyer>());
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.DoesNotContain(plane, program.Get<ManagerObjects>().GetDataObjects());
+            Assert.Null(materials.GetDataMaterial(plane.MaterialIds.Single()));
+            Assert.True(plane.GameObject == null);
+        }
+
+        [Fact]
+        public void TheMenuVirtualCameraComesWithItsTargetThumbnailAndControlPanelSource()
+        {
+            using Program program = new Program().Start();
+            new Person(Console.Out).Run("click buttonAddObjectVirtualCamera");
+            program.Frames(3);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectVirtualCamera camera = objects.GetDataObjects().OfType<DataObjectVirtualCamera>().Single();
+            DataObjectTarget target = objects.GetDataObjects().OfType<DataObjectTarget>().Single();
+
+            Assert.Equal(target.Id, camera.DataObjectTargetId);
+            Assert.Equal(camera.GameObject.transform, target.GameObject.transform.parent);
+            Assert.Equal(camera.Id, objects.DataObjectSelectedId);
+            Assert.Equal(320, camera.Thumbnail.width);
+            Assert.Contains(program.Get<ManagerControlPanel>().GetCurrentLayout().Items, item => item is DataControlPanelSourceVirtualCamera && item.GetSourceId() == camera.Id);
+            Assert.Null(GameObject.Find("Thumbnail camera"));
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Empty(objects.GetDataObjects());
+        }
+
+        [Fact]
+        public void VirtualCamerasStopAtTheLimit()
+        {
+            using Program program = new Program().Start();
+            program.Get<ManagerApplication>().DataApplication.VirtualCamerasLimit = 1;
+            Person person = new Person(Console.Out);
+            person.Run("click buttonAddObjectVirtualCamera");
+            program.Frames(3);
+            person.Run("click buttonAddObjectVirtualCamera");
+            program.Frames(3);
+
+            Assert.Single(program.Get<ManagerObjectsVirtualCameras>().VirtualCameras);
+            Assert.Equal("Command cancelled", Status(program));
+        }
+
+        [Fact]
+        public void TheMenuGroupIsAnEmptySelectedParent()
+        {
+            using Program program = new Program().Start();
+            new Person(Console.Out).Run("click buttonAddObjectGroup");
+            program.Frames(3);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectGroup group = objects.GetDataObjects().OfType<DataObjectGroup>().Single();
+
+            Assert.Equal(group.Id, objects.DataObjectSelectedId);
+            Assert.Empty(objects.GetDataObjectChildren(group.Id));
+            Assert.Equal(program.System.transform, group.GameObject.transform.parent);
+            Assert.NotNull(group.GameObject.GetComponent<SelectableObject>());
+        }
+
+        [Fact]
+        public void AnObjFileChosenInTheImportDialogLoadsItsPartsAndMaterials()
+        {
+            using Program program = new Program().Start();
+            program.Get<ManagerApplication>().DataApplication.ImportEnable = true;
+            string model = Path.Combine(program.Home, "model.obj");
+            File.WriteAllText(model, "v 0 0 0\nv 1 0 0\nv 0 1 0\nv 0 0 1\ng base\nusemtl red\nf 1 2 3\ng side\nusemtl blue\nf 1 3 4\n");
+            Person person = new Person(Console.Out);
+            person.Run("choose " + model);
+            person.Run("click buttonAddObjectFromFile");
+            program.Frames(5);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            ManagerMaterials materials = program.Get<ManagerMaterials>();
+            DataObjectMeshImported imported = objects.GetDataObjects().OfType<DataObjectMeshImported>().Single();
+
+            Assert.Equal(model, imported.FileName);
+            Assert.Equal(imported.Id, objects.DataObjectSelectedId);
+            Assert.Empty(imported.MaterialIds);
+            Assert.Equal(new[] { "Imported Sub Mesh base", "Imported Sub Mesh side" }, objects.GetDataObjectMeshImportedSubObjects(imported.Id).Select(s => s.GetName()));
+            Assert.Equal(new[] { "red (Instance)", "blue (Instance)" }, objects.GetDataObjectMeshImportedSubObjects(imported.Id).Select(s => materials.GetDataMaterial(s.MaterialIds.Single()).SourceName));
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Empty(objects.GetDataObjects());
+            Assert.Empty(materials.Materials);
+        }
+
+        [Fact]
+        public void ImportIsRefusedWithoutItsLicenceAndAnUnreadableFileIsReported()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            string model = Path.Combine(program.Home, "model.fbx");
+            File.WriteAllText(model, "not a model");
+
+            commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshImported), model));
+            Assert.Empty(program.Get<ManagerObjects>().GetDataObjects());
+            Assert.Equal("Command cancelled", Status(program));
+
+            program.Get<ManagerApplication>().DataApplication.ImportEnable = true;
+            commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshImported), model));
+            program.Frames(3);
+            Assert.StartsWith("An error occurred while loading your Model", Status(program));
+            Assert.False(program.Get<ManagerObjects>().GetDataObjects().Single().Loaded);
+        }
+
+        [Fact]
+        public void ALibraryCatalogueOnDiskOpensAtStartAndItsSetComesInAsAGroup()
+        {
+            using Program program = new Program();
+            string folder = Path.Combine(Application.dataPath, "Library", "Studio", "Linux");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "catalog_studio.json"), "{\"m_LocatorId\": \"studio\", \"m_InternalIds\": [\"StudioSet\", \"Thumbnail\"]}");
+            program.Start();
+            ManagerAddressables addressables = program.Get<ManagerAddressables>();
+            Assert.Equal(DataAddressables.CatalogStatus.Loaded, addressables.DataAddressables.Catalogs.Single().status);
+
+            DataAddressable set = new DataAddressable();
+            set.Initialize("StudioSet", null);
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddAddressable(set));
+            program.Frames(5);
+
+            DataObjectGroup group = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectGroup>().Single();
+            Assert.Equal("StudioSet", group.GetName());
+            Assert.Equal(set.Id, group.AddressableId);
+            Assert.True(set.sceneHandle.IsValid());
+            Assert.False(addressables.IsLoading);
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Empty(addressables.Addressables);
+            Assert.False(set.sceneHandle.IsValid());
+        }
+
+        [Fact]
+        public void TheLibraryRefusesASetAlreadyInTheProjectAndReportsOneNoCatalogueHolds()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            DataAddressable set = new DataAddressable();
+            set.Initialize("Nowhere", null);
+            commands.AddCommand(new ManagerCommands.AddAddressable(set));
+            program.Frames(3);
+            Assert.StartsWith("Error while loading library", Status(program));
+            Assert.False(program.Get<ManagerAddressables>().IsLoading);
+
+            commands.AddCommand(new ManagerCommands.AddAddressable(set));
+            Assert.Equal("Command cancelled", Status(program));
+            Assert.Single(program.Get<ManagerAddressables>().Addressables);
+        }
+
+        [Fact]
+        public void APrimitiveArrayIsLaidOutAroundTheCentreOfItsGroup()
+        {
+            using Program program = new Program().Start();
+            DataObjectGroup group = Add<DataObjectGroup>(program, new ManagerCommands.AddObject(typeof(DataObjectMeshPrimitive), DataObjectMeshPrimitive.PrimitiveTypes.Sphere, new Vector3(2, 1, 3), new Vector3(2, 1, 1)));
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectMeshPrimitive[] spheres = objects.GetDataObjectChildren(group.Id).Cast<DataObjectMeshPrimitive>().ToArray();
+
+            Assert.Equal(group.Id, objects.DataObjectSelectedId);
+            Assert.Equal(new[] { new Vector3(-1, 0, -1), new Vector3(1, 0, -1), new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(-1, 0, 1), new Vector3(1, 0, 1) },
+                spheres.Select(s => s.GameObject.transform.localPosition));
+            Assert.Equal(6, spheres.SelectMany(s => s.MaterialIds).Distinct().Count());
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Empty(objects.GetDataObjects());
+            Assert.Empty(program.Get<ManagerMaterials>().Materials);
+        }
+
+        [Fact]
+        public void AFixtureArrayIsPatchedOneFixtureAfterAnother()
+        {
+            using Program program = new Program().Start();
+            DataObjectGroup group = Add<DataObjectGroup>(program, new ManagerCommands.AddObject(typeof(RGBSpot), new Vector3(3, 1, 1), Vector3.one, 2, 10));
+            DataObject[] spots = program.Get<ManagerObjects>().GetDataObjectChildren(group.Id).ToArray();
+            DataLinkDMX[] links = spots.Select(s => program.Get<ManagerLinks>().GetDataLinks(s.Id).Cast<DataLinkDMX>().Single()).ToArray();
+
+            Assert.Equal("RGBSpot lights", group.GetName());
+            Assert.All(spots, s => Assert.NotNull(s.GameObject.GetComponent<RGBSpot>()));
+            Assert.Equal(new[] { 10, 14, 18 }, links.Select(l => l.GetSettingAddress().Value));
+            Assert.All(links, l => Assert.Equal(2, l.GetSettingUniverse().Value));
+        }
+
+        [Fact]
+        public void ThereIsOnlyOneDirectionalLight()
+        {
+            using Program program = new Program().Start();
+            DataSystemLightDirectionnal sun = Add<DataSystemLightDirectionnal>(program, new ManagerCommands.AddObject(typeof(DataSystemLightDirectionnal), new Vector3(4, 1, 1), Vector3.one));
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddObject(typeof(DataSystemLightDirectionnal), Vector3.one, Vector3.one));
+            program.Frames(3);
+
+            Assert.Equal(sun, program.Get<ManagerObjects>().GetDataObjects().Single());
+            Assert.NotEmpty(sun.GameObject.GetComponentsInChildren<Light>());
+            Assert.Equal("Command cancelled", Status(program));
+        }
+
+        [Fact]
+        public void ADollyHasItsWayPointsAndACartThatCarriesWhatIsPutOnIt()
+        {
+            using Program program = new Program().Start();
+            DataObjectDolly dolly = Add<DataObjectDolly>(program, new ManagerCommands.AddObject(typeof(DataObjectDolly)));
+            DataObjectMeshPrimitive cube = AddCube(program);
+
+            Assert.Equal(5, dolly.WayPoints.Count);
+            Assert.Equal(dolly.WayPoints.Select(PositionOf), dolly.CinemachineSmoothPath.m_Waypoints.Select(w => w.position));
+            Assert.Contains(program.Get<ManagerControlPanel>().GetCurrentLayout().Items, item => item.GetSourceId() == dolly.Id);
+
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.SetObjectParent(cube.Id, dolly.Id));
+            Assert.Equal(dolly.CinemachineDollyCartCustom.transform, cube.GameObject.transform.parent);
+        }
+
+        [Fact]
+        public void AClickInTheViewportSelectsAnObjectWhoseGizmoMovesItAndADoubleClickInspectsIt()
+        {
+            using Program program = new Program().Start();
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            ManagerUI ui = program.Get<ManagerUI>();
+            DataObjectMeshPrimitive cube = AddCube(program);
+            objects.DataObjectSelectedId = Guid.Empty;
+            ui.CloseWindow("InspectorWindow");
+            Vector2 screen = ui.EditorCamera.WorldToScreenPoint(cube.GameObject.transform.position);
+
+            UserPointer.Hover(UnityEngine.Object.FindObjectOfType<EditorView>().gameObject);
+            InputSimulation.MoveMouse(screen - Mouse.current.position.ReadValue());
+            program.Frames(2);
+            Person person = new Person(Console.Out);
+            person.Run("key leftButton");
+            program.Frames(2);
+            Assert.Equal(cube.Id, objects.DataObjectSelectedId);
+            Assert.Null(ui.GetWindow("InspectorWindow"));
+            person.Run("key leftButton");
+            program.Frames(2);
+            Assert.NotNull(ui.GetWindow("InspectorWindow"));
+
+            GameObject handleX = cube.GameObject.GetComponentInChildren<TransformToolMove>().transform.Find("handleX").gameObject;
+            UserPointer.Drag(handleX, screen, screen + new Vector2(100, 0));
+            Assert.True(PositionOf(cube).x > 0.1f);
+            Assert.Equal(0f, PositionOf(cube).y);
+
+            program.Get<ManagerCommands>().Undo();
+            Assert.Equal(Vector3.zero, cube.GameObject.transform.localPosition);
+        }
+
+        [Fact]
+        public void TheToolTogglesSwapTheGizmoAndLocalModeTurnsItWithTheObject()
+        {
+            using Program program = new Program().Start();
+            DataObjectMeshPrimitive cube = AddCube(program);
+            Person person = new Person(Console.Out);
+            cube.GameObject.transform.localRotation = Quaternion.Euler(0, 90, 0);
+
+            person.Run("click toggleTransformToolRotate");
+            program.Frames(1);
+            Assert.Null(cube.GameObject.GetComponentInChildren<TransformToolMove>());
+            TransformToolRotate rotate = cube.GameObject.GetComponentInChildren<TransformToolRotate>();
+            Assert.Equal(0f, rotate.transform.rotation.eulerAngles.y, 3);
+
+            person.Run("click toggleTransformModeLocal");
+            program.Frames(1);
+            Assert.Equal(90f, rotate.transform.rotation.eulerAngles.y, 3);
+
+            person.Run("key r");
+            program.Frames(2);
+            Assert.Equal(ManagerUI.TransformTools.Scale, program.Get<ManagerUI>().TransformTool);
+            Assert.NotNull(cube.GameObject.GetComponentInChildren<TransformToolScale>());
+        }
+
+        [Fact]
+        public void ScalingAnObjectThatCannotScaleFallsBackToMoving()
+        {
+            using Program program = new Program().Start();
+            new Person(Console.Out).Run("click toggleTransformToolScale");
+            new Person(Console.Out).Run("click buttonAddObjectVirtualCamera");
+            program.Frames(3);
+            DataObjectVirtualCamera camera = program.Get<ManagerObjectsVirtualCameras>().VirtualCameras.Single();
+
+            Assert.Equal(ManagerUI.TransformTools.Move, program.Get<ManagerUI>().TransformTool);
+            Assert.NotNull(camera.GameObject.GetComponentInChildren<TransformToolMove>());
+        }
+
+        [Fact]
+        public void TheInspectorDeletesAFixtureWithItsLinkAndUndoBringsBothBack()
+        {
+            using Program program = new Program().Start();
+            DataObject spot = Add<DataObjectLightFixture>(program, new ManagerCommands.AddObject(typeof(RGBSpot), Vector3.one, Vector3.one, 0, 1));
+            ManagerLinks links = program.Get<ManagerLinks>();
+            DataLink link = links.GetDataLinks(spot.Id).Single();
+            Person person = new Person(Console.Out);
+            person.Run("click buttonInspectorWindow");
+            program.Frames(2);
+
+            person.Run("click buttonDeleteObject");
+            program.Frames(2);
+            Assert.Empty(program.Get<ManagerObjects>().GetDataObjects());
+            Assert.Empty(links.Links);
+            Assert.True(spot.GameObject == null);
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Equal(spot, program.Get<ManagerObjects>().GetDataObjectSelected());
+            Assert.NotNull(spot.GameObject.GetComponent<RGBSpot>());
+            Assert.Equal(link, links.GetDataLinks(spot.Id).Single());
+        }
+
+        [Fact]
+        public void TheDeleteKeyLeavesATargetAlone()
+        {
+            using Program program = new Program().Start();
+            new Person(Console.Out).Run("click buttonAddObjectVirtualCamera");
+            program.Frames(3);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectVirtualCamera camera = objects.GetDataObjects().OfType<DataObjectVirtualCamera>().Single();
+
+            objects.DataObjectSelectedId = camera.DataObjectTargetId;
+            new Person(Console.Out).Run("key delete");
+            program.Frames(3);
+            Assert.Equal(2, objects.GetDataObjects().Count);
+
+            objects.DataObjectSelectedId = camera.Id;
+            new Person(Console.Out).Run("key delete");
+            program.Frames(3);
+            Assert.Empty(objects.GetDataObjects());
+        }
+
+        [Fact]
+        public void TheInspectorDuplicatesAFixtureWithItsDmxPatch()
+        {
+            using Program program = new Program().Start();
+            DataObject spot = Add<DataObjectLightFixture>(program, new ManagerCommands.AddObject(typeof(RGBSpot), Vector3.one, Vector3.one, 3, 40));
+            Person person = new Person(Console.Out);
+            person.Run("click buttonInspectorWindow");
+            program.Frames(2);
+
+            person.Run("click buttonDuplicate");
+            program.Frames(3);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectLightFixture copy = objects.GetDataObjectSelected() as DataObjectLightFixture;
+            DataLinkDMX link = program.Get<ManagerLinks>().GetDataLinks(copy.Id).Cast<DataLinkDMX>().Single();
+
+            Assert.Equal(spot.GetName() + " - copy", copy.GetName());
+            Assert.NotNull(copy.GameObject.GetComponent<RGBSpot>());
+            Assert.Equal((3, 40), (link.GetSettingUniverse().Value, link.GetSettingAddress().Value));
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Equal(spot, objects.GetDataObjects().Single());
+            Assert.Single(program.Get<ManagerLinks>().Links);
+        }
+
+        [Fact]
+        public void ADuplicatedCameraGetsATargetOfItsOwn()
+        {
+            using Program program = new Program().Start();
+            new Person(Console.Out).Run("click buttonAddObjectVirtualCamera");
+            program.Frames(3);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectVirtualCamera camera = objects.GetDataObjects().OfType<DataObjectVirtualCamera>().Single();
+
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.DuplicateObject(camera.Id));
+            program.Frames(3);
+            DataObjectVirtualCamera copy = objects.GetDataObjectSelected() as DataObjectVirtualCamera;
+
+            Assert.NotEqual(camera.DataObjectTargetId, copy.DataObjectTargetId);
+            Assert.Equal(copy.GameObject.transform, objects.GetDataObject(copy.DataObjectTargetId).GameObject.transform.parent);
+            Assert.Equal(2, objects.GetDataObjects().OfType<DataObjectTarget>().Count());
+        }
+    }
+}
