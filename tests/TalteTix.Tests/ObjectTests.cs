@@ -192,7 +192,7 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void APrimitiveArrayIsLaidOutAroundTheCentreOfItsGroup()
+        public void APrimitiveArrayIsLaidOutAroundTheCentreOfItsGroupAndComesBackOnRedo()
         {
             using Program program = new Program().Start();
             DataObjectGroup group = Add<DataObjectGroup>(program, new ManagerCommands.AddObject(typeof(DataObjectMeshPrimitive), DataObjectMeshPrimitive.PrimitiveTypes.Sphere, new Vector3(2, 1, 3), new Vector3(2, 1, 1)));
@@ -208,6 +208,11 @@ namespace TalteTix.Tests
             program.Frames(2);
             Assert.Empty(objects.GetDataObjects());
             Assert.Empty(program.Get<ManagerMaterials>().Materials);
+
+            program.Get<ManagerCommands>().Redo();
+            program.Frames(2);
+            Assert.All(spheres, s => Assert.Equal(group.GameObject.transform, s.GameObject.transform.parent));
+            Assert.Equal(6, program.Get<ManagerMaterials>().Materials.Count);
         }
 
         [Fact]

@@ -1198,6 +1198,7 @@ public class ManagerCommands : Manager
             foreach (DataObject dataObject in newDataObjects)
             {
                 ManagerCommands.ManagerObjects.DeleteObject(dataObject.Id);
+                dataObject.Loaded = false;
 
                 if (dataObjectType == typeof(DataObjectMesh) || dataObjectType.IsSubclassOf(typeof(DataObjectMesh)))
                 {
@@ -1214,6 +1215,7 @@ public class ManagerCommands : Manager
             if (dataObjectGroup != null)
             {
                 ManagerCommands.ManagerObjects.DeleteObject(dataObjectGroup.Id);
+                dataObjectGroup.Loaded = false;
             }
         }
     }
