@@ -243,16 +243,22 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void ADollyHasItsWayPointsAndACartThatCarriesWhatIsPutOnIt()
+        public void ADollyKeepsItsWayPointsThroughUndoAndRedoAndItsCartCarriesWhatIsPutOnIt()
         {
             using Program program = new Program().Start();
             DataObjectDolly dolly = Add<DataObjectDolly>(program, new ManagerCommands.AddObject(typeof(DataObjectDolly)));
-            DataObjectMeshPrimitive cube = AddCube(program);
 
             Assert.Equal(5, dolly.WayPoints.Count);
             Assert.Equal(dolly.WayPoints.Select(PositionOf), dolly.CinemachineSmoothPath.m_Waypoints.Select(w => w.position));
             Assert.Contains(program.Get<ManagerControlPanel>().GetCurrentLayout().Items, item => item.GetSourceId() == dolly.Id);
 
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            program.Get<ManagerCommands>().Redo();
+            program.Frames(2);
+            Assert.Equal(5, dolly.WayPoints.Count(w => w.GameObject != null));
+
+            DataObjectMeshPrimitive cube = AddCube(program);
             program.Get<ManagerCommands>().AddCommand(new ManagerCommands.SetObjectParent(cube.Id, dolly.Id));
             Assert.Equal(dolly.CinemachineDollyCartCustom.transform, cube.GameObject.transform.parent);
         }

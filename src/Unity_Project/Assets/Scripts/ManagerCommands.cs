@@ -934,6 +934,7 @@ public class ManagerCommands : Manager
         Guid targetId;
         List<DataObject> newDataObjects;
         List<DataObjectMesh> newDataObjectMeshImportedSubObjects;
+        List<DataObjectDollyWayPoint> dataDollyWayPoints = new List<DataObjectDollyWayPoint>();
 
         DataObject dataObjectGroup;
 
@@ -1101,7 +1102,7 @@ public class ManagerCommands : Manager
                         {
                             subs.Add((dataObjectMesh, null));
                         }
-                        ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, new List<DataObjectDollyWayPoint>(), dataObjectLoaded =>
+                        ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, dataDollyWayPoints, dataObjectLoaded =>
                         {
                             if (dataObjectGroup != null)
                                 ManagerCommands.ManagerObjects.DataObjectSelectedId = dataObjectGroup.Id;
@@ -1197,6 +1198,10 @@ public class ManagerCommands : Manager
         {
             foreach (DataObject dataObject in newDataObjects)
             {
+                if (dataObject.GetType() == typeof(DataObjectDolly))
+                {
+                    dataDollyWayPoints = new List<DataObjectDollyWayPoint>((dataObject as DataObjectDolly).WayPoints);
+                }
                 ManagerCommands.ManagerObjects.DeleteObject(dataObject.Id);
                 dataObject.Loaded = false;
 
