@@ -938,6 +938,7 @@ public class ManagerCommands : Manager
         Guid targetId;
         List<DataObject> newDataObjects;
         List<DataObjectMesh> newDataObjectMeshImportedSubObjects;
+        List<DataObjectDollyWayPoint> dataDollyWayPoints = new List<DataObjectDollyWayPoint>();
 
         DataObject dataObjectGroup;
 
@@ -1105,7 +1106,7 @@ public class ManagerCommands : Manager
                         {
                             subs.Add((dataObjectMesh, null));
                         }
-                        ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, new List<DataObjectDollyWayPoint>(), dataObjectLoaded =>
+                        ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, dataDollyWayPoints, dataObjectLoaded =>
                         {
                             if (dataObjectGroup != null)
                                 ManagerCommands.ManagerObjects.DataObjectSelectedId = dataObjectGroup.Id;
@@ -1201,7 +1202,12 @@ public class ManagerCommands : Manager
         {
             foreach (DataObject dataObject in newDataObjects)
             {
+                if (dataObject.GetType() == typeof(DataObjectDolly))
+                {
+                    dataDollyWayPoints = new List<DataObjectDollyWayPoint>((dataObject as DataObjectDolly).WayPoints);
+                }
                 ManagerCommands.ManagerObjects.DeleteObject(dataObject.Id);
+                dataObject.Loaded = false;
 
                 if (dataObjectType == typeof(DataObjectMesh) || dataObjectType.IsSubclassOf(typeof(DataObjectMesh)))
                 {
@@ -1218,6 +1224,7 @@ public class ManagerCommands : Manager
             if (dataObjectGroup != null)
             {
                 ManagerCommands.ManagerObjects.DeleteObject(dataObjectGroup.Id);
+                dataObjectGroup.Loaded = false;
             }
         }
     }
