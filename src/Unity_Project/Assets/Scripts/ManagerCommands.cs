@@ -31,7 +31,7 @@ public class ManagerCommands : Manager
         FindManagers();
 
         CommandHistory = new List<Command>();
-        HistoryIndex = 0;
+        HistoryIndex = -1;
 
         Initialized = true;
     }
@@ -76,6 +76,7 @@ public class ManagerCommands : Manager
     public void ClearHistory()
     {
         CommandHistory.Clear();
+        HistoryIndex = -1;
     }
 
     #endregion
@@ -1101,6 +1102,7 @@ public class ManagerCommands : Manager
                         {
                             subs.Add((dataObjectMesh, null));
                         }
+                        newDataObjects[i - 1].Loaded = false;
                         ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, new List<DataObjectDollyWayPoint>(), dataObjectLoaded =>
                         {
                             if (dataObjectGroup != null)
