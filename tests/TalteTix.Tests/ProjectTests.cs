@@ -6,6 +6,7 @@ using TalteTix.Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using Xunit;
 
 namespace TalteTix.Tests
@@ -144,6 +145,24 @@ namespace TalteTix.Tests
             Assert.False(Person.Find("buttonUndo").GetComponent<UnityEngine.UI.Button>().interactable);
             program.Get<ManagerCommands>().Undo();
             Assert.Single(Meshes(program).Meshes);
+        }
+
+        [Fact]
+        public void ADoubleClickOnARecentProjectOpensThatOne()
+        {
+            using Program program = new Program().Start();
+            foreach (string name in new[] { "a", "b" })
+            {
+                program.Get<ManagerProject>().SaveProjectAs(Path.Combine(program.Home, name), () => { });
+            }
+            new Person(Console.Out).Run("click buttonFileWindow");
+
+            UserPointer.Hover(UnityEngine.Object.FindObjectsOfType<MenuFileOpenProjectListItem>().Single(item => item.ProjectName == "a").gameObject);
+            InputSimulation.PressMouse("left");
+            program.Frames(2);
+            InputSimulation.PressMouse("left");
+            program.Frames(2);
+            Assert.Equal(Path.Combine(program.Home, "a"), program.Get<ManagerProject>().ProjectDirectory);
         }
 
         [Fact]

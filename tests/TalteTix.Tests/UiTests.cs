@@ -72,11 +72,15 @@ namespace TalteTix.Tests
                     person.Run("click " + button);
                     program.Frames(2);
                 }
+                person.Run("click buttonAddMixer");
+                program.Frames(2);
+                person.Run("click contentOutputWindowButtons/ButtonOutputWindow(Clone)");
+                program.Frames(2);
             });
 
             Assert.DoesNotContain("Exception", output);
             Assert.All(new[] { "FileWindow", "InspectorWindow", "SceneWindow", "CameraRemoteWindow", "AnimationWindow", "SourcesWindow", "RenderingWindow",
-                "MixersWindow", "ControlPanelWindow", "LibraryWindow", "PreferencesWindow", "HelpWindow" }, name => Assert.NotNull(ui.GetWindow(name)));
+                "MixersWindow", "ControlPanelWindow", "LibraryWindow", "PreferencesWindow", "HelpWindow", "OutputWindow1" }, name => Assert.NotNull(ui.GetWindow(name)));
         }
 
         [Fact]
@@ -233,6 +237,12 @@ namespace TalteTix.Tests
             Assert.Equal(1, Planes(program));
             Key(program, "ctrl+y");
             Assert.Equal(0, Planes(program));
+
+            person.Run("click buttonAddObjectVirtualCamera");
+            program.Frames(5);
+            program.Get<ManagerObjects>().DataObjectSelectedId = program.Get<ManagerObjectsTargets>().Targets.Single().Id;
+            Key(program, "delete");
+            Assert.Single(program.Get<ManagerObjectsTargets>().Targets);
 
             Key(program, "ctrl+s");
             Assert.NotNull(ui.GetWindow("FileWindow"));

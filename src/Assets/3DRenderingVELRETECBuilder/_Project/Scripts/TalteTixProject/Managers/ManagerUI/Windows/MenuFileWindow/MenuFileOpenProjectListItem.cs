@@ -81,7 +81,7 @@ public class MenuFileOpenProjectListItem : MonoBehaviour
         DoubleClickCallback doubleClickCallback)
     {
         managerUI = FindObjectOfType<ManagerUI>();
-        mouseOver = FindObjectOfType<MouseOver>();
+        mouseOver = GetComponent<MouseOver>();
 
         this.doubleClickCallback = doubleClickCallback;
 
