@@ -266,7 +266,8 @@ namespace TalteTix.Tests
             DataApplication application = program.Get<ManagerApplication>().DataApplication;
             application.GetSettingAutoSaveDelay().Value = 1;
             application.GetSettingAutoSave().Value = true;
-            void RunOneMinute() { float end = Time.time + 61f; program.RunUntil(() => Time.time > end, 10000); }
+            Application.targetFrameRate = 1; // a frame a second: the minutes pass quickly
+            void RunOneMinute() { float end = Time.time + 61f; program.RunUntil(() => Time.time > end); }
 
             RunOneMinute();
             Assert.False(Directory.Exists(Path.Combine(program.Get<ManagerProject>().ProjectDirectory, "AutoSave")));
