@@ -298,11 +298,11 @@ public class ManagerCommands : Manager
 
         if (setMixerId > -1)
         {
-            ManagerMixers.SetPreview(sourceType, sourceNumber, triggerIndex);
+            ManagerMixers.SetPreview(setMixerId, sourceType, sourceNumber, triggerIndex);
         }
         else
         {
-            ManagerMixers.SetPreview(setMixerId, sourceType, sourceNumber, triggerIndex);
+            ManagerMixers.SetPreview(sourceType, sourceNumber, triggerIndex);
         }
     }
     void ProcessCommandDoTransition(string commandLine, int parametersIndex)
@@ -1747,7 +1747,7 @@ public class ManagerCommands : Manager
             previousSettings = new List<DataParameter>();
             foreach (DataParameter dataParameter in dataObject.Settings)
             {
-                previousSettings.Add(dataObject.GetProperty(dataParameter.Name).Clone());
+                previousSettings.Add(dataObject.GetSetting(dataParameter.Name).Clone());
             }
 
             DoCommand();
