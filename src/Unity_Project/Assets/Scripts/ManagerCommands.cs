@@ -31,7 +31,7 @@ public class ManagerCommands : Manager
         FindManagers();
 
         CommandHistory = new List<Command>();
-        HistoryIndex = 0;
+        HistoryIndex = -1;
 
         Initialized = true;
     }
@@ -76,6 +76,7 @@ public class ManagerCommands : Manager
     public void ClearHistory()
     {
         CommandHistory.Clear();
+        HistoryIndex = -1;
     }
 
     #endregion
