@@ -31,7 +31,7 @@ public class ManagerCommands : Manager
         FindManagers();
 
         CommandHistory = new List<Command>();
-        HistoryIndex = 0;
+        HistoryIndex = -1;
 
         Initialized = true;
     }
@@ -76,6 +76,7 @@ public class ManagerCommands : Manager
     public void ClearHistory()
     {
         CommandHistory.Clear();
+        HistoryIndex = -1;
     }
 
     #endregion
@@ -122,6 +123,10 @@ public class ManagerCommands : Manager
                     if (commandStartIndex < commandLine.Length && commandLine.IndexOf("\n", commandStartIndex) > -1)
                     {
                         commandEndIndex = commandLine.IndexOf("\n", commandStartIndex) - commandStartIndex;
+                    }
+                    else if (commandStartIndex < commandLine.Length)
+                    {
+                        commandEndIndex = commandLine.Length - commandStartIndex;
                     }
                     else
                     {
@@ -297,11 +302,11 @@ public class ManagerCommands : Manager
 
         if (setMixerId > -1)
         {
-            ManagerMixers.SetPreview(sourceType, sourceNumber, triggerIndex);
+            ManagerMixers.SetPreview(setMixerId, sourceType, sourceNumber, triggerIndex);
         }
         else
         {
-            ManagerMixers.SetPreview(setMixerId, sourceType, sourceNumber, triggerIndex);
+            ManagerMixers.SetPreview(sourceType, sourceNumber, triggerIndex);
         }
     }
     void ProcessCommandDoTransition(string commandLine, int parametersIndex)
@@ -934,6 +939,7 @@ public class ManagerCommands : Manager
         Guid targetId;
         List<DataObject> newDataObjects;
         List<DataObjectMesh> newDataObjectMeshImportedSubObjects;
+        List<DataObjectDollyWayPoint> dataDollyWayPoints = new List<DataObjectDollyWayPoint>();
 
         DataObject dataObjectGroup;
 
@@ -1101,7 +1107,7 @@ public class ManagerCommands : Manager
                         {
                             subs.Add((dataObjectMesh, null));
                         }
-                        ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, new List<DataObjectDollyWayPoint>(), dataObjectLoaded =>
+                        ManagerCommands.ManagerObjects.RestoreObject(newDataObjects[i - 1], subs, dataDollyWayPoints, dataObjectLoaded =>
                         {
                             if (dataObjectGroup != null)
                                 ManagerCommands.ManagerObjects.DataObjectSelectedId = dataObjectGroup.Id;
@@ -1197,7 +1203,12 @@ public class ManagerCommands : Manager
         {
             foreach (DataObject dataObject in newDataObjects)
             {
+                if (dataObject.GetType() == typeof(DataObjectDolly))
+                {
+                    dataDollyWayPoints = new List<DataObjectDollyWayPoint>((dataObject as DataObjectDolly).WayPoints);
+                }
                 ManagerCommands.ManagerObjects.DeleteObject(dataObject.Id);
+                dataObject.Loaded = false;
 
                 if (dataObjectType == typeof(DataObjectMesh) || dataObjectType.IsSubclassOf(typeof(DataObjectMesh)))
                 {
@@ -1214,6 +1225,7 @@ public class ManagerCommands : Manager
             if (dataObjectGroup != null)
             {
                 ManagerCommands.ManagerObjects.DeleteObject(dataObjectGroup.Id);
+                dataObjectGroup.Loaded = false;
             }
         }
     }
@@ -1745,7 +1757,7 @@ public class ManagerCommands : Manager
             previousSettings = new List<DataParameter>();
             foreach (DataParameter dataParameter in dataObject.Settings)
             {
-                previousSettings.Add(dataObject.GetProperty(dataParameter.Name).Clone());
+                previousSettings.Add(dataObject.GetSetting(dataParameter.Name).Clone());
             }
 
             DoCommand();
@@ -2349,7 +2361,10 @@ public class ManagerCommands : Manager
         }
         public override void DoCommand()
         {
-            ManagerCommands.ManagerMaterials.GetDataMaterial(dataMaterialId).ResetProperties();
+            foreach (DataParameter dataParameter in previousDataProperties)
+            {
+                ManagerCommands.ManagerMaterials.GetDataMaterial(dataMaterialId).ResetProperty(dataParameter.Name);
+            }
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
 
         }
@@ -2388,7 +2403,7 @@ public class ManagerCommands : Manager
 
         public override void UndoCommand()
         {
-            ManagerCommands.ManagerRenderSettings.DataRenderSettings.DeleteRenderingPreset(newCustomPresetId);
+            ManagerCommands.ManagerRenderSettings.DeleteRenderingPreset(newCustomPresetId);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
     }
@@ -2501,6 +2516,7 @@ public class ManagerCommands : Manager
         public override void DoCommand()
         {
             dataVolumeOverride.ResetProperties();
+            dataVolumeOverride.SetVolumeOverrideProperties(dataVolumeProfile.VolumeProfile);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(DoCommandName, false);
         }
         public override void UndoCommand()
@@ -2532,6 +2548,7 @@ public class ManagerCommands : Manager
         public override void UndoCommand()
         {
             ManagerCommands.ManagerRenderSettings.DataRenderSettings.AddRenderingPreset(previousDataVolumeProfile);
+            ManagerCommands.ManagerRenderSettings.LoadVolume(previousDataVolumeProfile);
             ManagerCommands.ManagerRenderSettings.DataRenderSettings.RenderingPresetActiveId = previousDataVolumeProfile.Id;
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
