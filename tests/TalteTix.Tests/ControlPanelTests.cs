@@ -251,7 +251,7 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void AShortcutBoundToAnItemFiresItsCommandLineByKeyUntilItIsBoundElsewhere()
+        public void AShortcutBoundToAnItemFiresItsCommandLineByKeyButNotWhileTypingNorOnceBoundElsewhere()
         {
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
@@ -280,6 +280,13 @@ namespace TalteTix.Tests
             person.Run("key numpad4");
             program.Frames(2);
             Assert.True(player.IsPaused);
+
+            // Not while an input field has the focus: the name typed keeps it
+            player.Play();
+            Set(person, Settings(program, person, macro), "Name/inputField", "Stop");
+            person.Run("key numpad4");
+            program.Frames(2);
+            Assert.False(player.IsPaused);
         }
     }
 }
