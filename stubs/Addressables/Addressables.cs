@@ -24,8 +24,6 @@ namespace UnityEngine.AddressableAssets
         static readonly List<IResourceLocator> locators = new List<IResourceLocator>();
         static bool hooked;
 
-        public static IEnumerable<IResourceLocator> ResourceLocators { get { return locators; } }
-
         public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, string providerSuffix = null)
         {
             return Start<IResourceLocator>("LoadContentCatalog(" + catalogPath + ")", () =>
@@ -34,11 +32,6 @@ namespace UnityEngine.AddressableAssets
                 locators.Add(locator);
                 return locator;
             });
-        }
-
-        public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath, bool autoReleaseHandle, string providerSuffix = null)
-        {
-            return LoadContentCatalogAsync(catalogPath, providerSuffix);
         }
 
         public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)

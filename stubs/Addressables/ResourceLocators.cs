@@ -4,11 +4,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine.AddressableAssets.ResourceLocators
 {
-    public interface IResourceLocator
-    {
-        string LocatorId { get; }
-        IEnumerable<object> Keys { get; }
-    }
+    public interface IResourceLocator { }
 
     // A content catalogue read from disk: its id and the keys it maps.
     public class ResourceLocationMap : IResourceLocator
@@ -22,7 +18,6 @@ namespace UnityEngine.AddressableAssets.ResourceLocators
         }
 
         public string LocatorId { get; }
-        public IEnumerable<object> Keys { get { return keys; } }
         public bool ContainsKey(object key) { return keys.Contains(key); }
     }
 }
