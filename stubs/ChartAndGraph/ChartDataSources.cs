@@ -10,7 +10,6 @@ namespace ChartAndGraph
         public void StartBatch() { }
         public void EndBatch() { }
         public void SetValue(string category, string group, double amount) { values[(category, group)] = amount; }
-        public double GetValue(string category, string group) { return values[(category, group)]; }
     }
 
     public class PieDataSource
@@ -20,6 +19,5 @@ namespace ChartAndGraph
         public void StartBatch() { }
         public void EndBatch() { }
         public void SetValue(string category, double amount) { values[category] = amount; }
-        public double GetValue(string category) { return values[category]; }
     }
 }
