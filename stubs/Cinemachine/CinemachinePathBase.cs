@@ -54,19 +54,7 @@ namespace Cinemachine
             return MinPos + (i - 1 + t) / StepsPerUnit;
         }
 
-        public float FromPathNativeUnits(float pos, PositionUnits units)
-        {
-            if (units == PositionUnits.PathUnits) return pos;
-            var distances = DistanceTable();
-            float length = distances[distances.Length - 1];
-            float at = (StandardizePos(pos) - MinPos) * StepsPerUnit;
-            int i = Mathf.Clamp((int)at, 0, distances.Length - 1);
-            float distance = i + 1 < distances.Length ? Mathf.Lerp(distances[i], distances[i + 1], at - i) : distances[i];
-            return units == PositionUnits.Distance ? distance : (length > 0f ? distance / length : 0f);
-        }
-
         public Vector3 EvaluatePositionAtUnit(float pos, PositionUnits units) { return EvaluatePosition(ToNativePathUnits(pos, units)); }
-        public Vector3 EvaluateTangentAtUnit(float pos, PositionUnits units) { return EvaluateTangent(ToNativePathUnits(pos, units)); }
         public Quaternion EvaluateOrientationAtUnit(float pos, PositionUnits units) { return EvaluateOrientation(ToNativePathUnits(pos, units)); }
 
         int StepsPerUnit { get { return Mathf.Max(1, m_Resolution); } }
