@@ -1,6 +1,5 @@
 // Stand-in for the Input System's controls (UnityEngine.InputSystem.Controls): buttons, keys and 2D values that hold
 // the state InputSimulation gives them.
-using UnityEngine.InputSystem;
 
 namespace UnityEngine.InputSystem.Controls
 {
@@ -23,9 +22,7 @@ namespace UnityEngine.InputSystem.Controls
         internal bool pressed;
         internal int pressFrame = -1, releaseFrame = -1;
 
-        public bool isPressed { get { return pressed; } }
         public bool wasPressedThisFrame { get { return pressFrame == InputSimulation.frame; } }
-        public bool wasReleasedThisFrame { get { return releaseFrame == InputSimulation.frame; } }
         public override float ReadValue() { return pressed ? 1f : 0f; }
         internal override bool IsActuated() { return pressed; }
 

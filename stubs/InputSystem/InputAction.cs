@@ -21,11 +21,8 @@ namespace UnityEngine.InputSystem
             internal object m_Value;
 
             public InputAction action { get { return m_Action; } }
-            public InputActionPhase phase { get { return m_Phase; } }
             public bool started { get { return m_Phase == InputActionPhase.Started; } }
             public bool performed { get { return m_Phase == InputActionPhase.Performed; } }
-            public bool canceled { get { return m_Phase == InputActionPhase.Canceled; } }
-            public TValue ReadValue<TValue>() where TValue : struct { return m_Value is TValue v ? v : default; }
         }
 
         // A binding is one control path, or a composite (ButtonWithOneModifier...) whose parts must all be actuated.
@@ -171,13 +168,10 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public InputActionAsset asset { get; internal set; }
-        public IReadOnlyList<InputAction> actions { get { return actionList; } }
-        public bool enabled { get { return actionList.Any(a => a.enabled); } }
         public event Action<InputAction.CallbackContext> actionTriggered;
 
         internal void Raise(InputAction.CallbackContext context) { InputAction.Raise(actionTriggered, context); }
 
-        public InputAction this[string actionNameOrId] { get { return FindAction(actionNameOrId, true); } }
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
         {
             var action = actionList.FirstOrDefault(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase));
@@ -208,18 +202,6 @@ namespace UnityEngine.InputSystem
             if (map == null && throwIfNotFound) throw new ArgumentException("No action map '" + nameOrId + "' in asset '" + name + "'");
             return map;
         }
-
-        // "Action" or "Map/Action".
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            int slash = actionNameOrId.IndexOf('/');
-            var action = slash >= 0
-                ? FindActionMap(actionNameOrId.Substring(0, slash))?.FindAction(actionNameOrId.Substring(slash + 1))
-                : maps.Select(m => m.FindAction(actionNameOrId)).FirstOrDefault(a => a != null);
-            if (action == null && throwIfNotFound) throw new ArgumentException("No action '" + actionNameOrId + "' in asset '" + name + "'");
-            return action;
-        }
-        public InputAction this[string actionNameOrId] { get { return FindAction(actionNameOrId, true); } }
 
         public void Enable() { foreach (var m in maps) m.Enable(); }
         public void Disable() { foreach (var m in maps) m.Disable(); }
