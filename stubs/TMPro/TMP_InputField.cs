@@ -1,5 +1,4 @@
 // Stand-in for TextMesh Pro's TMPro.TMP_InputField: keeps its text, raises its events on change, selection and focus loss.
-using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 // Stand-in for TextMesh Pro's TMPro text (TMP_Text, TextMeshProUGUI, TextAlignmentOptions, TMP_StyleSheet, TMP_Style):
 // keeps the text and its settings; nothing is drawn.
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -44,14 +42,6 @@ namespace TMPro
         public TMP_Style textStyle { get; set; }
 
         public void SetText(string sourceText) { text = sourceText; }
-
-        // TMP's numeric formatting: {i} is argument i, {i:d} the same with d decimals.
-        public void SetText(string sourceText, float arg0, float arg1 = 0f, float arg2 = 0f)
-        {
-            var args = new[] { arg0, arg1, arg2 };
-            text = Regex.Replace(sourceText, @"\{([0-2])(?::(\d))?\}", m =>
-                ((decimal)args[m.Groups[1].Value[0] - '0']).ToString("F" + (m.Groups[2].Success ? m.Groups[2].Value : "0"), CultureInfo.InvariantCulture));
-        }
 
         // No font is loaded: an average glyph is half the font size wide and a line 1.2 times as high.
         public Vector2 GetPreferredValues(string text)
