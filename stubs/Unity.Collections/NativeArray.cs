@@ -13,9 +13,6 @@ namespace Unity.Collections
             return new NativeArray<T> { items = MemoryMarshal.Cast<byte, T>(bytes).ToArray() };
         }
 
-        public int Length { get { return items == null ? 0 : items.Length; } }
-        public T this[int index] { get { return items[index]; } set { items[index] = value; } }
-
         public T[] ToArray() { return items == null ? Array.Empty<T>() : (T[])items.Clone(); }
         public void Dispose() { items = null; }
     }
