@@ -42,15 +42,6 @@ namespace UnityEngine.EventSystems
             finally { alreadySelecting = false; }
         }
 
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            foreach (var raycaster in FindObjectsOfType<BaseRaycaster>()) raycaster.Raycast(eventData, raycastResults);
-            var sorted = raycastResults.OrderByDescending(r => r.sortingOrder).ThenByDescending(r => r.depth).ToList();
-            raycastResults.Clear();
-            raycastResults.AddRange(sorted);
-        }
-
         // The pointer is over a UI object when the user's pointer was last put on one (UserPointer).
         public bool IsPointerOverGameObject() { return UserPointer.Over != null; }
     }
