@@ -29,7 +29,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { InvokePersistent(); foreach (UnityAction call in Calls()) call(); }
     }
 
