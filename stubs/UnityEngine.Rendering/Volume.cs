@@ -4,8 +4,6 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         public bool isGlobal = true;
-        public float priority;
-        public float weight = 1f;
         public VolumeProfile sharedProfile;
 
         VolumeProfile instanceProfile;

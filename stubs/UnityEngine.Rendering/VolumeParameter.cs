@@ -29,8 +29,6 @@ namespace UnityEngine.Rendering
 
         // Callers compare this text with enum names: it is the value's.
         public override string ToString() { return value == null ? "" : value.ToString(); }
-
-        public static implicit operator T(VolumeParameter<T> prop) { return prop.value; }
     }
 
     public class BoolParameter : VolumeParameter<bool>

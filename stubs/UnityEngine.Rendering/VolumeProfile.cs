@@ -8,11 +8,6 @@ namespace UnityEngine.Rendering
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
 
-        public T Add<T>(bool overrides = false) where T : VolumeComponent
-        {
-            return (T)Add(typeof(T), overrides);
-        }
-
         public VolumeComponent Add(Type type, bool overrides = false)
         {
             if (Has(type))
@@ -24,15 +19,11 @@ namespace UnityEngine.Rendering
             return component;
         }
 
-        public void Remove<T>() where T : VolumeComponent { Remove(typeof(T)); }
-
         public void Remove(Type type)
         {
             int index = components.FindIndex(c => c.GetType() == type);
             if (index >= 0) components.RemoveAt(index);
         }
-
-        public bool Has<T>() where T : VolumeComponent { return Has(typeof(T)); }
 
         public bool Has(Type type) { return components.Exists(c => c.GetType() == type); }
 
