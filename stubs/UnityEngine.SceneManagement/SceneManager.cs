@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
         internal SceneData data;
 
         public string name { get { return data?.name; } }
-        public bool isLoaded { get { return data != null && data.loaded; } }
-        public bool IsValid() { return data != null; }
 
         public GameObject[] GetRootGameObjects()
         {
