@@ -11,10 +11,7 @@ namespace UnityEngine.UI
         public TextAnchor childAlignment { get; set; }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing { get; set; }
-    }
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
@@ -23,7 +20,6 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-        public Vector2 spacing { get; set; }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -31,7 +27,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
 
-        public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
     }
 
@@ -40,10 +35,5 @@ namespace UnityEngine.UI
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content { get; set; }
-        public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1f;
-    }
+    public class ScrollRect : UIBehaviour { }
 }

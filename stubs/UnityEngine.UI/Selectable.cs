@@ -170,7 +170,6 @@ namespace UnityEngine.UI
 
         public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get { return m_Value; } set { Set(value, true); } }
 
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
