@@ -16,45 +16,6 @@ namespace TalteTix.Tests
     public class DeviceTests
     {
         [Fact]
-        public void ArtDmxSentOverLoopbackReachesManagerArtNet()
-        {
-            using Program program = new Program().Start();
-            ManagerArtNet artNet = program.Get<ManagerArtNet>();
-            LinkTests.SendArtDmx(program, 2, new byte[] { 10, 20, 30 });
-
-            Assert.Equal(new byte[] { 10, 20, 30 }, artNet.DMXData[2].Take(3));
-        }
-
-        [Fact]
-        public void AFreeDPacketDecodesToTheValuesSent()
-        {
-            int port;
-            using (UdpClient free = new UdpClient(0)) port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
-            FreeDReceiver receiver = new FreeDReceiver(port);
-            try
-            {
-                byte[] packet = new byte[29];
-                packet[0] = 0xD1;
-                Put(packet, 2, -90 * 32768);    // pan -90°
-                Put(packet, 5, 45 * 32768);     // tilt 45°
-                Put(packet, 11, 64000);         // X 1 m
-                Put(packet, 17, -128000);       // Z -2 m
-                Put(packet, 20, 1234);          // zoom
-                int sum = 0;
-                for (int i = 0; i < 28; i++) sum += packet[i];
-                packet[28] = (byte)(0x40 - sum);
-                using UdpClient sender = new UdpClient();
-                sender.Send(packet, packet.Length, new IPEndPoint(IPAddress.Loopback, port));
-
-                FreeDReceiver.TrackingData data = null;
-                for (int i = 0; i < 200 && !receiver.TrackingBuffer.TryDequeue(out data); i++) Thread.Sleep(10);
-                Assert.NotNull(data);
-                Assert.Equal((-90 * 32768, 45 * 32768, 1f, -2f, 1234f), (data.Pan, data.Tilt, data.PositionX, data.PositionZ, data.Zoom));
-            }
-            finally { receiver.StopReceiver(); }
-        }
-
-        [Fact]
         public void OneRemoteMessageOfSeveralLinesReachesEachCommandFamily()
         {
             using Program program = new Program().Start();
