@@ -10,7 +10,6 @@ namespace UnityEngine
     [Serializable]
     public partial struct Keyframe
     {
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
@@ -36,7 +35,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys { get { return list.ToArray(); } set { list = value.OrderBy(k => k.time).ToList(); } }
-        public int length { get { return list.Count; } }
         public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
         public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
 
@@ -50,14 +48,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            if (list.Any(k => k.time == key.time)) return -1;
-            list.Add(key);
-            list = list.OrderBy(k => k.time).ToList();
-            return list.IndexOf(key);
-        }
         public void SmoothTangents(int index, float weight)
         {
             if (index < 0 || index >= list.Count) return;
@@ -117,9 +107,7 @@ namespace UnityEngine
         public string name { get; set; }
         public bool enabled { get; set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
-        public float length { get { return clip != null ? clip.length : 0f; } }
     }
 
     public partial class Animation : Behaviour, IEnumerable
@@ -147,11 +135,8 @@ namespace UnityEngine
             s.enabled = true; s.time = 0f;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (var s in states) s.time = 0f; }
-        public bool IsPlaying(string name) { return this[name]?.enabled == true; }
         public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
     }
 
@@ -167,7 +152,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public void CrossFade(string stateName, float normalizedTransitionDuration) { state = stateName; }
-        public void Play(string stateName) { state = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { stateName = state }; }
     }
 }

@@ -13,9 +13,6 @@ namespace UnityEngine
         public static string dataPath { get { return Path.Combine(Home, ".local", "share", companyName, productName, productName + "_Data"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string persistentDataPath { get { return Path.Combine(Home, ".config", "unity3d", companyName, productName); } }
-        public static string temporaryCachePath { get { return Path.Combine(Home, ".cache", companyName, productName); } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
@@ -25,14 +22,11 @@ namespace UnityEngine
         internal static void Reset() { targetFrameRate = -1; runInBackground = false; }
     }
 
-    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16, OSXPlayer = 1, OSXEditor = 0 }
-
     public static partial class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         internal static void Reset() { width = 1920; height = 1080; fullScreen = true; }
     }
 

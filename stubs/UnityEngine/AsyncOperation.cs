@@ -8,17 +8,7 @@ namespace UnityEngine
         Action<AsyncOperation> completedHandlers;
         public bool isDone { get; private set; }
         public float progress { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else completedHandlers += value; }
-            remove { completedHandlers -= value; }
-        }
-
-        // Host-facing: used by the stand-ins that run the operation.
-        public void SetProgress(float value) { progress = value; }
         public void Complete()
         {
             if (isDone) return;

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal float waitUntil;
@@ -32,22 +31,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-    public partial class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float end = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (end < 0f) end = Time.unscaledTime + waitTime;
-                if (Time.unscaledTime < end) return true;
-                end = -1f;
-                return false;
-            }
-        }
     }
     public sealed partial class WaitUntil : CustomYieldInstruction
     {
@@ -132,8 +115,6 @@ namespace UnityEngine
         }
 
         internal static void Stop(MonoBehaviour owner, Coroutine c) { if (c != null && c.owner == owner) Finish(c); }
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine) { foreach (var c in running.ToArray()) if (c.owner == owner && c.routine == routine) Finish(c); }
-        internal static void Stop(MonoBehaviour owner, string name) { foreach (var c in running.ToArray()) if (c.owner == owner && c.methodName == name) Finish(c); }
         internal static void StopAll(MonoBehaviour owner) { foreach (var c in running.ToArray()) if (c.owner == owner) Finish(c); }
     }
 }

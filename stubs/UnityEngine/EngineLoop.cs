@@ -1,7 +1,5 @@
 // Part of the UnityEngine stand-in (host-facing): the player loop. RunFrame runs one frame; Shutdown quits as Unity does; Reset forgets everything.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for Unity's legacy UnityEngine.Input and KeyCode: reports nothing unless the host presses keys or buttons (Press, PressMouseButton, SetMousePosition, Scroll).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,12 +34,9 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool anyKey { get { return held.Count > 0; } }
         public static Vector3 mousePosition { get { return mouse; } }
-        public static Vector2 mouseScrollDelta { get { return scroll; } }
 
         public static float GetAxis(string axisName)
         {

@@ -12,25 +12,6 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         static bool Serialized(FieldInfo f) { return (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly; }
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            return ToNode(obj).ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint, TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver() });
-        }
-        static JsonNode ToNode(object v)
-        {
-            if (v == null) return null;
-            var t = v.GetType();
-            if (v is string || t.IsPrimitive || v is decimal) return JsonValue.Create(v);
-            if (t.IsEnum) return JsonValue.Create(Convert.ToInt32(v));
-            if (v is System.Collections.IList list) { var a = new JsonArray(); foreach (var e in list) a.Add(ToNode(e)); return a; }
-            if (v is Object o) return new JsonObject { ["instanceID"] = o.GetInstanceID() };
-            var n = new JsonObject();
-            foreach (var f in t.GetFields(Fields).Where(Serialized)) n[f.Name] = ToNode(f.GetValue(v));
-            return n;
-        }
-
         public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
         public static object FromJson(string json, Type type)
         {

@@ -4,9 +4,6 @@ namespace UnityEngine
     public partial class RectOffset
     {
         public RectOffset() { }
-        public int left { get; set; }
         public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
     }
 }

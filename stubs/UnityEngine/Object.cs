@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Object: names, instance ids, destroy, instantiate, find, null-equality of destroyed objects.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -15,7 +14,6 @@ namespace UnityEngine
         public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return instanceId; }
         public override bool Equals(object other)
@@ -52,23 +50,16 @@ namespace UnityEngine
         }
         public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { World.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target is Component c ? c.gameObject : target as GameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
-        }
 
         // Instantiate
         public static Object Instantiate(Object original) { return World.Instantiate(original, null, false, null, null); }
         public static Object Instantiate(Object original, Transform parent) { return World.Instantiate(original, parent, false, null, null); }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return World.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return World.Instantiate(original, null, true, position, rotation); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return World.Instantiate(original, parent, true, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)World.Instantiate(original, null, false, null, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)World.Instantiate(original, parent, false, null, null); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)World.Instantiate(original, parent, worldPositionStays, null, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)World.Instantiate(original, null, true, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)World.Instantiate(original, parent, true, position, rotation); }
 
         // Find
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T), false); }
@@ -79,7 +70,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return World.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public static T FindFirstObjectByType<T>() where T : Object { return FindObjectOfType<T>(); }
     }
-
 
     [Flags]
     public enum HideFlags

@@ -1,7 +1,6 @@
 // Stand-in for Unity's colliders, Physics, RaycastHit and LayerMask: ray tests against collider bounds in world space, no simulation.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -53,7 +52,6 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
 
         public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
             var hits = new List<RaycastHit>();
@@ -65,14 +63,6 @@ namespace UnityEngine
             }
             return hits.ToArray();
         }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            var hits = RaycastAll(ray, maxDistance, layerMask);
-            hitInfo = hits.OrderBy(h => h.distance).FirstOrDefault();
-            return hits.Length > 0;
-        }
     }
 
     [Serializable]
@@ -83,11 +73,9 @@ namespace UnityEngine
         static LayerMask() { builtIn[0] = "Default"; builtIn[1] = "TransparentFX"; builtIn[2] = "Ignore Raycast"; builtIn[4] = "Water"; builtIn[5] = "UI"; ResetNames(); }
 
         int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
         public static int GetMask(params string[] layerNames)
         {

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.RectTransform and RectTransformUtility: UI rectangles computed from anchors, pivot and the parent's rect.
-using System;
 
 namespace UnityEngine
 {
@@ -7,8 +6,6 @@ namespace UnityEngine
     {
         Vector2 anchorMinValue = new Vector2(0.5f, 0.5f), anchorMaxValue = new Vector2(0.5f, 0.5f);
         Vector2 anchoredPos, sizeDeltaValue = new Vector2(100f, 100f), pivotValue = new Vector2(0.5f, 0.5f);
-
-        public enum Axis { Horizontal, Vertical }
 
         internal override void CopyValues(Transform t)
         {
@@ -81,14 +78,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var pr = ParentRect();
-            int i = (int)axis;
-            var sd = sizeDeltaValue;
-            sd[i] = size - (i == 0 ? pr.width : pr.height) * (anchorMaxValue[i] - anchorMinValue[i]);
-            sizeDeltaValue = sd;
-        }
         public void GetWorldCorners(Vector3[] corners)
         {
             var r = rect;

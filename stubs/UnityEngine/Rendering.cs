@@ -22,13 +22,11 @@ namespace UnityEngine
         public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); shader = source.shader; }
 
         public Shader shader { get; set; }
-        public int renderQueue { get { return queue >= 0 ? queue : 2000; } set { queue = value; } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string n, T fallback) { return props.TryGetValue(n, out var v) && v is T t ? t : fallback; }
 
-        public bool HasProperty(string n) { return props.ContainsKey(n); }
         public void SetFloat(string n, float v) { props[n] = v; }
         public float GetFloat(string n) { return props.TryGetValue(n, out var v) ? v is int i ? i : v is float f ? f : 0f : 0f; }
         public void SetInt(string n, int v) { props[n] = (float)v; }
@@ -46,11 +44,7 @@ namespace UnityEngine
 
         public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
         public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return tags.TryGetValue(tag, out var v) ? v : defaultValue; }
-        public void SetOverrideTag(string tag, string val) { tags[tag] = val; }
 
-        public void EnableKeyword(string k) { keywords.Add(k); }
-        public void DisableKeyword(string k) { keywords.Remove(k); }
-        public bool IsKeywordEnabled(string k) { return keywords.Contains(k); }
         public void CopyPropertiesFromMaterial(Material m)
         {
             props.Clear(); foreach (var p in m.props) props[p.Key] = p.Value;
@@ -154,10 +148,8 @@ namespace UnityEngine
     {
         Material[] shared = new Material[0];
         bool instanced;
-        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { if (shared.Length == 0) shared = new Material[1]; else shared = (Material[])shared.Clone(); shared[0] = value; instanced = false; } }
-        public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); instanced = false; } }
         public Material material
         {
             get { Instance(); return shared.Length > 0 ? shared[0] : null; }
@@ -171,15 +163,6 @@ namespace UnityEngine
             foreach (var m in shared) if (m != null) m.name = m.name.Replace("(Clone)", " (Instance)");
             instanced = true;
         }
-        public Bounds bounds
-        {
-            get
-            {
-                var mf = GetComponent<MeshFilter>();
-                var local = mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
-                return WorldBounds(transform, local);
-            }
-        }
         internal static Bounds WorldBounds(Transform t, Bounds local)
         {
             var min = local.min; var max = local.max;
@@ -192,10 +175,7 @@ namespace UnityEngine
 
     public partial class MeshRenderer : Renderer { }
 
-    public partial class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-    }
+    public partial class SkinnedMeshRenderer : Renderer { }
 
     public static partial class Graphics
     {
@@ -203,7 +183,6 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest) { Carry(source, dest); }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { Carry(source, dest); }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Carry(source, dest); }
-        public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { Carry(source, dest); }
         static void Carry(Texture source, RenderTexture dest)
         {
             if (dest == null) return;
@@ -213,22 +192,14 @@ namespace UnityEngine
 
     public partial class Camera : Behaviour
     {
-        public static Camera main
-        {
-            get { return World.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
-        }
-        public static Camera[] allCameras { get { return World.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray(); } }
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public int eventMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public int targetDisplay { get; set; }
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public bool usePhysicalProperties { get; set; }
         public Vector2 sensorSize { get; set; } = new Vector2(36f, 24f);
         public float focalLength { get; set; } = 50f;
@@ -271,22 +242,16 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
         public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowNearPlane { get; set; } = 0.2f;
     }
 
     public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }
     public enum LightShadows { None, Hard, Soft }
 
-    public partial class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
+    public partial class AudioListener : Behaviour { }
 
     [RequireComponent(typeof(RectTransform))]
     public partial class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder { get; set; }
         public int targetDisplay { get; set; }
         public Camera worldCamera { get; set; }
@@ -302,13 +267,10 @@ namespace UnityEngine
         public static void ForceUpdateCanvases() { }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public partial class Texture2D : Texture
@@ -54,7 +53,6 @@ namespace UnityEngine
             Color32 c = color; int i = (y * width + x) * 4;
             data[i] = c.r; data[i + 1] = c.g; data[i + 2] = c.b; data[i + 3] = c.a;
         }
-        public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             var r = new Color[blockWidth * blockHeight];
@@ -77,12 +75,6 @@ namespace UnityEngine
             for (int i = 0; i < colors.Length && i * 4 < data.Length; i++) { data[i * 4] = colors[i].r; data[i * 4 + 1] = colors[i].g; data[i * 4 + 2] = colors[i].b; data[i * 4 + 3] = colors[i].a; }
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Reinitialize(int width, int height) { Allocate(width, height); return true; }
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; Allocate(width, height); return true; }
-        public bool Resize(int width, int height) { return Reinitialize(width, height); }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { return Reinitialize(width, height, format, hasMipMap); }
         public byte[] GetRawTextureData() { return (byte[])data.Clone(); }
         public void LoadRawTextureData(byte[] bytes) { Array.Copy(bytes, data, Math.Min(bytes.Length, data.Length)); }
 
@@ -106,7 +98,6 @@ namespace UnityEngine
         }
         public byte[] EncodeToPNG() { return ImageConversion.EncodeToPNG(this); }
         public byte[] EncodeToJPG() { return ImageConversion.EncodeToJPG(this, 75); }
-        public byte[] EncodeToJPG(int quality) { return ImageConversion.EncodeToJPG(this, quality); }
 
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
@@ -132,15 +123,12 @@ namespace UnityEngine
 
     public static partial class ImageConversion
     {
-        public static bool LoadImage(Texture2D tex, byte[] data) { return tex.LoadImage(data); }
-        public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable) { return tex.LoadImage(data); }
         public static byte[] EncodeToPNG(Texture2D tex)
         {
             using var ms = new MemoryStream();
             new StbImageWriteSharp.ImageWriter().WritePng(tex.TopDown(), tex.width, tex.height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
             return ms.ToArray();
         }
-        public static byte[] EncodeToJPG(Texture2D tex) { return EncodeToJPG(tex, 75); }
         public static byte[] EncodeToJPG(Texture2D tex, int quality)
         {
             using var ms = new MemoryStream();
@@ -169,7 +157,6 @@ namespace UnityEngine
 
         public bool Create() { created = true; return true; }
         public void Release() { created = false; pixels = null; }
-        public bool IsCreated() { return created; }
 
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
@@ -193,22 +180,17 @@ namespace UnityEngine
             for (int i = 0; i < 6; i++) faces[i] = new Color[width * width];
         }
         public void SetPixels(Color[] colors, CubemapFace face) { faces[(int)face] = (Color[])colors.Clone(); }
-        public Color[] GetPixels(CubemapFace face) { return (Color[])faces[(int)face].Clone(); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
     }
 
     public partial struct WebCamDevice
     {
         public string name { get; internal set; }
-        public bool isFrontFacing { get; internal set; }
     }
 
     public partial class WebCamTexture : Texture
     {
         public WebCamTexture() { }
-        public WebCamTexture(string deviceName) { this.deviceName = deviceName; }
-        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { this.deviceName = deviceName; this.requestedWidth = requestedWidth; this.requestedHeight = requestedHeight; }
         public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
         public string deviceName { get; set; }
         public int requestedWidth { get; set; }
@@ -216,7 +198,6 @@ namespace UnityEngine
         public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { Debug.LogWarning("WebCamTexture: no camera device '" + deviceName + "'"); }
-        public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; }
     }
 
@@ -235,6 +216,5 @@ namespace UnityEngine
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, R8 = 63 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25, BGRA10101010_XR = 26, BGR101010_XR = 27, R16 = 28 }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum CubemapFace { Unknown = -1, PositiveX, NegativeX, PositiveY, NegativeY, PositiveZ, NegativeZ }
 }

@@ -60,7 +60,6 @@ namespace UnityEngine
             var v = localRot * Vector3.Scale(localScl, p) + localPosition;
             return parentTransform == null ? v : parentTransform.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (parentTransform != null) p = parentTransform.InverseTransformPoint(p);
@@ -68,12 +67,10 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
         public void Rotate(float x, float y, float z) { localRotation = localRot * Quaternion.Euler(x, y, z); }
         public void Rotate(Vector3 axis, float angle) { localRotation = localRot * Quaternion.AngleAxis(angle, axis); }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
@@ -111,7 +108,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Clamp(index, 0, list.Count), this);
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
         public Transform Find(string path)
         {

@@ -34,7 +34,6 @@ namespace UnityEngine
             methods[(type, name)] = m;
             return m;
         }
-        internal static bool Has(object target, string name) { return Method(target.GetType(), name) != null; }
         internal static void Call(object target, string name)
         {
             var m = Method(target.GetType(), name);
