@@ -1,5 +1,4 @@
 // Stand-in for HDRP's (UnityEngine.Rendering.HighDefinition) volume parameter types: quality levels and wind.
-using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering.HighDefinition
 {

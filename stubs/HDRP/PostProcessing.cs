@@ -1,5 +1,4 @@
 // Stand-in for HDRP's post-processing volume overrides (Bloom, Exposure, Tonemapping...): they keep their parameters.
-using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering.HighDefinition
 {

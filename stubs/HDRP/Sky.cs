@@ -1,5 +1,4 @@
 // Stand-in for HDRP's sky and cloud volume overrides (HDRI, gradient, physically based sky, clouds): they keep their parameters.
-using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering.HighDefinition
 {
