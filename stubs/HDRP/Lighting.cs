@@ -1,5 +1,4 @@
 // Stand-in for HDRP's lighting, shadow, fog and ray-tracing volume overrides: they keep their parameters.
-
 namespace UnityEngine.Rendering.HighDefinition
 {
     public enum FogColorMode { ConstantColor, SkyColor }

@@ -1,5 +1,4 @@
 // Stand-in for HDRP's (UnityEngine.Rendering.HighDefinition) volume parameter types: quality levels and wind.
-
 namespace UnityEngine.Rendering.HighDefinition
 {
     // A quality level (Low, Medium, High) or Custom, when the override's own values apply.

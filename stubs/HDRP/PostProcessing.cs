@@ -1,5 +1,4 @@
 // Stand-in for HDRP's post-processing volume overrides (Bloom, Exposure, Tonemapping...): they keep their parameters.
-
 namespace UnityEngine.Rendering.HighDefinition
 {
     public enum TonemappingMode { None, Neutral, ACES, Custom, External }

@@ -1,5 +1,4 @@
 // Stand-in for HDRP's sky and cloud volume overrides (HDRI, gradient, physically based sky, clouds): they keep their parameters.
-
 namespace UnityEngine.Rendering.HighDefinition
 {
     public enum SkyIntensityMode { Exposure, Multiplier, Lux }

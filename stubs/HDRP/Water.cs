@@ -1,5 +1,4 @@
 // Stand-in for HDRP's water: the WaterRendering volume override and the WaterSurface scene component.
-
 namespace UnityEngine.Rendering.HighDefinition
 {
     public enum WaterSurfaceType { OceanSeaLake, River, Pool }
