@@ -20,7 +20,7 @@ namespace UnityEngine.InputSystem.Controls
     public class ButtonControl : InputControl<float>
     {
         internal bool pressed;
-        internal int pressFrame = -1, releaseFrame = -1;
+        internal int pressFrame = -1;
 
         public bool wasPressedThisFrame { get { return pressFrame == InputSimulation.frame; } }
         public override float ReadValue() { return pressed ? 1f : 0f; }
@@ -30,7 +30,7 @@ namespace UnityEngine.InputSystem.Controls
         {
             if (pressed == value) return;
             pressed = value;
-            if (value) pressFrame = InputSimulation.frame; else releaseFrame = InputSimulation.frame;
+            if (value) pressFrame = InputSimulation.frame;
         }
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine.InputSystem
         {
             internal InputAction m_Action;
             internal InputActionPhase m_Phase;
-            internal object m_Value;
 
             public InputAction action { get { return m_Action; } }
             public bool started { get { return m_Phase == InputActionPhase.Started; } }
@@ -143,7 +142,7 @@ namespace UnityEngine.InputSystem
         void Fire(InputActionPhase newPhase)
         {
             phase = newPhase;
-            var context = new CallbackContext { m_Action = this, m_Phase = newPhase, m_Value = value };
+            var context = new CallbackContext { m_Action = this, m_Phase = newPhase };
             var handler = newPhase == InputActionPhase.Started ? started : newPhase == InputActionPhase.Performed ? performed : canceled;
             Raise(handler, context);
             if (actionMap != null) actionMap.Raise(context);

@@ -107,7 +107,7 @@ namespace UnityEngine.InputSystem
         {
             foreach (var control in Keyboard.current.allControls.Concat(Mouse.current.allControls))
             {
-                if (control is ButtonControl b) { b.pressed = false; b.pressFrame = b.releaseFrame = -1; }
+                if (control is ButtonControl b) { b.pressed = false; b.pressFrame = -1; }
                 if (control is Vector2Control v) v.value = Vector2.zero;
             }
             lock (pending) pending.Clear();
