@@ -24,7 +24,6 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public BaseRaycaster module;
-        public int depth;
         public int sortingOrder;
         public Vector2 screenPosition;
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems core: UIBehaviour, EventSystem (current, selection, RaycastAll), BaseRaycaster and the handler dispatch.
+// Stand-in for Unity's UnityEngine.EventSystems core: UIBehaviour, EventSystem (current, selection), BaseRaycaster and the handler dispatch.
 using System;
 using System.Collections.Generic;
 using System.Linq;

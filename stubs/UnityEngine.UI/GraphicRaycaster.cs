@@ -13,13 +13,11 @@ namespace UnityEngine.UI
             var over = UserPointer.Over;
             if (over == null || !IsActive() || !over.transform.IsChildOf(transform)) return;
             var canvas = GetComponent<Canvas>();
-            int depth = 0;
-            for (var t = over.transform; t != null; t = t.parent) depth++;
             for (var t = over.transform; ; t = t.parent)
             {
                 resultAppendList.Add(new RaycastResult
                 {
-                    gameObject = t.gameObject, module = this, depth = --depth,
+                    gameObject = t.gameObject, module = this,
                     sortingOrder = canvas != null ? canvas.sortingOrder : 0, screenPosition = eventData.position
                 });
                 if (t == transform) break;

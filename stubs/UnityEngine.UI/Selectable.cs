@@ -164,7 +164,6 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
 
         float m_MinValue, m_MaxValue = 1f, m_Value;
-        bool m_WholeNumbers;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
@@ -177,7 +176,6 @@ namespace UnityEngine.UI
         void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
