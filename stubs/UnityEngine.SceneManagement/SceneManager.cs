@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
     internal class SceneData
     {
         public string name;
-        public bool loaded;
         public readonly List<GameObject> roots = new List<GameObject>();
     }
 
@@ -42,7 +41,7 @@ namespace UnityEngine.SceneManagement
                 hooked = true;
                 EngineLoop.Resetting += scenes.Clear;
             }
-            var data = new SceneData { name = name, loaded = true };
+            var data = new SceneData { name = name };
             scenes.Add(data);
             return new Scene { data = data };
         }
@@ -52,7 +51,6 @@ namespace UnityEngine.SceneManagement
             if (scene.data == null) return;
             foreach (var root in scene.data.roots)
                 if (root != null) Object.Destroy(root);
-            scene.data.loaded = false;
             scenes.Remove(scene.data);
         }
     }
