@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AsyncOperation: yieldable in coroutines; other stand-ins finish it through Complete/SetProgress.
+// Stand-in for Unity's UnityEngine.AsyncOperation: yieldable in coroutines; other stand-ins finish it through Complete.
 using System;
 
 namespace UnityEngine

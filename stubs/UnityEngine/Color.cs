@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Color and UnityEngine.Color32: RGBA colours with public fields, HSV conversion.
+// Stand-in for Unity's UnityEngine.Color and UnityEngine.Color32: RGBA colours with public fields.
 using System;
 using System.Globalization;
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutines: Coroutine, YieldInstruction, WaitForSeconds(Realtime), WaitUntil, WaitWhile, WaitForEndOfFrame, CustomYieldInstruction.
+// Stand-in for Unity's coroutines: Coroutine, YieldInstruction, WaitForSeconds, WaitUntil, WaitWhile, WaitForEndOfFrame, CustomYieldInstruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal float waitUntil;
@@ -58,7 +57,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             running.Add(c);
             Step(c);

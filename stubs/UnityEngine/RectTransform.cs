@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.RectTransform and RectTransformUtility: UI rectangles computed from anchors, pivot and the parent's rect.
-
 namespace UnityEngine
 {
     public partial class RectTransform : Transform

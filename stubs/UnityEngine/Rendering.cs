@@ -14,9 +14,6 @@ namespace UnityEngine
     public partial class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        readonly HashSet<string> keywords = new HashSet<string>();
-        readonly Dictionary<string, string> tags = new Dictionary<string, string>();
-        int queue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); shader = source.shader; }
@@ -43,13 +40,11 @@ namespace UnityEngine
         public Vector2 GetTextureScale(string n) { return Get(n + "_ST.scale", Vector2.one); }
 
         public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return tags.TryGetValue(tag, out var v) ? v : defaultValue; }
+        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return defaultValue; }
 
         public void CopyPropertiesFromMaterial(Material m)
         {
             props.Clear(); foreach (var p in m.props) props[p.Key] = p.Value;
-            keywords.Clear(); foreach (var k in m.keywords) keywords.Add(k);
-            queue = m.queue;
         }
         protected internal override Object CloneAsset() { var m = new Material(this); return m; }
     }

@@ -140,7 +140,6 @@ namespace UnityEngine
     public partial class RenderTexture : Texture
     {
         static readonly List<RenderTexture> temporaries = new List<RenderTexture>();
-        bool created;
         // Pixels another stand-in put here (a video frame, a blit of a Texture2D); null while nothing was drawn.
         internal Texture2D pixels;
 
@@ -155,8 +154,8 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
 
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; pixels = null; }
+        public bool Create() { return true; }
+        public void Release() { pixels = null; }
 
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }

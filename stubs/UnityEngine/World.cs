@@ -77,8 +77,7 @@ namespace UnityEngine
         internal static Component AddComponent(GameObject go, Type type, bool lifecycle)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && go.GetComponent(t) == null) AddComponent(go, t, lifecycle);
+                if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0, lifecycle);
             if (type == typeof(Transform)) return go.transform;
             if (type == typeof(RectTransform))
             {
