@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         internal GameObject go;
         internal HashSet<string> leftEmpty;   // serialized references that the view leaves empty (= Type.member null)
+        internal bool wired;                   // the serialized references have been filled (once, before Awake)
         public GameObject gameObject { get { return go; } internal set { go = value; } }
         public Transform transform { get { return go?.transform; } }
         public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }

@@ -202,7 +202,8 @@ namespace UnityEngine
         // Stands in for the editor's wiring: fills null serialized references to engine and library widgets.
         internal static void Wire(Component c)
         {
-            if (c.GetType().Assembly == stubs) return;
+            if (c.wired || c.GetType().Assembly == stubs) return;
+            c.wired = true;
             foreach (var f in SerializedFields(c.GetType()))
             {
                 if (f.DeclaringType.Assembly == stubs || (c.leftEmpty != null && c.leftEmpty.Contains(f.Name))) continue;
