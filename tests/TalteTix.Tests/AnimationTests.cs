@@ -90,7 +90,7 @@ namespace TalteTix.Tests
 
             Assert.Empty(program.Get<ManagerAnimations>().Animations);
             Assert.Equal(history, program.Get<ManagerCommands>().CommandHistory.Count);
-            Assert.Equal("Command cancelled", program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>().text);
+            Assert.Equal("Command cancelled", program.Status);
         }
 
         [Fact]
@@ -237,7 +237,7 @@ namespace TalteTix.Tests
             animated.KeySize();
             program.Get<ManagerCommands>().ProcessCommandLine(line);
             program.Frames(2);
-            Assert.Equal(error, program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>().text);
+            Assert.Equal(error, program.Status);
             Assert.True(animated.Player.IsPaused);
             Assert.Equal(5f, animated.Player.CurrentTime);
         }

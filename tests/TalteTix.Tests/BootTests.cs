@@ -1,10 +1,8 @@
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using TalteTix;
-using TMPro;
 using Xunit;
 
 namespace TalteTix.Tests
@@ -57,8 +55,7 @@ namespace TalteTix.Tests
         public void TheRemoteAcknowledgesALineAndQueuesItForTheCommands()
         {
             using Program program = new Program().Start();
-            int port;
-            using (TcpListener free = new TcpListener(IPAddress.Loopback, 0)) { free.Start(); port = ((IPEndPoint)free.LocalEndpoint).Port; }
+            int port = DeviceTests.FreeTcpPort();
             program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
             using TcpClient client = new TcpClient("127.0.0.1", port);
             client.GetStream().Write(Encoding.UTF8.GetBytes("dolly: 1 play\n"));
@@ -66,8 +63,7 @@ namespace TalteTix.Tests
             client.GetStream().ReadExactly(reply);
             Assert.Equal("ack", Encoding.UTF8.GetString(reply));
 
-            TMP_InputField statusDisplay = program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>();
-            program.RunUntil(() => statusDisplay.text == "dolly: 1 play");
+            program.RunUntil(() => program.Status == "dolly: 1 play");
             Assert.True(program.Get<ManagerRemote>().Buffer.IsEmpty);
         }
     }

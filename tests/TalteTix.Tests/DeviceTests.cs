@@ -54,7 +54,6 @@ namespace TalteTix.Tests
             int port = FreeTcpPort();
             program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
             using TcpClient client = new TcpClient("127.0.0.1", port);
-            TMP_InputField status = program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>();
             foreach ((string line, string error) in new[] {
                 ("dolly: 0 jump", "DOLLY - failed to parse dolly action"),
                 ("mediaplayer: first play", "MEDIAPLAYER - Failed to parse media player index"),
@@ -64,8 +63,8 @@ namespace TalteTix.Tests
             {
                 Assert.Equal("ack", Send(client, line + "\n"));
                 // the server's thread shows what it queued, then the next frame runs it
-                SpinWait.SpinUntil(() => status.text.StartsWith("Enqueued: " + line), 2000);
-                program.RunUntil(() => status.text == error);
+                SpinWait.SpinUntil(() => program.Status.StartsWith("Enqueued: " + line), 2000);
+                program.RunUntil(() => program.Status == error);
             }
         }
 
@@ -244,7 +243,7 @@ namespace TalteTix.Tests
 
         static string Label(ParameterEditorHeader header) => header.transform.Find("label").GetComponent<TMP_Text>().text;
 
-        static int FreeTcpPort()
+        internal static int FreeTcpPort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

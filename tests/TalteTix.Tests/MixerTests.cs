@@ -176,7 +176,6 @@ namespace TalteTix.Tests
             commands.AddCommand(new ManagerCommands.AddMediaPlayer());
             commands.AddCommand(new ManagerCommands.AddMixer());
             DataMixer mixer = program.Get<ManagerMixers>().Mixers[0];
-            TMP_InputField status = program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMP_InputField>();
 
             foreach ((string line, string error) in new[] {
                 ("setpreview: 0 camera 0", "PREVIEW - Failed to parse source type"),
@@ -189,7 +188,7 @@ namespace TalteTix.Tests
             {
                 commands.ProcessCommandLine(line);
                 program.Frames(1);
-                Assert.Equal(error, status.text);
+                Assert.Equal(error, program.Status);
             }
             Assert.Equal((Guid.Empty, Guid.Empty), (mixer.GetPreviewSourceId(), mixer.GetProgramSourceId()));
             Assert.False(mixer.DoTransition);

@@ -18,8 +18,6 @@ namespace TalteTix.Tests
         const string Settings = "tabSettings/Content/ParameterEditorHeader(Clone)";
         const string Visibility = "tabVisibility/Content/ParameterEditorHeader(Clone)";
 
-        static string StatusMessage() => Person.Find("statusDisplay/textMessage").GetComponent<TMPro.TMP_InputField>().text;
-
         // What a library scene holds for an actor: the character named Actor<n>, its customiser, animator and controller.
         static GameObject Actor(string name)
         {
@@ -282,9 +280,9 @@ namespace TalteTix.Tests
             commands.ProcessCommandLine("dolly: 1 play");
             Assert.Equal(0f, cart.m_Speed);
             commands.ProcessCommandLine("dolly: one play");
-            Assert.Equal("DOLLY - Failed to parse dolly number", StatusMessage());
+            Assert.Equal("DOLLY - Failed to parse dolly number", program.Status);
             commands.ProcessCommandLine("dolly: 0 rewind");
-            Assert.Equal("DOLLY - failed to parse dolly action", StatusMessage());
+            Assert.Equal("DOLLY - failed to parse dolly action", program.Status);
             Assert.Equal(0f, cart.m_Speed);
         }
 
@@ -315,11 +313,11 @@ namespace TalteTix.Tests
             ManagerCommands commands = program.Get<ManagerCommands>();
 
             commands.ProcessCommandLine("actor: 3 Walk 0.5");
-            Assert.Equal("ANIMATION - Character not found with tag: Actor3", StatusMessage());
+            Assert.Equal("ANIMATION - Character not found with tag: Actor3", program.Status);
             commands.ProcessCommandLine("actor: 2 Walk");
-            Assert.Equal("ACTOR - Failed to parse transition duration", StatusMessage());
+            Assert.Equal("ACTOR - Failed to parse transition duration", program.Status);
             commands.ProcessCommandLine("actor: 2 Run 0.2 fast");
-            Assert.Equal("ACTOR - Failed to parse speed", StatusMessage());
+            Assert.Equal("ACTOR - Failed to parse speed", program.Status);
 
             Assert.True(actor.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Run"));
             Assert.Equal(1f, actor.GetComponent<Animator>().speed);

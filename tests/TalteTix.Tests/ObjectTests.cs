@@ -13,8 +13,6 @@ namespace TalteTix.Tests
 {
     public class ObjectTests
     {
-        static string Status(Program program) => program.Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMPro.TMP_InputField>().text;
-
         static T Add<T>(Program program, ManagerCommands.AddObject command) where T : DataObject
         {
             program.Get<ManagerCommands>().AddCommand(command);
@@ -82,7 +80,7 @@ namespace TalteTix.Tests
             program.Frames(3);
 
             Assert.Single(program.Get<ManagerObjectsVirtualCameras>().VirtualCameras);
-            Assert.Equal("Command cancelled", Status(program));
+            Assert.Equal("Command cancelled", program.Status);
         }
 
         [Fact]
@@ -137,12 +135,12 @@ namespace TalteTix.Tests
 
             commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshImported), model));
             Assert.Empty(program.Get<ManagerObjects>().GetDataObjects());
-            Assert.Equal("Command cancelled", Status(program));
+            Assert.Equal("Command cancelled", program.Status);
 
             program.Get<ManagerApplication>().DataApplication.ImportEnable = true;
             commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshImported), model));
             program.Frames(3);
-            Assert.StartsWith("An error occurred while loading your Model", Status(program));
+            Assert.StartsWith("An error occurred while loading your Model", program.Status);
             Assert.False(program.Get<ManagerObjects>().GetDataObjects().Single().Loaded);
         }
 
@@ -183,11 +181,11 @@ namespace TalteTix.Tests
             set.Initialize("Nowhere", null);
             commands.AddCommand(new ManagerCommands.AddAddressable(set));
             program.Frames(3);
-            Assert.StartsWith("Error while loading library", Status(program));
+            Assert.StartsWith("Error while loading library", program.Status);
             Assert.False(program.Get<ManagerAddressables>().IsLoading);
 
             commands.AddCommand(new ManagerCommands.AddAddressable(set));
-            Assert.Equal("Command cancelled", Status(program));
+            Assert.Equal("Command cancelled", program.Status);
             Assert.Single(program.Get<ManagerAddressables>().Addressables);
         }
 
@@ -239,7 +237,7 @@ namespace TalteTix.Tests
 
             Assert.Equal(sun, program.Get<ManagerObjects>().GetDataObjects().Single());
             Assert.NotEmpty(sun.GameObject.GetComponentsInChildren<Light>());
-            Assert.Equal("Command cancelled", Status(program));
+            Assert.Equal("Command cancelled", program.Status);
         }
 
         [Fact]

@@ -31,6 +31,9 @@ namespace TalteTix.Tests
 
         public T Get<T>() where T : Component => System.GetComponent<T>();
 
+        // The message on the main window's status display
+        public string Status => Get<ManagerUI>().MainWindow.StatusDisplay.GetComponentInChildren<TMPro.TMP_InputField>().text;
+
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++) EngineLoop.RunFrame();
