@@ -301,7 +301,7 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void AnAnimationSetToStartByItselfPlaysWhenItsProjectIsOpened()
+        public void AnAnimationSavedWithItsProjectReadsBackWithItsKeyFramesAndStartsByItself()
         {
             using Program program = new Program().Start();
             Animated animated = new Animated(program);
@@ -315,6 +315,7 @@ namespace TalteTix.Tests
             program.RunUntil(() => saved);
             program.Get<ManagerProject>().LoadProject(directory);
             program.RunUntil(() => program.Get<ManagerProject>().Initialized && program.Get<ManagerAnimations>().Animations.Count == 1 && program.Get<ManagerAnimations>().Animations[0].Loaded);
+            Assert.Equal(new[] { 0f, 5f }, program.Get<ManagerAnimations>().Animations[0].GetAnimatedProperty("size").KeyFrames.Select(k => k.GetTime()));
             AnimationPlayer player = program.Get<ManagerAnimations>().Animations[0].AnimationPlayers.Single();
             float time = player.CurrentTime;
             program.Frames(3);

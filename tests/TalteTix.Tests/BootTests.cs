@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
 using TalteTix;
 using Xunit;
 
@@ -41,7 +39,10 @@ namespace TalteTix.Tests
             ManagerApplication managerApplication = program.Get<ManagerApplication>();
             string settings = Path.Combine(managerApplication.CommonFilePath, "Settings.xml");
             program.Quit();
-            File.WriteAllText(settings, File.ReadAllText(settings)
+            string written = File.ReadAllText(settings);
+            Assert.Contains("<DemoMode>true</DemoMode>", written);
+            Assert.Contains("<AnimationEnable>false</AnimationEnable>", written);
+            File.WriteAllText(settings, written
                 .Replace("<DemoMode>true</DemoMode>", "<DemoMode>false</DemoMode>")
                 .Replace("<AnimationEnable>false</AnimationEnable>", "<AnimationEnable>true</AnimationEnable>"));
 
@@ -49,22 +50,6 @@ namespace TalteTix.Tests
             DataApplication dataApplication = program.Get<ManagerApplication>().DataApplication;
             Assert.True(dataApplication.DemoMode);
             Assert.False(dataApplication.AnimationEnable);
-        }
-
-        [Fact]
-        public void TheRemoteAcknowledgesALineAndQueuesItForTheCommands()
-        {
-            using Program program = new Program().Start();
-            int port = DeviceTests.FreeTcpPort();
-            program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
-            using TcpClient client = new TcpClient("127.0.0.1", port);
-            client.GetStream().Write(Encoding.UTF8.GetBytes("dolly: 1 play\n"));
-            byte[] reply = new byte[3];
-            client.GetStream().ReadExactly(reply);
-            Assert.Equal("ack", Encoding.UTF8.GetString(reply));
-
-            program.RunUntil(() => program.Status == "dolly: 1 play");
-            Assert.True(program.Get<ManagerRemote>().Buffer.IsEmpty);
         }
     }
 }

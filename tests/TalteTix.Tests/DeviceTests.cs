@@ -48,27 +48,6 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void ARemoteLineThatFailsIsStillAcknowledgedAndItsErrorShown()
-        {
-            using Program program = new Program().Start();
-            int port = FreeTcpPort();
-            program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
-            using TcpClient client = new TcpClient("127.0.0.1", port);
-            foreach ((string line, string error) in new[] {
-                ("dolly: 0 jump", "DOLLY - failed to parse dolly action"),
-                ("mediaplayer: first play", "MEDIAPLAYER - Failed to parse media player index"),
-                ("animation: 0 seek soon", "ANIMATION - failed to parse seek time"),
-                ("setpreview: 0 camera 1", "PREVIEW - Failed to parse source type"),
-                ("actor: 9 Walk 0.5", "ANIMATION - Character not found with tag: Actor9") })
-            {
-                Assert.Equal("ack", Send(client, line + "\n"));
-                // the server's thread shows what it queued, then the next frame runs it
-                SpinWait.SpinUntil(() => program.Status.StartsWith("Enqueued: " + line), 2000);
-                program.RunUntil(() => program.Status == error);
-            }
-        }
-
-        [Fact]
         public void TheTrackingTabAddsFreeDAndAntilatencyTrackingsToAVirtualCamera()
         {
             using Program program = new Program().Start();

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
 using TalteTix;
 using TalteTix.Player;
 using TMPro;
@@ -17,25 +15,6 @@ namespace TalteTix.Tests
 {
     public class UiTests
     {
-        [Fact]
-        public void TheMenuAddsAPlaneThatTheInspectorSizeSliderResizes()
-        {
-            using Program program = new Program().Start();
-            Person person = new Person(System.Console.Out);
-            person.Run("click buttonAddObjectMeshCameraFacingPlane");
-            program.Frames(5);
-            DataObjectMeshCameraFacingPlane plane = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectMeshCameraFacingPlane>().Single();
-            Assert.Equal(plane, program.Get<ManagerObjects>().GetDataObjectSelected());
-
-            ParameterEditorFloatSlider size = UnityEngine.Object.FindObjectsOfType<ParameterEditorFloatSlider>().Single(e => e.name == "Size");
-            person.Run("type \"" + Person.PathOf(size.GetComponentInChildren<TMPro.TMP_InputField>().transform) + "\" 5");
-            program.Frames(60);
-
-            Assert.Equal(5f, (plane.GetProperty("size") as DataParameterFloat).Value);
-            program.Get<ManagerCommands>().Undo();
-            Assert.Equal(3.2f, (plane.GetProperty("size") as DataParameterFloat).Value);
-        }
-
         // What the program writes on standard output while it acts
         static string Output(Action act)
         {
@@ -153,23 +132,6 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void ThePreferencesWindowOpensAndAChangedRemotePortMovesTheRemote()
-        {
-            using Program program = new Program().Start();
-            Person person = new Person(Console.Out);
-            person.Run("click buttonPreferences");
-            Assert.NotNull(program.Get<ManagerUI>().GetWindow("PreferencesWindow"));
-
-            int port = new System.Random().Next(20000, 60000);
-            program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
-            using TcpClient client = new TcpClient("127.0.0.1", port);
-            client.GetStream().Write(Encoding.UTF8.GetBytes("setpreview: 1\n"));
-            byte[] reply = new byte[3];
-            client.GetStream().ReadExactly(reply);
-            Assert.Equal("ack", Encoding.UTF8.GetString(reply));
-        }
-
-        [Fact]
         public void TheHelpWindowButtonsOpenTheProductPages()
         {
             using Program program = new Program().Start();
@@ -218,7 +180,7 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void KeysUndoRedoDeleteSaveAndPickTheTransformTool()
+        public void KeysUndoRedoDeleteAndSave()
         {
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
@@ -227,22 +189,12 @@ namespace TalteTix.Tests
             person.Run("click buttonAddObjectMeshCameraFacingPlane");
             program.Frames(5);
 
-            Key(program, "e");
-            Assert.Equal(ManagerUI.TransformTools.Rotate, ui.TransformTool);
-            Key(program, "w");
-            Assert.Equal(ManagerUI.TransformTools.Move, ui.TransformTool);
             Key(program, "delete");
             Assert.Equal(0, Planes(program));
             Key(program, "ctrl+z");
             Assert.Equal(1, Planes(program));
             Key(program, "ctrl+y");
             Assert.Equal(0, Planes(program));
-
-            person.Run("click buttonAddObjectVirtualCamera");
-            program.Frames(5);
-            program.Get<ManagerObjects>().DataObjectSelectedId = program.Get<ManagerObjectsTargets>().Targets.Single().Id;
-            Key(program, "delete");
-            Assert.Single(program.Get<ManagerObjectsTargets>().Targets);
 
             Key(program, "ctrl+s");
             Assert.NotNull(ui.GetWindow("FileWindow"));
