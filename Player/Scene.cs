@@ -46,6 +46,13 @@ namespace TalteTix.Player
             antilatency.AddComponent<Antilatency.SDK.DeviceNetwork>();
             antilatency.AddComponent<Antilatency.SDK.AltEnvironment>();
 
+            // The data charts (F3-F6): their managers, with the chart templates that they copy under the objects "Bar" and "Pie"
+            GameObject charts = new GameObject("Charts");
+            charts.SetActive(false);
+            charts.AddComponent<ChartManager>().barcharts = Resources.Load<GameObject>("Charts/ChartBarMesh");
+            charts.AddComponent<ChartManagerPie>().Piecharts = Resources.Load<GameObject>("Charts/ChartPieMesh");
+            charts.SetActive(true);
+
             GameObject system = new GameObject("System");
             system.SetActive(false);
             system.AddComponent<ManagerApplication>();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -199,31 +200,58 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void F4BuildsTheBarChartUnderBarFacingMixerOneAndF6HidesIt()
+        public void F4AndF3BuildTheChartsFromTheirFilesUnderTheGroupsRenamedBarAndPieF5UpdatesThemF6HidesTheBars()
         {
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddMixer());
-            // the demo's scene: its chart manager, the chart it copies and the object "Bar" that holds the copy
-            GameObject chartBarMesh = new GameObject("ChartBarMesh");
-            chartBarMesh.AddComponent<ChartAndGraph.WorldSpaceBarChart>();
-            chartBarMesh.AddComponent<XMLReader>();
-            new GameObject("ChartManager").AddComponent<ChartManager>().barcharts = chartBarMesh;
-            GameObject bar = new GameObject("Bar");
-            bar.transform.position = new Vector3(3, 1, 0);
-            program.Frames(2);
+            string workingDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(program.Home);
+            try
+            {
+                // file:///c:/TalteTixCharts/<name> is the file named c:\TalteTixCharts\<name> in the working directory here
+                void Data(string bar, string pie)
+                {
+                    File.WriteAllText("c:\\TalteTixCharts\\TalteTixBarChartData.xml", "<Chart><Value category=\"Sales\" group=\"2024\">" + bar + "</Value></Chart>");
+                    File.WriteAllText("c:\\TalteTixCharts\\TalteTixPieChartData.xml", "<Chart><Value category=\"North\">" + pie + "</Value></Chart>");
+                }
+                Data("20", "40");
+                person.Run("click buttonInspectorWindow");
+                foreach (string name in new[] { "Bar", "Pie" })
+                {
+                    person.Run("click buttonAddObjectGroup");
+                    program.Frames(5);
+                    person.Run("type ParameterEditorInputField(Clone)/inputField " + name);
+                }
+                person.Run("key f3");
+                program.Frames(2);
+                Assert.Empty(Person.Find("Pie").GetComponentsInChildren<ChartAndGraph.WorldSpacePieChart>());
 
-            person.Run("key f4");
-            program.Frames(2);
+                person.Run("click buttonMixersWindow");
+                person.Run("click buttonAddMixer");
+                program.Frames(5);
+                person.Run("key f4");
+                program.Frames(2);
+                person.Run("key f3");
+                program.Frames(2);
 
-            GameObject chart = Person.Find("Bar/ChartBarMesh(Clone)(Clone)");
-            Assert.Equal(new Vector3(3, -1, 0), chart.transform.position);
-            Assert.Equal("Camera Mixer Mixer 1", chart.GetComponent<ChartAndGraph.WorldSpaceBarChart>().TextCamera.name);
-            Assert.Null(GameObject.Find("ChartBarMesh(Clone)"));
-            Assert.Equal("file:///c:/TalteTixCharts/TalteTixBarChartData.xml", chart.GetComponent<XMLReader>().xmlFilePath);
-            person.Run("key f6");
-            program.Frames(1);
-            Assert.False(chart.activeSelf);
+                GameObject bars = Person.Find("Bar/ChartBarMesh(Clone)(Clone)");
+                Assert.Equal("Camera Mixer Mixer 1", bars.GetComponent<ChartAndGraph.WorldSpaceBarChart>().TextCamera.name);
+                Assert.Null(GameObject.Find("ChartBarMesh(Clone)"));
+                Assert.Equal("20", Person.Find("Bar/ChartBarMesh(Clone)(Clone)/Sales 2024").GetComponent<TMP_Text>().text);
+                Assert.Equal("40", Person.Find("Pie/ChartPieMesh(Clone)(Clone)/North").GetComponent<TMP_Text>().text);
+
+                Data("35", "65");
+                person.Run("key f5");
+                program.Frames(2);
+                Assert.Equal("35", Person.Find("Bar/ChartBarMesh(Clone)(Clone)/Sales 2024").GetComponent<TMP_Text>().text);
+                Assert.Equal("65", Person.Find("Pie/ChartPieMesh(Clone)(Clone)/North").GetComponent<TMP_Text>().text);
+
+                person.Run("key f6");
+                program.Frames(1);
+                Assert.False(bars.activeSelf);
+                Assert.True(Person.Find("Pie/ChartPieMesh(Clone)(Clone)").activeSelf);
+            }
+            finally { Directory.SetCurrentDirectory(workingDirectory); }
         }
 
         static (DataObjectVirtualCamera, int) AddVirtualCameraTrackedByFreeD(Program program, Person person)

@@ -226,7 +226,10 @@ namespace TalteTix
 		    }
 	    }
 
-		public virtual void SetObjectSetting(DataParameter setting) {}
+		public virtual void SetObjectSetting(DataParameter setting)
+		{
+			if (setting?.Name == "name" && GameObject != null) GameObject.name = (setting as DataParameterString).Value;
+		}
 
         public virtual void SetSettingsFromObject() {}
 
