@@ -1,7 +1,11 @@
 // The stand-in for the person at the machine: one command a line, read from standard input.
 //   click <path>         a pointer click on the active object whose hierarchy path ends with <path>
+//                        (<path>#<n>: the n-th such object in hierarchy order, for any command that takes a path)
 //   type <path> <text>   text typed into an input field and submitted; a slider, toggle or dropdown set
+//   drag <path> <dx> <dy>  the pointer put down on the object, moved by dx, dy pixels over a few frames, let go
+//   scroll <path> <delta>  the pointer over the object, the mouse wheel turned by delta
 //   key <keys>           keys pressed for one frame, e.g. "key ctrl+s"
+//   midi <channel> <cc> <value>  a control change (value 0-127) sent by the MIDI endpoint
 //   choose <file>...     the answer of the next file or folder dialog
 //   show [path]          the active hierarchy under <path>, with each widget's text, value or state
 //   wait <frames>        lets frames run before the next command
@@ -21,12 +25,20 @@ namespace TalteTix.Player
 {
     public class Person
     {
+        const int DragFrames = 5;
+
         readonly TextWriter output;
+        // What a hand does over the next frames, one step a frame (a drag)
+        readonly Queue<Action> steps = new Queue<Action>();
         public int FramesToWait { get; private set; }
 
         public Person(TextWriter output) { this.output = output; }
 
-        public void FrameRan() { if (FramesToWait > 0) FramesToWait--; }
+        public void FrameRan()
+        {
+            if (steps.Count > 0) steps.Dequeue()();
+            if (FramesToWait > 0) FramesToWait--;
+        }
 
         public void Run(string line)
         {
@@ -39,7 +51,13 @@ namespace TalteTix.Player
                 {
                     case "click": UserPointer.Click(Find(rest(1))); break;
                     case "type": Type(Find(words[1]), rest(2)); break;
+                    case "drag": Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3]))); break;
+                    case "scroll":
+                        UserPointer.Hover(Find(words[1]));
+                        InputSimulation.ScrollMouse(new Vector2(0, Number(words[2])));
+                        break;
                     case "key": InputSimulation.PressKeys(rest(1)); break;
+                    case "midi": MidiJack.MidiDriver.Instance.ReceiveControlChange((MidiJack.MidiChannel)(int.Parse(words[1]) - 1), int.Parse(words[2]), int.Parse(words[3])); break;
                     case "choose": SFB.StandaloneFileBrowser.Answer(words.Skip(1).ToArray()); break;
                     case "show": Show(words.Count > 1 ? new[] { Find(rest(1)).transform } : Roots(), 0); break;
                     case "wait": FramesToWait = int.Parse(words[1]); break;
@@ -72,13 +90,31 @@ namespace TalteTix.Player
 
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
+        // The active objects in hierarchy order
+        static IEnumerable<Transform> InOrder(IEnumerable<Transform> transforms) =>
+            transforms.Where(t => t.gameObject.activeInHierarchy).SelectMany(t => InOrder(Enumerable.Range(0, t.childCount).Select(t.GetChild)).Prepend(t));
+
         public static GameObject Find(string path)
         {
-            Transform found = UnityEngine.Object.FindObjectsOfType<Transform>()
-                .Where(t => { string p = PathOf(t); return p == path || p.EndsWith("/" + path); })
-                .OrderBy(t => PathOf(t).Length).FirstOrDefault();
+            int hash = path.LastIndexOf('#');
+            int n = hash > 0 && int.TryParse(path.Substring(hash + 1), out int nth) && nth > 0 ? nth : 0;
+            string end = n > 0 ? path.Substring(0, hash) : path;
+            bool matches(Transform t) { string p = PathOf(t); return p == end || p.EndsWith("/" + end); }
+            Transform found = n > 0 ? InOrder(Roots()).Where(matches).ElementAtOrDefault(n - 1)
+                : UnityEngine.Object.FindObjectsOfType<Transform>().Where(matches).OrderBy(t => PathOf(t).Length).FirstOrDefault();
             if (found == null) throw new ArgumentException("nothing matches '" + path + "'");
             return found.gameObject;
+        }
+
+        static float Number(string word) => float.Parse(word, System.Globalization.CultureInfo.InvariantCulture);
+
+        // Down on the target now, then a move a frame, then let go; the next command waits for the frame after
+        void Drag(GameObject target, Vector2 delta)
+        {
+            UserPointer.Hold(target);
+            for (int i = 0; i < DragFrames; i++) steps.Enqueue(() => UserPointer.MoveBy(delta / DragFrames));
+            steps.Enqueue(UserPointer.LetGo);
+            FramesToWait = steps.Count + 1;
         }
 
         static void Type(GameObject target, string text)

@@ -1,5 +1,6 @@
 // Part of the Input System stand-in (host-facing): presses keys and mouse buttons, moves and scrolls the mouse. What is
-// pressed goes down at the start of the next frame and up at the start of the frame after; enabled actions follow.
+// pressed goes down at the start of the next frame and up at the start of the frame after (a held mouse button: once it
+// is let go); enabled actions follow.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace UnityEngine.InputSystem
         internal static readonly List<InputAction> actions = new List<InputAction>();
         static readonly Queue<List<ButtonControl>> pending = new Queue<List<ButtonControl>>();
         static readonly List<ButtonControl> held = new List<ButtonControl>();
+        static readonly List<ButtonControl> holding = new List<ButtonControl>();
         static Vector2 pendingDelta, pendingScroll;
 
         static InputSimulation()
@@ -36,6 +38,13 @@ namespace UnityEngine.InputSystem
 
         // "left", "right" or "middle".
         public static void PressMouse(string button) { PressKeys(button.ToLowerInvariant() + "Button"); }
+
+        // "left", "right" or "middle": down from the next frame on, until it is let go (down false).
+        public static void HoldMouse(string button, bool down)
+        {
+            var control = Parse(button.ToLowerInvariant() + "Button");
+            lock (pending) { if (down) holding.Add(control); else holding.Remove(control); }
+        }
 
         public static void MoveMouse(Vector2 delta)
         {
@@ -82,7 +91,7 @@ namespace UnityEngine.InputSystem
             frame++;
             if (held.Count > 0)
             {
-                foreach (var control in held) control.Set(false);
+                foreach (var control in held) if (!holding.Contains(control)) control.Set(false);
                 held.Clear();
                 Keyboard.current.SyncModifiers();
                 UpdateActions();
@@ -91,6 +100,7 @@ namespace UnityEngine.InputSystem
             lock (pending)
             {
                 if (pending.Count > 0) held.AddRange(pending.Dequeue());
+                held.AddRange(holding);
                 mouse.delta.value = pendingDelta;
                 mouse.scroll.value = pendingScroll;
                 pendingDelta = pendingScroll = Vector2.zero;
@@ -112,6 +122,7 @@ namespace UnityEngine.InputSystem
             }
             lock (pending) pending.Clear();
             held.Clear();
+            holding.Clear();
             foreach (var action in actions.ToArray()) action.Disable();
             pendingDelta = pendingScroll = Vector2.zero;
         }

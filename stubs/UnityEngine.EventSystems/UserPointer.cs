@@ -1,5 +1,6 @@
 // Part of the UnityEngine.EventSystems stand-in (host-facing): the user's pointer. Hover, Click, Drag and Select raise the
-// pointer and selection events on the target's handlers, bubbling up the hierarchy as Unity's input module does.
+// pointer and selection events on the target's handlers, bubbling up the hierarchy as Unity's input module does; Hold,
+// MoveBy and LetGo make a drag that lasts several frames, with the Input System's left button held meanwhile.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.InputSystem;
@@ -10,7 +11,11 @@ namespace UnityEngine.EventSystems
     {
         static readonly List<GameObject> hovered = new List<GameObject>();
 
-        static UserPointer() { EngineLoop.Resetting += () => hovered.Clear(); }
+        // The drag being made: its event data, the object the button went down on, the object that takes the drag once it began
+        static PointerEventData holding;
+        static GameObject held, dragged;
+
+        static UserPointer() { EngineLoop.Resetting += () => { hovered.Clear(); holding = null; held = dragged = null; }; }
 
         // The object the pointer is over, null when it is over none.
         public static GameObject Over { get { return hovered.Count > 0 && hovered[0] != null && hovered[0].activeInHierarchy ? hovered[0] : null; } }
@@ -51,6 +56,39 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute<IDragHandler>(dragged, h => h.OnDrag(data));
             foreach (var g in hovered.ToArray()) ExecuteEvents.Execute<IPointerMoveHandler>(g, h => h.OnPointerMove(data));
             ExecuteEvents.Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(data));
+        }
+
+        // The left button put down on the target and kept down.
+        public static void Hold(GameObject target)
+        {
+            holding = Press(target);
+            held = target;
+            InputSimulation.HoldMouse("left", true);
+        }
+
+        // The held pointer moved by delta pixels: the first move begins the drag, each one drags.
+        public static void MoveBy(Vector2 delta)
+        {
+            var data = holding;
+            data.position += delta;
+            data.delta = delta;
+            InputSimulation.MoveMouse(delta);
+            if (dragged == null)
+            {
+                dragged = ExecuteEvents.GetEventHandler<IDragHandler>(held);
+                ExecuteEvents.Execute<IBeginDragHandler>(dragged, h => h.OnBeginDrag(data));
+            }
+            ExecuteEvents.Execute<IDragHandler>(dragged, h => h.OnDrag(data));
+            foreach (var g in hovered.ToArray()) ExecuteEvents.Execute<IPointerMoveHandler>(g, h => h.OnPointerMove(data));
+        }
+
+        // The held button let go: the drag ends.
+        public static void LetGo()
+        {
+            if (dragged != null) ExecuteEvents.Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(holding));
+            InputSimulation.HoldMouse("left", false);
+            holding = null;
+            held = dragged = null;
         }
 
         // Gives the target the selection of the current event system (deselect the old one, select the new one).

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Texture, Texture2D, RenderTexture, Cubemap, WebCamTexture, Sprite and ImageConversion:
-// Texture2D holds real RGBA32 pixels (PNG/JPG through StbImageSharp and StbImageWriteSharp); render textures hold sizes and no drawing.
+// Texture2D holds real RGBA32 pixels (PNG/JPG through StbImageSharp and StbImageWriteSharp); render textures hold sizes and no drawing;
+// one webcam, whose frames are blank.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -187,16 +188,23 @@ namespace UnityEngine
         public string name { get; internal set; }
     }
 
+    // The machine has one camera; played, it gives blank frames of the size asked for.
     public partial class WebCamTexture : Texture
     {
         public WebCamTexture() { }
-        public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
+        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Webcam stand-in" } }; } }
         public string deviceName { get; set; }
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
         public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
-        public void Play() { Debug.LogWarning("WebCamTexture: no camera device '" + deviceName + "'"); }
+        public void Play()
+        {
+            if (!string.IsNullOrEmpty(deviceName) && Array.FindIndex(devices, d => d.name == deviceName) < 0) { Debug.LogWarning("WebCamTexture: no camera device '" + deviceName + "'"); return; }
+            width = requestedWidth;
+            height = requestedHeight;
+            isPlaying = true;
+        }
         public void Stop() { isPlaying = false; }
     }
 

@@ -93,23 +93,28 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void WithNoMidiDeviceTheInterfaceListIsEmptyAndAMidiLinkReadsZero()
+        public void AMidiLinkFollowsTheControlChangesOfItsChannelAndNumber()
         {
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
             DataObjectLightSystem light = AddLight(program);
-            Assert.Empty(program.Get<ManagerApplication>().DataApplication.GetSettingMidiInterface().Values);
+            Assert.Equal(new[] { "00000001: MIDI stand-in" }, program.Get<ManagerApplication>().DataApplication.GetSettingMidiInterface().Values);
 
             person.Run("click Dimmer/buttonDataLink");
             person.Run("type dropdownLinkType MIDI");
             person.Run("type \"Midi channel/inputField\" 16");
-            person.Run("type \"Control Change/inputField\" 127");
-            program.Frames(3);
-
+            person.Run("type \"Control Change/inputField\" 7");
             DataLinkMIDI link = Assert.IsType<DataLinkMIDI>(program.Get<ManagerLinks>().GetDataLink(light.Id, "dimmer"));
-            Assert.Equal((16, 127), (link.GetMidiChannel(), link.GetMidiControlChange()));
+            Assert.Equal((16, 7), (link.GetMidiChannel(), link.GetMidiControlChange()));
+
+            person.Run("midi 1 7 127");
+            person.Run("midi 16 8 127");
+            program.Frames(3);
             Assert.Equal(0f, Dimmer(light));
-            Assert.Equal(0f, light.HDLights[0].intensity);
+            person.Run("midi 16 7 64");
+            program.Frames(3);
+            Assert.Equal(50.394f, Dimmer(light), 3);
+            Assert.Equal((light.GetSetting("intensity") as DataParameterFloat).Value * 64 / 127f, light.HDLights[0].intensity, 3);
         }
 
         static DataObjectLightSystem AddLight(Program program)

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using RenderHeads.Media.AVProVideo;
 using TalteTix;
 using TalteTix.Player;
@@ -49,6 +51,49 @@ namespace TalteTix.Tests
                 commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputDeckLink)));
             Assert.True(new ManagerCommands.AddInput(typeof(DataInputDeckLink)).Cancelled);
             Assert.Equal(limit, inputs.Inputs.Count);
+        }
+
+        [Fact]
+        public void ADeckLinkInputCapturesTheCardsBlankFramesInTheDisplayModeChosen()
+        {
+            using Program program = new Program().Start();
+            ManagerCommands commands = program.Get<ManagerCommands>();
+            commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputDeckLink)));
+            DataInputDeckLink input = program.Get<ManagerInputs>().Inputs.Single() as DataInputDeckLink;
+            Assert.Equal(new[] { "DeckLink stand-in" }, input.GetSettingDeckLinkDeviceName().Values);
+
+            commands.AddCommand(new ManagerCommands.SetInputSetting(input.Id, Choice(input.GetSettingDeckLinkDeviceName(), 0)));
+            DeckLinkInputManager capture = program.System.GetComponentInChildren<DeckLinkInputManager>();
+            program.RunUntil(() => capture.InputTexture != null);
+            Assert.Equal(capture.InputTexture, CaptureTexture(program));
+            Assert.Equal((720, 486), (capture.InputTexture.width, capture.InputTexture.height));
+            // the card is busy while it captures: a second input cannot take it
+            commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputDeckLink)));
+            DataInputDeckLink second = program.Get<ManagerInputs>().Inputs[1] as DataInputDeckLink;
+            commands.AddCommand(new ManagerCommands.SetInputSetting(second.Id, Choice(second.GetSettingDeckLinkDeviceName(), 0)));
+            Assert.Equal(-1, second.GetSettingDeckLinkDeviceName().Value);
+
+            commands.AddCommand(new ManagerCommands.SetInputSetting(input.Id, Choice(input.GetSettingDeckLinkDisplayMode(), input.GetSettingDeckLinkDisplayMode().Values.IndexOf("1080p25"))));
+            program.RunUntil(() => capture.InputTexture.width == 1920);
+            Assert.Equal(1080, capture.InputTexture.height);
+            Assert.Equal(UnityEngine.Color.black, (capture.InputTexture as UnityEngine.Texture2D).GetPixel(960, 540));
+        }
+
+        [Fact]
+        public void AWebcamInputPlaysTheMachinesCameraAtTheVideoStandardsSize()
+        {
+            using Program program = new Program().Start();
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddInput(typeof(DataInputWDM)));
+            program.Frames(2);
+
+            DataInputWDM input = program.Get<ManagerInputs>().Inputs.Single() as DataInputWDM;
+            Assert.True(input.Loaded);
+            Assert.Equal(new[] { "Webcam stand-in" }, input.GetSettingDeviceIndex().Values);
+            UnityEngine.WebCamTexture webcam = Assert.IsType<UnityEngine.WebCamTexture>(CaptureTexture(program));
+            Assert.True(webcam.isPlaying);
+            Assert.Equal("Webcam stand-in", webcam.deviceName);
+            VideoUtilities.VideoStandards.VideoStandard standard = program.Get<ManagerApplication>().DataApplication.GetVideoStandard();
+            Assert.Equal((standard.Width, standard.Height), (webcam.width, webcam.height));
         }
 
         [Fact]
@@ -194,6 +239,21 @@ namespace TalteTix.Tests
                 commands.AddCommand(new ManagerCommands.AddMediaPlayer());
             Assert.True(new ManagerCommands.AddMediaPlayer().Cancelled);
             Assert.Equal(limit, mediaPlayers.MediaPlayers.Count);
+        }
+
+        // A list setting as the input's editor sets it: the same list, another choice
+        static DataParameterList Choice(DataParameterList setting, int value)
+        {
+            DataParameterList choice = setting.Clone() as DataParameterList;
+            choice.Value = value;
+            return choice;
+        }
+
+        // The texture that the input's capture gives (ManagerInputs keeps its inputs to itself)
+        static UnityEngine.Texture CaptureTexture(Program program)
+        {
+            object input = ((IList)typeof(ManagerInputs).GetField("inputs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(program.Get<ManagerInputs>()))[0];
+            return input.GetType().GetField("InputTexture").GetValue(input) as UnityEngine.Texture;
         }
 
         static string[] Clips(Program program, params string[] names)
