@@ -58,19 +58,35 @@ namespace TalteTix.Tests
         static float Float(DataMaterial material, string name) => (material.GetProperty(name) as DataParameterFloat).Value;
 
         [Fact]
-        public void ATextureAddedFromAFileIsCopiedIntoTheProjectLoadedAndItsDeletionUndone()
+        public void TexturesAddedInTheTextureWindowAreCopiedIntoTheProjectLoadedAndADeletionUndone()
         {
             using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
             ManagerTextures textures = program.Get<ManagerTextures>();
-            DataTextureBitmap bitmap = AddTexture(program, Picture(Path.Combine(program.Home, "red.png"), Color.red));
+            string red = Picture(Path.Combine(program.Home, "red.png"), Color.red);
+            string green = Picture(Path.Combine(program.Home, "green.png"), Color.green);
+            string items() => string.Join(" ", Person.Find("toggleGroupTextures").GetComponentsInChildren<TextureSelectorListItem>().Select(item => item.name));
+            person.Run("click buttonSourcesWindow");
+            program.Frames(3);
+            person.Run("click buttonTextureWindow");
+            program.Frames(3);
 
+            person.Run("choose " + red + " " + green);
+            person.Run("click buttonAddTexture");
+            program.RunUntil(() => textures.Textures.All(texture => texture.Texture != null));
+            DataTextureBitmap bitmap = textures.Textures[0] as DataTextureBitmap;
             Assert.Equal(Color.red, (bitmap.Texture as Texture2D).GetPixel(0, 0));
             Assert.True(File.Exists(Path.Combine(TexturesFolder(program), "red.png")));
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.DeleteTexture(bitmap.Id));
-            Assert.Empty(textures.Textures);
+            Assert.Equal("red green", items());
+            person.Run("type toggleGroupTextures/red true");
+            person.Run("click buttonDeleteTexture");
+            program.Frames(1);
+            Assert.Equal("green", items());
             program.Get<ManagerCommands>().Undo();
             Assert.Same(bitmap, textures.GetDataTexture(bitmap.Id));
             program.RunUntil(() => bitmap.Texture != null);
+            program.Frames(1);
+            Assert.Equal("green red", items());
         }
 
         [Fact]

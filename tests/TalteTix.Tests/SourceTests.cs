@@ -13,17 +13,22 @@ namespace TalteTix.Tests
     public class SourceTests
     {
         [Theory]
-        [InlineData(typeof(DataInputNDI))]
-        [InlineData(typeof(DataInputDeckLink))]
-        [InlineData(typeof(DataInputAvProDeckLink))]
-        public void AnInputWithoutItsDeviceGetsATextureAndAControlPanelSource(Type inputType)
+        [InlineData("buttonAddInputNDI", typeof(DataInputNDI))]
+        [InlineData("buttonAddInputDeckLink", typeof(DataInputDeckLink))]
+        [InlineData("buttonAddInputAvProDeckLink", typeof(DataInputAvProDeckLink))]
+        public void AnInputAddedFromTheSourcesWindowGetsItsEditorATextureAndAControlPanelSource(string button, Type inputType)
         {
             using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
             DataApplication dataApplication = program.Get<ManagerApplication>().DataApplication;
             dataApplication.NdiEnable = true;
             dataApplication.DeckLinkEnable = true;
 
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddInput(inputType));
+            person.Run("click buttonSourcesWindow");
+            program.Frames(3);
+            person.Run("click buttonAddInput");
+            program.Frames(3);
+            person.Run("click " + button);
             program.Frames(20);
 
             DataInput input = program.Get<ManagerInputs>().Inputs.Single();
@@ -31,6 +36,8 @@ namespace TalteTix.Tests
             Assert.True(input.Loaded);
             Assert.IsType<UnityEngine.RenderTexture>(program.Get<ManagerTextures>().GetDataTextureSource(input.Id).Texture);
             Assert.Equal(input.Id, program.Get<ManagerControlPanel>().GetCurrentLayout().Items.OfType<DataControlPanelSourceInput>().Single().GetSourceId());
+            Assert.Equal("Input 1", Person.Find("contentInputEditors/Input 1/label").GetComponent<TMP_Text>().text);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpAddInput>());
         }
 
         [Fact]
@@ -52,63 +59,79 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void TheNdiSourceNameReachesTheReceiverAndADeletedInputComesBackOnUndo()
+        public void AnInputConfiguredAndRemovedInTheSourcesWindowComesBackOnUndo()
         {
             using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
             program.Get<ManagerApplication>().DataApplication.NdiEnable = true;
-            ManagerCommands commands = program.Get<ManagerCommands>();
             ManagerTextures textures = program.Get<ManagerTextures>();
-            commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputNDI)));
+            person.Run("click buttonSourcesWindow");
+            program.Frames(3);
+            person.Run("click buttonAddInput");
+            program.Frames(3);
+            person.Run("click buttonAddInputNDI");
+            program.Frames(3);
             DataInputNDI input = program.Get<ManagerInputs>().Inputs.Single() as DataInputNDI;
-            DataParameterString sourceName = input.GetSettingSourceName().Clone() as DataParameterString;
-            sourceName.Value = "STUDIO (Camera 1)";
 
-            commands.AddCommand(new ManagerCommands.SetInputSetting(input.Id, sourceName));
+            person.Run("click \"contentInputEditors/Input 1/showContent/toggleShowContent\"");
+            person.Run("type \"Input 1/parametersEditorBuilder/ListContent/Source Name/inputField\" STUDIO (Camera 1)");
             Assert.Equal("STUDIO (Camera 1)", program.System.GetComponentInChildren<Klak.Ndi.NdiReceiver>().ndiName);
 
-            commands.AddCommand(new ManagerCommands.DeleteInput(input.Id));
+            person.Run("click \"contentInputEditors/Input 1/buttonRemove\"");
             program.Frames(1);
             Assert.Empty(program.Get<ManagerInputs>().Inputs);
             Assert.Null(textures.GetDataTextureSource(input.Id));
             Assert.Null(program.System.GetComponentInChildren<Klak.Ndi.NdiReceiver>());
-            commands.Undo();
+            Assert.Equal(0, Person.Find("contentInputEditors").transform.childCount);
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(1);
             Assert.Equal(input, program.Get<ManagerInputs>().Inputs.Single());
             Assert.NotNull(textures.GetDataTextureSource(input.Id));
             Assert.Equal("STUDIO (Camera 1)", program.System.GetComponentInChildren<Klak.Ndi.NdiReceiver>().ndiName);
+            Assert.Equal("STUDIO (Camera 1)", Person.Find("Input 1/parametersEditorBuilder/ListContent/Source Name/inputField").GetComponent<TMP_InputField>().text);
         }
 
         [Fact]
-        public void APlaylistEditedByCommandsIsWhatThePlayerPlays()
+        public void MediaPlayersAndClipsEditedInTheSourcesWindowAreWhatThePlayersPlay()
         {
             using Program program = new Program().Start();
-            ManagerCommands commands = program.Get<ManagerCommands>();
-            commands.AddCommand(new ManagerCommands.AddMediaPlayer());
-            DataMediaPlayer player = program.Get<ManagerMediaPlayers>().MediaPlayers.Single();
+            Person person = new Person(Console.Out);
             string[] files = Clips(program, "a.mp4", "b.mp4", "c.mp4");
-            foreach (string file in files)
-                commands.AddCommand(new ManagerCommands.AddMediaPlayerClip(player.Id, file));
+            person.Run("click buttonSourcesWindow");
+            program.Frames(3);
+            person.Run("click buttonAddMediaPlayer");
+            person.Run("click buttonAddMediaPlayer");
+            program.Frames(3);
+            string clips() => string.Join(" ", Person.Find("Media Player 1/parametersEditorBuilder/Clips/parametersEditorBuilder").GetComponentsInChildren<ParameterEditorHeader>().Select(header => header.name));
 
-            commands.AddCommand(new ManagerCommands.SetMediaPlayerClipIndex(player.Id, player.PlayList[2].Id, 0));
-            commands.AddCommand(new ManagerCommands.DeleteMediaPlayerClip(player.Id, player.PlayList[1].Id));
-            DataParameterBoolean loop = player.PlayList[1].GetSettingLoop().Clone() as DataParameterBoolean;
-            loop.Value = true;
-            commands.AddCommand(new ManagerCommands.SetMediaPlayerClipSetting(player.Id, player.PlayList[1].Id, loop));
-            DataParameterFloat volume = player.PlayList[0].GetSettingVolume().Clone() as DataParameterFloat;
-            volume.Value = 0.25f;
-            commands.AddCommand(new ManagerCommands.SetMediaPlayerClipSetting(player.Id, player.PlayList[0].Id, volume));
-            DataParameterBoolean playerLoop = player.GetSettingLoop().Clone() as DataParameterBoolean;
-            playerLoop.Value = false;
-            commands.AddCommand(new ManagerCommands.SetMediaPlayerSetting(player.Id, playerLoop));
-            commands.ProcessCommandLine("mediaplayer: 0 play");
+            person.Run("click \"Media Player 1/showContent/toggleShowContent\"");
+            person.Run("choose " + string.Join(" ", files));
+            person.Run("click \"Media Player 1/parametersEditorBuilder/Clips/buttonAdd\"");
+            program.Frames(1);
+            Assert.Equal("a.mp4 b.mp4 c.mp4", clips());
+            person.Run("click c.mp4/buttonMoveUp");
+            program.Frames(1);
+            person.Run("click a.mp4/buttonRemove");
+            program.Frames(1);
+            Assert.Equal("c.mp4 b.mp4", clips());
+            person.Run("click b.mp4/showContent/toggleShowContent");
+            person.Run("type b.mp4/parametersEditorBuilder/ListContent/Loop/toggleValue true");
+            person.Run("click c.mp4/showContent/toggleShowContent");
+            person.Run("type c.mp4/parametersEditorBuilder/ListContent/Volume/sliderWithInputField/inputField 0.25");
+            DataMediaPlayer player = program.Get<ManagerMediaPlayers>().MediaPlayers[0];
+            program.RunUntil(() => player.PlayList[0].GetVolume() == 0.25f);
+            person.Run("type \"Media Player 1/parametersEditorBuilder/ListContent/Loop/toggleValue\" false");
+            program.Get<ManagerCommands>().ProcessCommandLine("mediaplayer: 0 play");
             program.Frames(3);
 
-            PlaylistMediaPlayer avPro = program.System.GetComponentInChildren<PlaylistMediaPlayer>();
-            Assert.Equal(new[] { files[2], files[1] }, avPro.Playlist.Items.Select(item => item.mediaPath.Path));
-            Assert.Equal(new[] { false, true }, avPro.Playlist.Items.Select(item => item.loop));
-            Assert.Equal(PlaylistMediaPlayer.PlaylistLoopMode.None, avPro.LoopMode);
-            Assert.Equal(0.25f, avPro.AudioVolume);
-            commands.Undo();
-            Assert.Equal(PlaylistMediaPlayer.PlaylistLoopMode.Loop, avPro.LoopMode);
+            PlaylistMediaPlayer[] avPro = program.System.GetComponentsInChildren<PlaylistMediaPlayer>();
+            Assert.Equal(2, avPro.Length);
+            Assert.Equal(new[] { files[2], files[1] }, avPro[0].Playlist.Items.Select(item => item.mediaPath.Path));
+            Assert.Empty(avPro[1].Playlist.Items);
+            Assert.Equal(new[] { false, true }, avPro[0].Playlist.Items.Select(item => item.loop));
+            Assert.Equal(PlaylistMediaPlayer.PlaylistLoopMode.None, avPro[0].LoopMode);
+            Assert.Equal(0.25f, avPro[0].AudioVolume);
+            Assert.True(program.Get<ManagerMediaPlayers>().GetMediaPlayer(player.Id).IsPlaying);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ public class TextureWindow : Window
     [SerializeField]
     private Button buttonDeleteTexture;
     [SerializeField]
-    private ToggleGroup toggleGroupItems;
+    private ToggleGroup toggleGroupTextures;
 
     private List<TextureSelectorListItem> textureListItems;
 
@@ -24,13 +24,13 @@ public class TextureWindow : Window
         buttonAddTexture.onClick.AddListener(OpenAddTextureDialog);
         buttonDeleteTexture.onClick.AddListener(() =>
         {
-            Toggle activeToggle = toggleGroupItems.GetFirstActiveToggle();
+            Toggle activeToggle = toggleGroupTextures.GetFirstActiveToggle();
 
             if (activeToggle != null)
                 ManagerCommands.AddCommand(new ManagerCommands.DeleteTexture(activeToggle.GetComponent<TextureSelectorListItem>().DataTexture.Id));
         });
 
-        toggleGroupItems.allowSwitchOff = true;
+        toggleGroupTextures.allowSwitchOff = true;
 
         ManagerTextures.TexturesListChanged += OnTexturesListChanged;
 
@@ -45,12 +45,12 @@ public class TextureWindow : Window
 
         foreach (TalteTix.DataTexture dataTexture in ManagerTextures.GetBitmapTextures())
         {
-            GameObject listItemObject = Instantiate(Resources.Load("UI/Common/TextureSelector/TextureSelectorListItem"), toggleGroupItems.transform) as GameObject;
+            GameObject listItemObject = Instantiate(Resources.Load("UI/Common/TextureSelector/TextureSelectorListItem"), toggleGroupTextures.transform) as GameObject;
             listItemObject.name = dataTexture.GetName();
 
             TextureSelectorListItem listItem = listItemObject.GetComponent<TextureSelectorListItem>();
             listItem.Initialize(dataTexture);
-            listItem.GetComponent<Toggle>().group = toggleGroupItems;
+            listItem.GetComponent<Toggle>().group = toggleGroupTextures;
 
             textureListItems.Add(listItem);
         }
