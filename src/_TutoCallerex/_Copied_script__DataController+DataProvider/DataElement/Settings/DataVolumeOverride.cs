@@ -27,7 +27,7 @@ namespace TalteTix
         {
             DataParameter destination = GetProperty(property.Name);
 
-            destination.SetValueWithoutNotify(property);
+            destination.SetValue(property);
             SetVolumeOverrideProperty(volumeProfile, destination);
         }
 
