@@ -34,49 +34,52 @@ namespace TalteTix.Tests
 
         static float FogBaseHeight(VolumeProfile profile) => profile.TryGet(out Fog fog) ? fog.baseHeight.value : float.NaN;
 
-        [Fact]
-        public void AVolumeOverrideSetThroughItsDataReachesTheActiveProfile()
+        // The Rendering window, opened from the menu bar, with a custom preset copied from the default one
+        static Person OpenRenderingWindowWithACustomPreset(Program program)
         {
-            using Program program = new Program().Start();
-            ManagerRenderSettings renderSettings = program.Get<ManagerRenderSettings>();
-            DataVolumeProfile preset = renderSettings.CreateCustomRenderingPresetFromPreset(renderSettings.DataRenderSettings.RenderingPresets[0]);
-            ManagerCommands commands = program.Get<ManagerCommands>();
-            commands.AddCommand(new ManagerCommands.AddVolumeOverride(preset, DataVolumeOverrideFog.Name));
-            DataVolumeOverride fog = preset.GetDataVolumeOverride(DataVolumeOverrideFog.Name);
-            DataParameterFloat baseHeight = fog.GetProperty("baseHeight").Clone() as DataParameterFloat;
-            baseHeight.Value = 42f;
-
-            commands.AddCommand(new ManagerCommands.SetVolumeOverrideProperty(preset, fog, baseHeight));
-
-            Assert.True(preset.VolumeProfile.TryGet(out Fog profileFog));
-            Assert.Equal(42f, profileFog.baseHeight.value);
-            Assert.True(profileFog.baseHeight.overrideState);
-            commands.Undo();
-            Assert.Equal(0f, profileFog.baseHeight.value);
+            Person person = new Person(System.Console.Out);
+            person.Run("click buttonRenderingWindow");
+            person.Run("click buttonCopyPreset");
+            return person;
         }
 
         [Fact]
-        public void ACustomPresetIsTheOnlyActiveVolumeThroughSelectRenameUndoAndRedo()
+        public void TheRenderingWindowCopiesRenamesSelectsAndDeletesPresetsAndUndoTakesEachBack()
         {
             using Program program = new Program().Start();
             ManagerCommands commands = program.Get<ManagerCommands>();
-            DataVolumeProfile preset = program.Get<ManagerRenderSettings>().DataRenderSettings.RenderingPresets[0];
-            DataVolumeProfile custom = AddCustomPreset(program);
+            DataRenderSettings renderSettings = program.Get<ManagerRenderSettings>().DataRenderSettings;
+            DataVolumeProfile preset = renderSettings.RenderingPresets[0];
+            Person person = OpenRenderingWindowWithACustomPreset(program);
+            DataVolumeProfile custom = renderSettings.GetActiveRenderingPreset();
+            Assert.NotSame(preset, custom);
             Assert.Equal(new[] { custom.Volume }, ActiveVolumes());
 
-            commands.AddCommand(new ManagerCommands.SetRenderingPresetName(custom.Id, "Night"));
+            person.Run("type Preset/parametersEditorBuilder/ListContent/Name/inputField Night");
             Assert.Equal("Night", custom.GetName());
-            commands.AddCommand(new ManagerCommands.SetRenderingPreset(preset.Id));
+            program.Frames(1);
+            person.Run("type Preset/dropdown 0");
             Assert.Equal(new[] { preset.Volume }, ActiveVolumes());
+            Assert.False(Person.Find("buttonDeletePreset").GetComponent<UnityEngine.UI.Button>().interactable);
             commands.Undo();
             Assert.Equal(new[] { custom.Volume }, ActiveVolumes());
+            program.Frames(1);
+            TMPro.TMP_Dropdown presets = Person.Find("Preset/dropdown").GetComponent<TMPro.TMP_Dropdown>();
+            Assert.Equal("Night", presets.options[presets.value].text);
 
+            person.Run("click buttonDeletePreset");
+            program.Frames(1);
+            Assert.Equal(new[] { preset }, renderSettings.RenderingPresets);
             commands.Undo();
+            Assert.Equal(new[] { custom.Volume }, ActiveVolumes());
+            commands.Undo();
+            program.Frames(1);
+            Assert.Equal("Custom preset from Default Rendering Preset", Person.Find("Preset/parametersEditorBuilder/ListContent/Name/inputField").GetComponent<TMPro.TMP_InputField>().text);
             commands.Undo();
             program.Frames(1);
             Assert.Equal(new[] { preset.Volume }, ActiveVolumes());
             commands.Redo();
-            Assert.Equal(new[] { program.Get<ManagerRenderSettings>().DataRenderSettings.RenderingPresets[1].Volume }, ActiveVolumes());
+            Assert.Equal(new[] { renderSettings.RenderingPresets[1].Volume }, ActiveVolumes());
         }
 
         [Fact]
@@ -97,35 +100,50 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void AnOverrideRemovedOrResetComesBackWithItsValuesOnUndo()
+        public void TheRenderingWindowAddsSetsResetsAndRemovesOverridesOfTheCustomPresetAndUndoTakesEachBack()
         {
             using Program program = new Program().Start();
             ManagerCommands commands = program.Get<ManagerCommands>();
-            (DataVolumeProfile custom, DataVolumeOverride fog) = AddFog(program);
+            Person person = OpenRenderingWindowWithACustomPreset(program);
+            DataVolumeProfile custom = program.Get<ManagerRenderSettings>().DataRenderSettings.GetActiveRenderingPreset();
+            person.Run("click Overrides/buttonAdd");
+            person.Run("click Fog/button");
+            person.Run("click Fog/showContent/toggleShowContent");
+            TMPro.TMP_InputField baseHeight = Person.Find("Base Height/sliderWithInputField/inputField").GetComponent<TMPro.TMP_InputField>();
 
-            commands.AddCommand(new ManagerCommands.RemoveVolumeOverride(custom, fog));
-            Assert.False(custom.VolumeProfile.TryGet(out Fog _));
-            commands.Undo();
-            Assert.Equal(42f, FogBaseHeight(custom.VolumeProfile));
-
-            commands.AddCommand(new ManagerCommands.ResetCustomRenderingPresetOverrideProperties(custom, fog));
+            person.Run("type \"Base Height/sliderWithInputField/inputField\" 42");
+            program.RunUntil(() => FogBaseHeight(custom.VolumeProfile) == 42f);
+            person.Run("click Fog/buttonReset");
             Assert.Equal(0f, FogBaseHeight(custom.VolumeProfile));
+            Assert.Equal("0", baseHeight.text);
             commands.Undo();
             Assert.Equal(42f, FogBaseHeight(custom.VolumeProfile));
+            Assert.Equal("42", baseHeight.text);
+
+            person.Run("click Fog/buttonRemove");
+            Assert.False(custom.VolumeProfile.TryGet(out Fog _));
+            Assert.Empty(custom.DataVolumeOverrides);
+            commands.Undo();
+            Assert.Equal(42f, FogBaseHeight(custom.VolumeProfile));
+            program.Frames(1);
+            Assert.True(Person.Find("Fog/buttonRemove").activeInHierarchy);
+            commands.Undo();
+            commands.Undo();
+            Assert.False(custom.VolumeProfile.TryGet(out Fog _));
         }
 
         [Fact]
-        public void TheRenderQualitySettingScalesTheDynamicResolution()
+        public void TheRenderQualitySetInTheRenderingWindowScalesTheDynamicResolution()
         {
             using Program program = new Program().Start();
-            DataParameterInt quality = program.Get<ManagerRenderSettings>().DataRenderSettings.GetSettingRenderQuality().Clone() as DataParameterInt;
-            quality.Value = 50;
+            Person person = new Person(System.Console.Out);
+            person.Run("click buttonRenderingWindow");
 
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.SetRenderSetting(quality));
-
-            Assert.Equal(0.5f, DynamicResolutionHandler.scaler());
+            person.Run("type \"Render Quality/sliderIntWithInputField/slider\" 50");
+            program.RunUntil(() => DynamicResolutionHandler.scaler() == 0.5f);
             program.Get<ManagerCommands>().Undo();
             Assert.Equal(1f, DynamicResolutionHandler.scaler());
+            Assert.Equal(100f, Person.Find("Render Quality/sliderIntWithInputField/slider").GetComponent<UnityEngine.UI.Slider>().value);
         }
 
         [Fact]
@@ -152,17 +170,18 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void TheVisualEnvironmentOfTheActivePresetIsTurnedOffAndOn()
+        public void TheRenderingWindowSwitchTurnsTheVisualEnvironmentOfTheActivePresetOffAndOn()
         {
             using Program program = new Program().Start();
-            DataVolumeProfile custom = AddCustomPreset(program);
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddVolumeOverride(custom, DataVolumeOverrideVisualEnvironment.Name));
+            Person person = OpenRenderingWindowWithACustomPreset(program);
+            DataVolumeProfile custom = program.Get<ManagerRenderSettings>().DataRenderSettings.GetActiveRenderingPreset();
+            person.Run("click Overrides/buttonAdd");
+            person.Run("click \"" + DataVolumeOverrideVisualEnvironment.Name + "/button\"");
             Assert.True(custom.VolumeProfile.TryGet(out VisualEnvironment visualEnvironment));
-            DisableVisualEnvironment switcher = new GameObject("Visual environment switch").AddComponent<DisableVisualEnvironment>();
 
-            switcher.TurnOffVisualEnvironment();
+            person.Run("type toggleVisualEnvironment false");
             Assert.False(visualEnvironment.active);
-            switcher.TurnOnVisualEnvironment();
+            person.Run("type toggleVisualEnvironment true");
             Assert.True(visualEnvironment.active);
         }
     }

@@ -153,20 +153,22 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void ThePreferencesWindowOpensAndAChangedRemotePortMovesTheRemote()
+        public void APreferenceChangedInItsGroupOfThePreferencesWindowActsAndIsSavedAtOnce()
         {
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
             person.Run("click buttonPreferences");
-            Assert.NotNull(program.Get<ManagerUI>().GetWindow("PreferencesWindow"));
+            person.Run("click Remote/showContent/toggleShowContent");
+            person.Run("click Projects/showContent/toggleShowContent");
 
-            int port = new System.Random().Next(20000, 60000);
-            program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = port;
+            int port = DeviceTests.FreeTcpPort();
+            person.Run("type Port/inputField " + port);
             using TcpClient client = new TcpClient("127.0.0.1", port);
-            client.GetStream().Write(Encoding.UTF8.GetBytes("setpreview: 1\n"));
-            byte[] reply = new byte[3];
-            client.GetStream().ReadExactly(reply);
-            Assert.Equal("ack", Encoding.UTF8.GetString(reply));
+            person.Run("type \"Auto save when editor is enabled/toggleValue\" true");
+
+            DataApplication saved = XmlFileOperation.Deserialize<DataApplication>(Path.Combine(program.Get<ManagerApplication>().CommonFilePath, "Settings.xml"));
+            Assert.Equal(port, saved.GetRemotePort());
+            Assert.True(saved.GetAutoSave());
         }
 
         [Fact]
