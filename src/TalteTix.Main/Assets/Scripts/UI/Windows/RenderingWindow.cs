@@ -117,9 +117,9 @@ public class RenderingWindow : Window
                 OpenPopUpAddVolumeOverride();
         };
 
-        foreach (DataVolumeOverride dataVolumeOverride in activePreset.DataVolumeOverrides)
+        DataVolumeProfile preset = activePreset;
+        foreach (DataVolumeOverride dataVolumeOverride in preset.DataVolumeOverrides)
         {
-            DataVolumeProfile preset = activePreset;
             ParameterEditorHeader overrideEditorHeader = AddEditorHeader(dataVolumeOverride.GetName(), overridesEditorHeader.ParametersEditorBuilder.ListContent, true, false, dataVolumeOverride.ShowContent);
             overrideEditorHeader.ToggleShowContentChangedCallBack = (bool value) =>
             {
@@ -153,9 +153,9 @@ public class RenderingWindow : Window
 
         ParametersEditorBuilder parametersEditorBuilder = popUpAddVolumeOverride.Content.GetComponentInChildren<ParametersEditorBuilder>();
         parametersEditorBuilder.Initialize();
+        DataVolumeProfile preset = activePreset;
         foreach (string volumeOverrideName in DataVolumeOverride.GetDataVolumeOverrideNames())
         {
-            DataVolumeProfile preset = activePreset;
             parametersEditorBuilder.AddButton(volumeOverrideName, () =>
             {
                 ManagerCommands.AddCommand(new ManagerCommands.AddVolumeOverride(preset, volumeOverrideName));
