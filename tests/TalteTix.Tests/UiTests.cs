@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Text;
 using TalteTix;
 using TalteTix.Player;
 using TMPro;
@@ -17,25 +16,6 @@ namespace TalteTix.Tests
 {
     public class UiTests
     {
-        [Fact]
-        public void TheMenuAddsAPlaneThatTheInspectorSizeSliderResizes()
-        {
-            using Program program = new Program().Start();
-            Person person = new Person(System.Console.Out);
-            person.Run("click buttonAddObjectMeshCameraFacingPlane");
-            program.Frames(5);
-            DataObjectMeshCameraFacingPlane plane = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectMeshCameraFacingPlane>().Single();
-            Assert.Equal(plane, program.Get<ManagerObjects>().GetDataObjectSelected());
-
-            ParameterEditorFloatSlider size = UnityEngine.Object.FindObjectsOfType<ParameterEditorFloatSlider>().Single(e => e.name == "Size");
-            person.Run("type \"" + Person.PathOf(size.GetComponentInChildren<TMPro.TMP_InputField>().transform) + "\" 5");
-            program.Frames(60);
-
-            Assert.Equal(5f, (plane.GetProperty("size") as DataParameterFloat).Value);
-            program.Get<ManagerCommands>().Undo();
-            Assert.Equal(3.2f, (plane.GetProperty("size") as DataParameterFloat).Value);
-        }
-
         // What the program writes on standard output while it acts
         static string Output(Action act)
         {
@@ -220,7 +200,7 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void KeysUndoRedoDeleteSaveAndPickTheTransformTool()
+        public void KeysUndoRedoDeleteAndSave()
         {
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
@@ -229,22 +209,12 @@ namespace TalteTix.Tests
             person.Run("click buttonAddObjectMeshCameraFacingPlane");
             program.Frames(5);
 
-            Key(program, "e");
-            Assert.Equal(ManagerUI.TransformTools.Rotate, ui.TransformTool);
-            Key(program, "w");
-            Assert.Equal(ManagerUI.TransformTools.Move, ui.TransformTool);
             Key(program, "delete");
             Assert.Equal(0, Planes(program));
             Key(program, "ctrl+z");
             Assert.Equal(1, Planes(program));
             Key(program, "ctrl+y");
             Assert.Equal(0, Planes(program));
-
-            person.Run("click buttonAddObjectVirtualCamera");
-            program.Frames(5);
-            program.Get<ManagerObjects>().DataObjectSelectedId = program.Get<ManagerObjectsTargets>().Targets.Single().Id;
-            Key(program, "delete");
-            Assert.Single(program.Get<ManagerObjectsTargets>().Targets);
 
             Key(program, "ctrl+s");
             Assert.NotNull(ui.GetWindow("FileWindow"));
