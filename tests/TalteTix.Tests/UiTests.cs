@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using TalteTix;
 using TalteTix.Player;
 using TMPro;
@@ -129,6 +130,25 @@ namespace TalteTix.Tests
             TMP_Dropdown dropdown = Person.Find("dropdownUILayout").GetComponent<TMP_Dropdown>();
             Assert.Equal("Layout 1", dropdown.options[dropdown.value].text);
             Assert.Equal(2, File.ReadAllText(Path.Combine(program.Get<ManagerApplication>().CommonFilePath, "UILayouts.xml")).Split("<DataUILayout>").Length - 1);
+        }
+
+        [Fact]
+        public void APreferenceChangedInItsGroupOfThePreferencesWindowActsAndIsSavedAtOnce()
+        {
+            using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
+            person.Run("click buttonPreferences");
+            person.Run("click Remote/showContent/toggleShowContent");
+            person.Run("click Projects/showContent/toggleShowContent");
+
+            int port = DeviceTests.FreeTcpPort();
+            person.Run("type Port/inputField " + port);
+            using TcpClient client = new TcpClient("127.0.0.1", port);
+            person.Run("type \"Auto save when editor is enabled/toggleValue\" true");
+
+            DataApplication saved = XmlFileOperation.Deserialize<DataApplication>(Path.Combine(program.Get<ManagerApplication>().CommonFilePath, "Settings.xml"));
+            Assert.Equal(port, saved.GetRemotePort());
+            Assert.True(saved.GetAutoSave());
         }
 
         [Fact]
