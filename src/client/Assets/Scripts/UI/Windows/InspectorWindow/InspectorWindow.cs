@@ -8,6 +8,7 @@ public class InspectorWindow : Window
 {
     [SerializeField] private Button buttonDeleteObject = null;
     [SerializeField] private Button buttonDuplicate = null;
+    [SerializeField] private Button buttonObjectPattern = null;
     [SerializeField] private Transform contentEditors = null;
     [SerializeField] private Transform contentEditorTabs = null;
 
@@ -53,6 +54,8 @@ public class InspectorWindow : Window
         {
             ManagerCommands.AddCommand(new ManagerCommands.DuplicateObject(ManagerObjects.GetDataObjectSelected().Id));
         });
+
+        buttonObjectPattern.onClick.AddListener(OpenPopUpCreateObjectPattern);
 
         dataObject = ManagerObjects.GetDataObjectSelected();
 
@@ -299,17 +302,20 @@ public class InspectorWindow : Window
         {
             buttonDeleteObject.interactable = false;
             buttonDuplicate.interactable = false;
+            buttonObjectPattern.interactable = false;
             return;
         }
         else if (dataObject != null && (dataObject.GetType() == typeof(DataObjectMeshImported) || dataObject.GetType() == typeof(DataObjectMeshImportedSubObject) || dataObject.Imported))
         {
             buttonDeleteObject.interactable = true;
             buttonDuplicate.interactable = false;
+            buttonObjectPattern.interactable = false;
         }
         else
         {
             buttonDeleteObject.interactable = true;
             buttonDuplicate.interactable = true;
+            buttonObjectPattern.interactable = true;
         }
     }
 
