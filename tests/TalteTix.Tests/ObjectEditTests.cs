@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using TalteTix;
 using TalteTix.Player;
 using UnityEngine;
@@ -39,41 +38,6 @@ namespace TalteTix.Tests
             program.RunUntil(() => saved);
             return directory;
         }
-
-        #region O12 pattern
-
-        [Fact]
-        public void ThePatternPopUpFillsAGroupWithEvenlySpacedClonesThatUndoRemoves()
-        {
-            using Program program = new Program().Start();
-            Person person = new Person(Console.Out);
-            ManagerObjects objects = program.Get<ManagerObjects>();
-            person.Run("click buttonAddObjectMeshCameraFacingPlane");
-            program.Frames(5);
-            DataObject plane = objects.GetDataObjectSelected();
-
-            // Nothing in the code calls the inspector's opener of the pop-up: it is called here as a button would.
-            typeof(InspectorWindow).GetMethod("OpenPopUpCreateObjectPattern", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(UnityEngine.Object.FindObjectOfType<InspectorWindow>(), null);
-            program.Frames(2);
-            person.Run("type inputFieldCountX 3");
-            person.Run("type inputFieldCountY 2");
-            person.Run("click buttonCreateObjectPattern");
-            program.Frames(5);
-
-            DataObject group = objects.GetDataObjectSelected();
-            Assert.Equal("Pattern " + plane.GetName(), group.GetName());
-            Assert.Equal(plane.Id, objects.GetDataObjectChildren(group.Id).First().Id);
-            Assert.Equal(new[] { "0 0", "1 0", "2 0", "0 1", "1 1", "2 1" },
-                objects.GetDataObjectChildren(group.Id).Select(o => o == plane ? "0 0" : o.GetPosition().x + " " + o.GetPosition().y));
-
-            program.Get<ManagerCommands>().Undo();
-            program.Frames(2);
-            Assert.Equal(new[] { plane }, objects.GetDataObjects());
-            Assert.Equal(Guid.Empty, plane.GetParentId());
-        }
-
-        #endregion
 
         #region O13 rename, re-parent
 

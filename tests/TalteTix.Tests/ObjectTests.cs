@@ -1,7 +1,9 @@
-// Scene-object jobs (O1-O11): add from the menu and by command, import, library, arrays, lights, dolly, gizmo, delete, duplicate.
+// Scene-object jobs (O1-O12): add from the menu, the object library and by command, import, arrays, lights, dolly, gizmo,
+// the scene window, delete, duplicate, pattern.
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using TalteTix;
 using TalteTix.Player;
 using UnityEngine;
@@ -24,6 +26,40 @@ namespace TalteTix.Tests
             Add<DataObjectMeshPrimitive>(program, new ManagerCommands.AddObject(typeof(DataObjectMeshPrimitive), DataObjectMeshPrimitive.PrimitiveTypes.Cube, Vector3.one, Vector3.one));
 
         static Vector3 PositionOf(DataObject dataObject) => (dataObject.GetProperty("position") as DataParameterVector3).Value;
+
+        // Opens the object library from the menu bar and chooses one of its items
+        static Person Library(string item)
+        {
+            Person person = new Person(Console.Out);
+            person.Run("click buttonAddObjectFromLibrary");
+            person.Run("click contentLibraryListItems/" + item);
+            return person;
+        }
+
+        static string Base64(params int[] values) => Convert.ToBase64String(values.SelectMany(BitConverter.GetBytes).ToArray());
+
+        // A content catalogue in the library folder, as Addressables builds it: the scene StudioSet and its texture labelled Thumbnail
+        static void WriteCatalogue()
+        {
+            MemoryStream keys = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(keys);
+            string[] names = { "StudioSet", "Thumbnail" };
+            int[] offsets = new int[names.Length];
+            writer.Write(names.Length);
+            for (int i = 0; i < names.Length; i++)
+            {
+                offsets[i] = (int)keys.Position;
+                writer.Write((byte)0);
+                writer.Write(names[i].Length);
+                writer.Write(Encoding.ASCII.GetBytes(names[i]));
+            }
+            string folder = Path.Combine(Application.dataPath, "Library", "Studio", "Linux");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "catalog_studio.json"), "{\"m_LocatorId\": \"studio\", \"m_InternalIds\": [\"Assets/StudioSet.unity\", \"Assets/StudioSet.png\"], "
+                + "\"m_ResourceTypes\": [{\"m_ClassName\": \"UnityEngine.ResourceManagement.ResourceProviders.SceneInstance\"}, {\"m_ClassName\": \"UnityEngine.Texture2D\"}], "
+                + "\"m_KeyDataString\": \"" + Convert.ToBase64String(keys.ToArray()) + "\", \"m_BucketDataString\": \"" + Base64(2, offsets[0], 1, 0, offsets[1], 1, 1)
+                + "\", \"m_EntryDataString\": \"" + Base64(2, 0, 0, -1, 0, -1, 0, 0, 1, 1, -1, 0, -1, 1, 1) + "\"}");
+        }
 
         [Fact]
         public void TheMenuPlaneShowsMixerOneAndItsUndoTakesItsMaterialAway()
@@ -145,26 +181,28 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void ALibraryCatalogueOnDiskOpensAtStartAndItsSetComesInAsAGroup()
+        public void TheLibraryListsASetOfACatalogueOnDiskAddsItAsAGroupAndRefusesItASecondTime()
         {
             using Program program = new Program();
-            string folder = Path.Combine(Application.dataPath, "Library", "Studio", "Linux");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "catalog_studio.json"), "{\"m_LocatorId\": \"studio\", \"m_InternalIds\": [\"StudioSet\", \"Thumbnail\"]}");
+            WriteCatalogue();
             program.Start();
             ManagerAddressables addressables = program.Get<ManagerAddressables>();
             Assert.Equal(DataAddressables.CatalogStatus.Loaded, addressables.DataAddressables.Catalogs.Single().status);
 
-            DataAddressable set = new DataAddressable();
-            set.Initialize("StudioSet", null);
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddAddressable(set));
+            Person person = Library("StudioSet");
+            person.Run("click LibraryWindow(Clone)/buttonAdd");
             program.Frames(5);
-
+            DataAddressable set = addressables.Addressables.Single();
             DataObjectGroup group = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectGroup>().Single();
             Assert.Equal("StudioSet", group.GetName());
             Assert.Equal(set.Id, group.AddressableId);
             Assert.True(set.sceneHandle.IsValid());
             Assert.False(addressables.IsLoading);
+
+            person.Run("click LibraryWindow(Clone)/buttonAdd");
+            Assert.Equal("Command cancelled", program.Status);
+            Assert.Equal("Object is already in project", Person.Find("ModalBox(Clone)/textMsg").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Single(addressables.Addressables);
 
             program.Get<ManagerCommands>().Undo();
             program.Frames(2);
@@ -173,28 +211,29 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void TheLibraryRefusesASetAlreadyInTheProjectAndReportsOneNoCatalogueHolds()
+        public void ASetThatNoCatalogueHoldsIsReported()
         {
             using Program program = new Program().Start();
-            ManagerCommands commands = program.Get<ManagerCommands>();
             DataAddressable set = new DataAddressable();
             set.Initialize("Nowhere", null);
-            commands.AddCommand(new ManagerCommands.AddAddressable(set));
+            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddAddressable(set));
             program.Frames(3);
             Assert.StartsWith("Error while loading library", program.Status);
             Assert.False(program.Get<ManagerAddressables>().IsLoading);
-
-            commands.AddCommand(new ManagerCommands.AddAddressable(set));
-            Assert.Equal("Command cancelled", program.Status);
-            Assert.Single(program.Get<ManagerAddressables>().Addressables);
         }
 
         [Fact]
-        public void APrimitiveArrayIsLaidOutAroundTheCentreOfItsGroupAndComesBackOnRedo()
+        public void ALibraryPrimitiveArrayIsLaidOutAroundTheCentreOfItsGroupAndComesBackOnRedo()
         {
             using Program program = new Program().Start();
-            DataObjectGroup group = Add<DataObjectGroup>(program, new ManagerCommands.AddObject(typeof(DataObjectMeshPrimitive), DataObjectMeshPrimitive.PrimitiveTypes.Sphere, new Vector3(2, 1, 3), new Vector3(2, 1, 1)));
+            Person person = Library("Sphere");
+            person.Run("type inputFieldCountX 2");
+            person.Run("type inputFieldCountZ 3");
+            person.Run("type inputFieldSpacingX 2");
+            person.Run("click LibraryWindow(Clone)/buttonAdd");
+            program.Frames(3);
             ManagerObjects objects = program.Get<ManagerObjects>();
+            DataObjectGroup group = objects.GetDataObjects().OfType<DataObjectGroup>().Single();
             DataObjectMeshPrimitive[] spheres = objects.GetDataObjectChildren(group.Id).Cast<DataObjectMeshPrimitive>().ToArray();
 
             Assert.Equal(group.Id, objects.DataObjectSelectedId);
@@ -214,10 +253,16 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void AFixtureArrayIsPatchedOneFixtureAfterAnother()
+        public void ALibraryFixtureArrayIsPatchedOneFixtureAfterAnother()
         {
             using Program program = new Program().Start();
-            DataObjectGroup group = Add<DataObjectGroup>(program, new ManagerCommands.AddObject(typeof(RGBSpot), new Vector3(3, 1, 1), Vector3.one, 2, 10));
+            Person person = Library("RGBSpot");
+            person.Run("type inputFieldCountX 3");
+            person.Run("type inputFieldUniverse 2");
+            person.Run("type inputFieldStartAddress 10");
+            person.Run("click LibraryWindow(Clone)/buttonAdd");
+            program.Frames(3);
+            DataObjectGroup group = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectGroup>().Single();
             DataObject[] spots = program.Get<ManagerObjects>().GetDataObjectChildren(group.Id).ToArray();
             DataLinkDMX[] links = spots.Select(s => program.Get<ManagerLinks>().GetDataLinks(s.Id).Cast<DataLinkDMX>().Single()).ToArray();
 
@@ -241,10 +286,12 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void ADollyKeepsItsWayPointsThroughUndoAndRedoAndItsCartCarriesWhatIsPutOnIt()
+        public void ALibraryDollyKeepsItsWayPointsThroughUndoAndRedoAndItsCartCarriesWhatIsPutOnIt()
         {
             using Program program = new Program().Start();
-            DataObjectDolly dolly = Add<DataObjectDolly>(program, new ManagerCommands.AddObject(typeof(DataObjectDolly)));
+            Library("Dolly").Run("click LibraryWindow(Clone)/buttonAdd");
+            program.Frames(3);
+            DataObjectDolly dolly = program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectDolly>().Single();
 
             Assert.Equal(5, dolly.WayPoints.Count);
             Assert.Equal(dolly.WayPoints.Select(PositionOf), dolly.CinemachineSmoothPath.m_Waypoints.Select(w => w.position));
@@ -355,23 +402,33 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void TheDeleteKeyLeavesATargetAlone()
+        public void ATargetChosenInTheSceneWindowIsLeftAloneByTheDeleteKeyAndADoubleClickInspectsIt()
         {
             using Program program = new Program().Start();
-            new Person(Console.Out).Run("click buttonAddObjectVirtualCamera");
+            Person person = new Person(Console.Out);
+            person.Run("click buttonAddObjectVirtualCamera");
             program.Frames(3);
             ManagerObjects objects = program.Get<ManagerObjects>();
             DataObjectVirtualCamera camera = objects.GetDataObjects().OfType<DataObjectVirtualCamera>().Single();
+            program.Get<ManagerUI>().CloseWindow("InspectorWindow");
 
-            objects.DataObjectSelectedId = camera.DataObjectTargetId;
-            new Person(Console.Out).Run("key delete");
+            person.Run("click \"contentSceneListItems/Camera 1 - Target\"");
+            Assert.Equal(camera.DataObjectTargetId, objects.DataObjectSelectedId);
+            person.Run("key delete");
             program.Frames(3);
             Assert.Equal(2, objects.GetDataObjects().Count);
 
-            objects.DataObjectSelectedId = camera.Id;
-            new Person(Console.Out).Run("key delete");
+            person.Run("key leftButton");
+            program.Frames(2);
+            person.Run("key leftButton");
+            program.Frames(2);
+            Assert.NotNull(program.Get<ManagerUI>().GetWindow("InspectorWindow"));
+
+            person.Run("click \"contentSceneListItems/Camera 1\"");
+            person.Run("key delete");
             program.Frames(3);
             Assert.Empty(objects.GetDataObjects());
+            Assert.Equal(0, Person.Find("contentSceneListItems").transform.childCount);
         }
 
         [Fact]
@@ -415,6 +472,35 @@ namespace TalteTix.Tests
             Assert.NotEqual(camera.DataObjectTargetId, copy.DataObjectTargetId);
             Assert.Equal(copy.GameObject.transform, objects.GetDataObject(copy.DataObjectTargetId).GameObject.transform.parent);
             Assert.Equal(2, objects.GetDataObjects().OfType<DataObjectTarget>().Count());
+        }
+
+        [Fact]
+        public void TheInspectorsPatternButtonFillsAGroupWithEvenlySpacedClonesThatUndoRemoves()
+        {
+            using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
+            ManagerObjects objects = program.Get<ManagerObjects>();
+            person.Run("click buttonAddObjectMeshCameraFacingPlane");
+            program.Frames(5);
+            DataObject plane = objects.GetDataObjectSelected();
+
+            person.Run("click InspectorWindow(Clone)/buttonObjectPattern");
+            program.Frames(2);
+            person.Run("type inputFieldCountX 3");
+            person.Run("type inputFieldCountY 2");
+            person.Run("click buttonCreateObjectPattern");
+            program.Frames(5);
+
+            DataObject group = objects.GetDataObjectSelected();
+            Assert.Equal("Pattern " + plane.GetName(), group.GetName());
+            Assert.Equal(plane.Id, objects.GetDataObjectChildren(group.Id).First().Id);
+            Assert.Equal(new[] { "0 0", "1 0", "2 0", "0 1", "1 1", "2 1" },
+                objects.GetDataObjectChildren(group.Id).Select(o => o == plane ? "0 0" : o.GetPosition().x + " " + o.GetPosition().y));
+
+            program.Get<ManagerCommands>().Undo();
+            program.Frames(2);
+            Assert.Equal(new[] { plane }, objects.GetDataObjects());
+            Assert.Equal(Guid.Empty, plane.GetParentId());
         }
     }
 }
