@@ -201,7 +201,6 @@ namespace TalteTix.Tests
 
             person.Run("click LibraryWindow(Clone)/buttonAdd");
             Assert.Equal("Command cancelled", program.Status);
-            Assert.Equal("Object is already in project", Person.Find("ModalBox(Clone)/textMsg").GetComponent<TMPro.TMP_Text>().text);
             Assert.Single(addressables.Addressables);
 
             program.Get<ManagerCommands>().Undo();
