@@ -79,8 +79,8 @@ namespace TalteTix.Tests
 
             person.Run("click buttonFileWindow");
             person.Run("click toggleNew");
-            program.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LibraryListItem>().Length == 2);
-            UserPointer.Click(UnityEngine.Object.FindObjectsOfType<LibraryListItem>().Single(item => (string)item.Item == "Studio").gameObject);
+            program.RunUntil(() => Person.Find("menuNew").GetComponentsInChildren<LibraryListItem>().Length == 2);
+            UserPointer.Click(Person.Find("menuNew").GetComponentsInChildren<LibraryListItem>().Single(item => (string)item.Item == "Studio").gameObject);
             person.Run("type menuNew/inputFieldDirectory " + program.Home);
             person.Run("type menuNew/inputFieldFilename Show");
             person.Run("click buttonCreate");
