@@ -1,6 +1,7 @@
 // The stand-in for the person at the machine: one command a line, read from standard input.
 //   click <path>         a pointer click on the active object whose hierarchy path ends with <path>
-//   type <path> <text>   text typed into an input field and submitted; a slider, toggle or dropdown set
+//   type <path> <text>   text typed into an input field and submitted; a slider, toggle or dropdown set; a colour
+//                        picked ("r g b", 0 to 1)
 //   key <keys>           keys pressed for one frame, e.g. "key ctrl+s"
 //   choose <file>...     the answer of the next file or folder dialog
 //   show [path]          the active hierarchy under <path>, with each widget's text, value or state
@@ -96,6 +97,11 @@ namespace TalteTix.Player
             {
                 int index = dropdown.options.FindIndex(o => o.text == text);
                 dropdown.value = index >= 0 ? index : int.Parse(text);
+            }
+            else if (target.TryGetComponent(out AdvancedColorPicker.ColorPicker picker))
+            {
+                float[] rgb = text.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                picker.CurrentColor = new Color(rgb[0], rgb[1], rgb[2]);
             }
             else throw new ArgumentException("'" + target.name + "' takes no text");
         }

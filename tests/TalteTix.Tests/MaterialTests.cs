@@ -33,7 +33,7 @@ namespace TalteTix.Tests
         {
             program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshPrimitive), DataObjectMeshPrimitive.PrimitiveTypes.Cube, Vector3.zero, Vector3.zero));
             program.Frames(3);
-            return program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectMesh>().Single();
+            return program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectMesh>().Last();
         }
 
         // A camera-facing plane from the menu, its chroma keyer tab open in the inspector.
@@ -111,52 +111,79 @@ namespace TalteTix.Tests
         }
 
         [Fact]
-        public void AMaterialIsCreatedDuplicatedRenamedAndSwappedOnACubeSurfaceAndAllIsUndone()
+        public void TheMaterialTabGivesASurfaceANewRenamedDuplicatedOrAnotherMaterialAndEachStepIsUndone()
         {
             using Program program = new Program().Start();
+            Person person = new Person(Console.Out);
             ManagerCommands commands = program.Get<ManagerCommands>();
             ManagerMaterials materials = program.Get<ManagerMaterials>();
+            DataMaterial other = materials.GetDataMaterial(AddCube(program).MaterialIds[0]);
             DataObjectMesh cube = AddCube(program);
-            Guid original = cube.MaterialIds[0];
-            int count = materials.Materials.Count;
+            DataMaterial original = materials.GetDataMaterial(cube.MaterialIds[0]);
             Renderer renderer = cube.GameObject.GetComponentInChildren<Renderer>();
+            DataMaterial surfaceMaterial() => materials.GetDataMaterial(cube.MaterialIds[0]);
+            // A frame lets the editors replaced by a rebuild go
+            string[] listed() { program.Frames(1); return Person.Find("Surface 1/parametersEditorBuilder/ListContent/Material/dropdown").GetComponent<TMPro.TMP_Dropdown>().options.Select(o => o.text).ToArray(); }
+            person.Run("click toggleMaterial");
 
-            commands.AddCommand(new ManagerCommands.AddMaterialToObject(typeof(DataMaterialLitTransparent), cube.Id, 0));
-            DataMaterial glass = materials.GetDataMaterial(cube.MaterialIds[0]);
-            Assert.IsType<DataMaterialLitTransparent>(glass);
-            Assert.Same(glass.Material, renderer.material);
-            commands.AddCommand(new ManagerCommands.DuplicateMaterialToObject(cube.Id, 0));
-            DataMaterial copy = materials.GetDataMaterial(cube.MaterialIds[0]);
-            Assert.Equal("Copy of " + glass.GetName(), copy.GetName());
-            Assert.Same(copy.Material, renderer.material);
-            Assert.NotSame(glass.Material, copy.Material);
-            commands.AddCommand(new ManagerCommands.SetMaterialName(copy.Id, "Frosted glass"));
-            Assert.Equal("Frosted glass", copy.GetName());
-            commands.AddCommand(new ManagerCommands.SetObjectMaterial(cube.Id, 0, glass.Id));
-            Assert.Same(glass.Material, renderer.material);
+            person.Run("click \"New material/button\"");
+            program.Frames(1);
+            DataMaterial created = surfaceMaterial();
+            Assert.NotSame(original, created);
+            Assert.Same(created.Material, renderer.material);
+            person.Run("type \"Surface 1/parametersEditorBuilder/ListContent/Name/inputField\" Brick");
+            Assert.Equal("Brick", created.GetName());
+            Assert.Equal(new[] { other.GetName(), original.GetName(), "Brick" }, listed());
+            person.Run("click \"Duplicate material/button\"");
+            program.Frames(1);
+            Assert.Equal("Copy of Brick", surfaceMaterial().GetName());
+            Assert.Same(surfaceMaterial().Material, renderer.material);
+            person.Run("type \"Material/dropdown\" " + other.GetName());
+            Assert.Same(other, surfaceMaterial());
+            Assert.Same(other.Material, renderer.material);
 
-            for (int i = 0; i < 4; i++) commands.Undo();
-            Assert.Equal(original, cube.MaterialIds[0]);
-            Assert.Equal(count, materials.Materials.Count);
-            Assert.Same(materials.GetDataMaterial(original).Material, renderer.material);
+            commands.Undo();
+            Assert.Equal("Copy of Brick", surfaceMaterial().GetName());
+            commands.Undo();
+            Assert.Same(created, surfaceMaterial());
+            commands.Undo();
+            Assert.Equal(new[] { other.GetName(), original.GetName(), "Material 3" }, listed());
+            commands.Undo();
+            Assert.Same(original, surfaceMaterial());
+            Assert.Same(original.Material, renderer.material);
+            Assert.Equal(new[] { other.GetName(), original.GetName() }, listed());
         }
 
         [Fact]
-        public void AMaterialPropertySetAndResetReachesTheMaterialAndIsUndone()
+        public void TheMaterialTabPreviewsAndCommitsAColourAndAMapAndItsResetPutsTheMaterialBack()
         {
             using Program program = new Program().Start();
-            ManagerCommands commands = program.Get<ManagerCommands>();
+            Person person = new Person(Console.Out);
+            DataTextureBitmap bitmap = AddTexture(program, Picture(Path.Combine(program.Home, "red.png"), Color.red));
             DataObjectMesh cube = AddCube(program);
-            commands.AddCommand(new ManagerCommands.AddMaterialToObject(typeof(DataMaterialLitOpaque), cube.Id, 0));
             DataMaterial material = program.Get<ManagerMaterials>().GetDataMaterial(cube.MaterialIds[0]);
-            Color initial = material.Material.GetColor("_BaseColor");
+            Color color() => (material.GetProperty("_BaseColor") as DataParameterColor).Value;
+            person.Run("click toggleMaterial");
 
-            SetProperty(program, material, "_BaseColor", p => (p as DataParameterColor).Value = Color.red);
+            person.Run("click \"Main color/buttonColor\"");
+            person.Run("type colorPicker 1 0 0");
             Assert.Equal(Color.red, material.Material.GetColor("_BaseColor"));
-            commands.AddCommand(new ManagerCommands.ResetMaterialProperties(material.Id));
-            Assert.Equal(initial, material.Material.GetColor("_BaseColor"));
-            commands.Undo();
+            Assert.Equal(Color.white, color());
+            program.RunUntil(() => color() == Color.red);
+            person.Run("click \"Main texture/buttonMap\"");
+            person.Run("type toggleGroupItems/red true");
+            Assert.Same(bitmap.Texture, material.Material.GetTexture("_BaseColorMap"));
+            person.Run("click \"Surface 1/buttonReset\"");
+            Assert.Equal(Color.white, material.Material.GetColor("_BaseColor"));
+            Assert.Equal(Guid.Empty, Map(material, "_BaseColorMap"));
+
+            program.Get<ManagerCommands>().Undo();
             Assert.Equal(Color.red, material.Material.GetColor("_BaseColor"));
+            Assert.Equal(bitmap.Id, Map(material, "_BaseColorMap"));
+            program.Get<ManagerCommands>().Undo();
+            Assert.Null(material.Material.GetTexture("_BaseColorMap"));
+            program.Get<ManagerCommands>().Undo();
+            Assert.Equal(Color.white, material.Material.GetColor("_BaseColor"));
         }
 
         [Fact]
