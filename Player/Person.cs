@@ -1,7 +1,8 @@
 // The stand-in for the person at the machine: one command a line, read from standard input.
 //   click <path>         a pointer click on the active object whose hierarchy path ends with <path>
 //                        (<path>#<n>: the n-th such object in hierarchy order, for any command that takes a path)
-//   type <path> <text>   text typed into an input field and submitted; a slider, toggle or dropdown set
+//   type <path> <text>   text typed into an input field and submitted; a slider, toggle or dropdown set; a colour
+//                        picked ("r g b", 0 to 1)
 //   drag <path> <dx> <dy>  the pointer put down on the object, moved by dx, dy pixels over a few frames, let go
 //   scroll <path> <delta>  the pointer over the object, the mouse wheel turned by delta
 //   key <keys>           keys pressed for one frame, e.g. "key ctrl+s"
@@ -132,6 +133,11 @@ namespace TalteTix.Player
             {
                 int index = dropdown.options.FindIndex(o => o.text == text);
                 dropdown.value = index >= 0 ? index : int.Parse(text);
+            }
+            else if (target.TryGetComponent(out AdvancedColorPicker.ColorPicker picker))
+            {
+                float[] rgb = text.Split(' ').Select(Number).ToArray();
+                picker.CurrentColor = new Color(rgb[0], rgb[1], rgb[2]);
             }
             else throw new ArgumentException("'" + target.name + "' takes no text");
         }
