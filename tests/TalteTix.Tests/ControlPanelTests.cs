@@ -53,6 +53,9 @@ namespace TalteTix.Tests
             using Program program = new Program().Start();
             Person person = new Person(Console.Out);
             ManagerControlPanel manager = program.Get<ManagerControlPanel>();
+            // In a project created here, whose DataProject replaces the one present at start
+            program.Get<ManagerProject>().CreateProject(System.IO.Path.Combine(program.Home, "Show"));
+            program.RunUntil(() => manager.Layouts.Count == 1);
             // A second layout, as a project's ControlPanelLayout.xml may hold
             DataControlPanelLayout show = new DataControlPanelLayout();
             show.Initialize();
@@ -82,6 +85,7 @@ namespace TalteTix.Tests
             Assert.Empty(show.Items);
             Assert.Equal("DefaultLayout", manager.GetCurrentLayout().GetName());
             Assert.IsType<DataControlPanelTriggerMacro>(Object.FindObjectsOfType<ControlPanelItem>().Single().Item);
+            Assert.Equal(0, Person.Find("ControlPanelWindow(Clone)/dropdownLayout").GetComponent<TMP_Dropdown>().value);
         }
 
         [Fact]

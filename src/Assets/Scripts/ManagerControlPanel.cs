@@ -22,8 +22,6 @@ public class ManagerControlPanel : Manager
 
         controlPanelItems = new List<ControlPanelItem>();
 
-        ManagerProject.DataProject.GetSettingControlPanelLayoutId().ValueChanged += OnControlPanelLayoutIdValueChanged;
-
         Initialized = true;
     }
 
@@ -34,6 +32,8 @@ public class ManagerControlPanel : Manager
         UnloadLayout();
 
         currentLayoutId = ManagerProject.DataProject.GetSettingControlPanelLayoutId().Value;
+        ManagerProject.DataProject.GetSettingControlPanelLayoutId().ValueChanged -= OnControlPanelLayoutIdValueChanged;
+        ManagerProject.DataProject.GetSettingControlPanelLayoutId().ValueChanged += OnControlPanelLayoutIdValueChanged;
 
         if (Layouts.Count == 0)
         {

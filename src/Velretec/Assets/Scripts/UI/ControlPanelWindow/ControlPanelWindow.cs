@@ -216,6 +216,7 @@ public class ControlPanelWindow : Window
 
     private void OnLayoutChanged(object obj, System.EventArgs args)
     {
+        UpdtateDropdownLayout();
         ManagerControlPanel.Layouts.ForEach(layout => layout.LayoutContentChanged -= OnLayoutContentChanged);
         ManagerControlPanel.GetCurrentLayout().LayoutContentChanged += OnLayoutContentChanged;
         BuildControlPanelLayout();
