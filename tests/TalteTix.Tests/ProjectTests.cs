@@ -207,6 +207,11 @@ namespace TalteTix.Tests
             Assert.DoesNotContain(Path.Combine(program.Home, "a") + "<", settings);
             Assert.Contains(Path.Combine(program.Home, "b") + "<", settings);
             Assert.True(Directory.Exists(Path.Combine(program.Home, "a")));
+
+            // The add button puts back the project folder chosen
+            person.Run("choose " + Path.Combine(program.Home, "a"));
+            person.Run("click menuOpen/buttonAdd");
+            Assert.Contains("a", Listed());
         }
 
         [Fact]

@@ -219,7 +219,7 @@ public class MenuFileOpen : Menu
             return;
         }
 
-        string directoryFullName = Path.GetDirectoryName(files[0].Name).Replace("/", "\\");
+        string directoryFullName = Path.TrimEndingDirectorySeparator(files[0].Name).Replace('/', Path.DirectorySeparatorChar);
         Debug.Log(" ICI   " + directoryFullName);
         
         ProjectInfos newProjectInfo = new ProjectInfos()
