@@ -306,6 +306,14 @@ namespace TalteTix.Tests
                 Assert.True(EngineLoop.QuitRequested);
                 Assert.Equal(button == "buttonSaveExit", SavedMeshes(show).Contains("Facing plane"));
             }
+
+            // The temporary project is not saved in place but goes to Save As, and the program stays
+            using Program temporary = new Program().Start();
+            Person user = new Person(Console.Out);
+            user.Run("click buttonQuit");
+            user.Run("click buttonSaveExit");
+            Assert.False(EngineLoop.QuitRequested);
+            Assert.True(Person.Find("menuSaveAs").activeInHierarchy);
         }
     }
 }

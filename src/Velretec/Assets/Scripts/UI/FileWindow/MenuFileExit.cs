@@ -16,7 +16,7 @@ public class MenuFileExit : Menu
         });
         buttonSaveExit.onClick.AddListener(() =>
         {
-            if (ManagerProject.ProjectDirectory != null)
+            if (!ManagerProject.DataProject.TempProject)
             {
                 ManagerProject.SaveProject(() =>
                 {
