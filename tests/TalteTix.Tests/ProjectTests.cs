@@ -124,6 +124,8 @@ namespace TalteTix.Tests
             Assert.Empty(Meshes(program).Meshes);
             Assert.True(File.Exists(Path.Combine(show, "Data", "Project.xml")));
             Assert.False(program.Get<ManagerProject>().DataProject.TempProject);
+            // The windows open before are open again in the new project
+            Assert.NotNull(program.Get<ManagerUI>().GetWindow("InspectorWindow"));
         }
 
         [Fact]

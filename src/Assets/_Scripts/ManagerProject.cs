@@ -172,6 +172,8 @@ public class ManagerProject: Manager
 
     public void CreateProject(string projectDirectory, string projectTemplateDirectory = "")
     {
+        ManagerUI.CloseWindow("FileWindow");
+        ManagerUI.CloseWindowsWithoudNotify();
         CloseProject();
         ProjectDirectory = projectDirectory;
         ManagerUI.MainWindow.StatusDisplay.Clear();
