@@ -44,6 +44,13 @@ namespace TalteTix.Tests
             Assert.DoesNotContain(plane, program.Get<ManagerObjects>().GetDataObjects());
             Assert.Null(materials.GetDataMaterial(plane.MaterialIds.Single()));
             Assert.True(plane.GameObject == null);
+
+            // Each plane gets a name, and so a keyer capture file, of its own
+            Person person = new Person(Console.Out);
+            person.Run("click buttonAddObjectMeshCameraFacingPlane");
+            person.Run("click buttonAddObjectMeshCameraFacingPlane");
+            program.Frames(3);
+            Assert.Equal(2, program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectMeshCameraFacingPlane>().Select(p => p.GetName()).Distinct().Count());
         }
 
         [Fact]

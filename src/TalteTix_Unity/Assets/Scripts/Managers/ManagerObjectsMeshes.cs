@@ -45,7 +45,7 @@ public class ManagerObjectsMeshes : Manager
     {
         DataObjectMeshCameraFacingPlane dataObjectMesh = new DataObjectMeshCameraFacingPlane();
         dataObjectMesh.Initialize();
-        dataObjectMesh.GetSettingName().Value = "Mesh " + (Meshes.FindAll(mesh => mesh.GetType() == typeof(DataObjectMesh)).Count + 1).ToString() + " - Facing plane";
+        dataObjectMesh.GetSettingName().Value = "Mesh " + (Meshes.FindAll(mesh => mesh.GetType() == typeof(DataObjectMeshCameraFacingPlane)).Count + 1).ToString() + " - Facing plane";
 
         if(ManagerMixers.Mixers.Count > 0)  { dataObjectMesh.GetSettingTargetMixerId().Value = ManagerMixers.Mixers[0].Id; };
 
