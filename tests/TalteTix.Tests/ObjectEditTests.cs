@@ -178,6 +178,17 @@ namespace TalteTix.Tests
 
             person.Run("click " + Visibility + "/buttonReset");
             Assert.True(seenBy(0) && seenBy(1));
+
+            // Hidden from the other mixer, saved and opened again: it stays so
+            person.Run("type \"" + Visibility + "/parametersEditorBuilder/ListContent/Mixer 2/toggleValue\" false");
+            string show = Path.Combine(program.Home, "Show");
+            program.Get<ManagerProject>().SaveProjectAs(show, () => { });
+            program.Get<ManagerProject>().LoadProject(show);
+            program.RunUntil(() => program.Get<ManagerObjects>().GetDataObjectSelected()?.GameObject != null);
+            cube = program.Get<ManagerObjects>().GetDataObjectSelected();
+            cameras = program.Get<ManagerMixers>().Mixers.Select(m => m.Camera).ToArray();
+            Assert.True(seenBy(0));
+            Assert.False(seenBy(1));
         }
 
         #endregion
