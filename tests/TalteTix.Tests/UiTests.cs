@@ -34,6 +34,12 @@ namespace TalteTix.Tests
             Assert.Equal(5f, (plane.GetProperty("size") as DataParameterFloat).Value);
             program.Get<ManagerCommands>().Undo();
             Assert.Equal(3.2f, (plane.GetProperty("size") as DataParameterFloat).Value);
+
+            // A value beyond the slider's range is shown and set at its end
+            person.Run("type \"" + Person.PathOf(size.GetComponentInChildren<TMPro.TMP_InputField>().transform) + "\" 50");
+            program.Frames(60);
+            Assert.Equal(20f, (plane.GetProperty("size") as DataParameterFloat).Value);
+            Assert.Equal("20", size.GetComponentInChildren<TMPro.TMP_InputField>().text);
         }
 
         // What the program writes on standard output while it acts

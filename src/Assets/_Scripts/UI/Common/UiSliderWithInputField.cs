@@ -23,7 +23,10 @@ public class UiSliderWithInputField : MonoBehaviour
 
         inputField.onEndEdit.AddListener(delegate (string text)
         {
-            if (float.TryParse(text, out float value) && value != Value)
+            if (!float.TryParse(text, out float value)) return;
+            value = Mathf.Clamp(value, slider.minValue, slider.maxValue);
+            inputField.SetTextWithoutNotify(value.ToString("0.###"));
+            if (value != Value)
             {
                 Value = value;
                 slider.SetValueWithoutNotify(value);
