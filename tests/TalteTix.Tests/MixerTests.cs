@@ -253,6 +253,8 @@ namespace TalteTix.Tests
             person.Run("click buttonAddMixer");
             DataMixer mixer = program.Get<ManagerMixers>().Mixers.Single();
             commands.AddCommand(new ManagerCommands.AddOutput(mixer.Id, typeof(DataOutputDisplay)));
+            // A second display output asked for is the mixer's own one, not a second one running
+            commands.AddCommand(new ManagerCommands.AddOutput(mixer.Id, typeof(DataOutputDisplay)));
             DataOutputDisplay display = outputs.Outputs.Single() as DataOutputDisplay;
             DataParameterList target = display.GetSettingTargetDisplay().Clone() as DataParameterList;
             target.Value = 1;

@@ -3275,6 +3275,11 @@ public class ManagerCommands : Manager
                 (dataOutputType == typeof(DataOutputAvProDeckLink) && ManagerCommands.ManagerApplication.DataApplication.DeckLinkEnable))
             {
                 DataOutput dataOutput = ManagerCommands.ManagerOutputs.AddOutput(dataOutputType, dataMixerId);
+                if (dataOutput.Loaded)
+                {
+                    Cancelled = true;
+                    return;
+                }
                 if (dataOutputId == Guid.Empty)
                 {
                     dataOutputId = dataOutput.Id;
