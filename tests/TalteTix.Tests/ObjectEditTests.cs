@@ -83,12 +83,16 @@ namespace TalteTix.Tests
             person.Run("type \"Focal Length/sliderWithInputField/inputField\" 50");
             Assert.Equal(50f, camera.CameraZoom);
             program.RunUntil(() => camera.GetFocalLength() == 50f);
+            // a value beyond the slider's range is shown and set at its end
+            person.Run("type \"Focal Length/sliderWithInputField/inputField\" 500");
+            program.RunUntil(() => camera.GetFocalLength() == 100f);
+            Assert.Equal("100", Person.Find("Focal Length/sliderWithInputField/inputField").GetComponent<TMPro.TMP_InputField>().text);
 
             person.Run("click " + Properties + "/buttonReset");
             Assert.Equal(30f, camera.GetFocalLength());
             Assert.Equal(30f, camera.CameraZoom);
             program.Get<ManagerCommands>().Undo();
-            Assert.Equal(50f, camera.CameraZoom);
+            Assert.Equal(100f, camera.CameraZoom);
         }
 
         #endregion
@@ -142,6 +146,17 @@ namespace TalteTix.Tests
 
             person.Run("click " + Visibility + "/buttonReset");
             Assert.True(seenBy(0) && seenBy(1));
+
+            // Hidden from the other mixer, saved and opened again: it stays so
+            person.Run("type \"" + Visibility + "/parametersEditorBuilder/ListContent/Mixer 2/toggleValue\" false");
+            string show = Path.Combine(program.Home, "Show");
+            program.Get<ManagerProject>().SaveProjectAs(show, () => { });
+            program.Get<ManagerProject>().LoadProject(show);
+            program.RunUntil(() => program.Get<ManagerObjects>().GetDataObjectSelected()?.GameObject != null);
+            cube = program.Get<ManagerObjects>().GetDataObjectSelected();
+            cameras = program.Get<ManagerMixers>().Mixers.Select(m => m.Camera).ToArray();
+            Assert.True(seenBy(0));
+            Assert.False(seenBy(1));
         }
 
         #endregion

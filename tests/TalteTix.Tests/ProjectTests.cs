@@ -99,6 +99,8 @@ namespace TalteTix.Tests
             Assert.Empty(Meshes(program).Meshes);
             Assert.True(File.Exists(Path.Combine(show, "Data", "Project.xml")));
             Assert.False(program.Get<ManagerProject>().DataProject.TempProject);
+            // The windows open before are open again in the new project
+            Assert.NotNull(program.Get<ManagerUI>().GetWindow("InspectorWindow"));
         }
 
         [Fact]
@@ -182,6 +184,11 @@ namespace TalteTix.Tests
             Assert.DoesNotContain(Path.Combine(program.Home, "a") + "<", settings);
             Assert.Contains(Path.Combine(program.Home, "b") + "<", settings);
             Assert.True(Directory.Exists(Path.Combine(program.Home, "a")));
+
+            // The add button puts back the project folder chosen
+            person.Run("choose " + Path.Combine(program.Home, "a"));
+            person.Run("click menuOpen/buttonAdd");
+            Assert.Contains("a", Listed());
         }
 
         [Fact]
@@ -276,6 +283,14 @@ namespace TalteTix.Tests
                 Assert.True(EngineLoop.QuitRequested);
                 Assert.Equal(button == "buttonSaveExit", SavedMeshes(show).Contains("Facing plane"));
             }
+
+            // The temporary project is not saved in place but goes to Save As, and the program stays
+            using Program temporary = new Program().Start();
+            Person user = new Person(Console.Out);
+            user.Run("click buttonQuit");
+            user.Run("click buttonSaveExit");
+            Assert.False(EngineLoop.QuitRequested);
+            Assert.True(Person.Find("menuSaveAs").activeInHierarchy);
         }
     }
 }
