@@ -66,6 +66,18 @@ namespace TalteTix.Player
             system.GetComponent<ManagerOutputs>().DeckLinkManager = deckLinkManager;
             system.AddComponent<RenderHeads.Media.AVProDeckLink.DeckLinkManager>();
             system.SetActive(true);
+
+            // The AI generator's canvas, hidden until the menu bar's AI button shows it: ManagerCommands.AiGen
+            ManagerCommands commands = system.GetComponent<ManagerCommands>();
+            GameObject aiGen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/AiGen/AiGen"));
+            aiGen.name = "AiGen";
+            Wire(aiGen.GetComponent<ComfyUI3DGenerator>(), "managerCommands", commands);
+            Wire(aiGen.GetComponent<ComfyUI3DGenerator>(), "managerApplication", system.GetComponent<ManagerApplication>());
+            Wire(aiGen.GetComponent<ProjectDropdownManager>(), "managerCommands", commands);
+            Wire(aiGen.GetComponent<ProjectDropdownManager>(), "projectItemPrefab", Resources.Load("UI/AiGen/ProjectItem"));
+            UnityEngine.Object.Destroy(commands.AiGen.gameObject);
+            commands.AiGen = aiGen.GetComponent<Canvas>();
+            aiGen.SetActive(true);
             return system;
         }
 

@@ -37,7 +37,7 @@ public class ProjectDropdownManager : MonoBehaviour
 
     private void Awake()
     {
-        projectsFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "Velretec2dto3d");
+        projectsFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "Minotor");
         if (!Directory.Exists(projectsFolder))
         {
             Directory.CreateDirectory(projectsFolder);
@@ -281,7 +281,7 @@ public class ProjectDropdownManager : MonoBehaviour
     // Permet au ComfyUI3DGenerator d’ajouter ou mettre à jour un projet
     public void AddOrUpdateProjectWithTexture(ProjectSettings project, Texture2D texture)
     {
-        int existingIndex = projectItems.FindIndex(item => item.settings.DisplayName == project.DisplayName);
+        int existingIndex = projectItems.FindIndex(item => item.settings?.DisplayName == project.DisplayName);
         if (existingIndex >= 0)
         {
             Destroy(projectItems[existingIndex].itemObject);
@@ -563,7 +563,7 @@ public class ProjectDropdownManager : MonoBehaviour
             return;
         }
 
-        int existingIndex = projectItems.FindIndex(item => item.settings.DisplayName == project.DisplayName);
+        int existingIndex = projectItems.FindIndex(item => item.settings?.DisplayName == project.DisplayName);
         if (existingIndex >= 0)
         {
             Destroy(projectItems[existingIndex].itemObject);

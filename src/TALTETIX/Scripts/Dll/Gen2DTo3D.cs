@@ -396,6 +396,8 @@ public class ComfyUI3DGenerator : MonoBehaviour
                     ImageFileName = loadedImageFileName, // null si pas d'image importée
                     SeedValue = (int)seedSlider.value,
                     FaceCountValue = (int)faceCountSlider.value,
+                    LoraStrengthValue = loraStrengthSlider.value,
+                    StepsValue = (int)stepsSlider.value,
                     CheckpointValue = checkpointDropdown.options.Count > 0 ? checkpointDropdown.options[checkpointDropdown.value].text : "",
                     LoraValue = loraDropdown.options.Count > 0 ? loraDropdown.options[loraDropdown.value].text : ""
                 };
@@ -489,6 +491,7 @@ public class ComfyUI3DGenerator : MonoBehaviour
                     int loraIndex = loraDropdown.options.FindIndex(option => option.text == project.LoraValue);
                     loraDropdown.value = loraIndex >= 0 ? loraIndex : 0;
 
+                    currentBaseName = project.DisplayName;
                     AddProjectToHistory();
 
                     Debug.Log("Project imported from: " + paths[0]);
