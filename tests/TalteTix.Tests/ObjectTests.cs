@@ -246,6 +246,7 @@ namespace TalteTix.Tests
             Assert.Equal(new[] { new Vector3(-1, 0, -1), new Vector3(1, 0, -1), new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(-1, 0, 1), new Vector3(1, 0, 1) },
                 spheres.Select(s => s.GameObject.transform.localPosition));
             Assert.Equal(6, spheres.SelectMany(s => s.MaterialIds).Distinct().Count());
+            Assert.Equal(6, spheres.Select(s => s.GetName()).Distinct().Count());
 
             program.Get<ManagerCommands>().Undo();
             program.Frames(2);

@@ -61,7 +61,7 @@ public class ManagerObjectsMeshes : Manager
     {
         DataObjectMeshPrimitive dataObjectMesh = new DataObjectMeshPrimitive(primitiveType);
         dataObjectMesh.Initialize();
-        dataObjectMesh.GetSettingName().Value = "Mesh " + (Meshes.FindAll(mesh => mesh.GetType() == typeof(DataObjectMesh)).Count + 1).ToString() + " - " + primitiveType.ToString();
+        dataObjectMesh.GetSettingName().Value = "Mesh " + (Meshes.FindAll(mesh => mesh.GetType() == typeof(DataObjectMeshPrimitive)).Count + 1).ToString() + " - " + primitiveType.ToString();
         Meshes.Add(dataObjectMesh);
         return dataObjectMesh;
     }
