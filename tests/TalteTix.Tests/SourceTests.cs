@@ -64,23 +64,24 @@ namespace TalteTix.Tests
         public void ADeckLinkInputCapturesTheCardsBlankFramesInTheDisplayModeChosen()
         {
             using Program program = new Program().Start();
-            ManagerCommands commands = program.Get<ManagerCommands>();
-            commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputDeckLink)));
+            Person person = AddInputFromTheSourcesWindow(program, "buttonAddInputDeckLink");
             DataInputDeckLink input = program.Get<ManagerInputs>().Inputs.Single() as DataInputDeckLink;
             Assert.Equal(new[] { "DeckLink stand-in" }, input.GetSettingDeckLinkDeviceName().Values);
 
-            commands.AddCommand(new ManagerCommands.SetInputSetting(input.Id, Choice(input.GetSettingDeckLinkDeviceName(), 0)));
+            person.Run("type \"Input 1/parametersEditorBuilder/ListContent/Device name/dropdown\" \"DeckLink stand-in\"");
             DeckLinkInputManager capture = program.System.GetComponentInChildren<DeckLinkInputManager>();
             program.RunUntil(() => capture.InputTexture != null);
             Assert.Equal(capture.InputTexture, CaptureTexture(program));
             Assert.Equal((720, 486), (capture.InputTexture.width, capture.InputTexture.height));
             // the card is busy while it captures: a second input cannot take it
-            commands.AddCommand(new ManagerCommands.AddInput(typeof(DataInputDeckLink)));
-            DataInputDeckLink second = program.Get<ManagerInputs>().Inputs[1] as DataInputDeckLink;
-            commands.AddCommand(new ManagerCommands.SetInputSetting(second.Id, Choice(second.GetSettingDeckLinkDeviceName(), 0)));
-            Assert.Equal(-1, second.GetSettingDeckLinkDeviceName().Value);
+            person.Run("click buttonAddInput");
+            person.Run("click buttonAddInputDeckLink");
+            program.Frames(3);
+            person.Run("click \"Input 2/showContent/toggleShowContent\"");
+            person.Run("type \"Input 2/parametersEditorBuilder/ListContent/Device name/dropdown\" \"DeckLink stand-in\"");
+            Assert.Equal(-1, (program.Get<ManagerInputs>().Inputs[1] as DataInputDeckLink).GetSettingDeckLinkDeviceName().Value);
 
-            commands.AddCommand(new ManagerCommands.SetInputSetting(input.Id, Choice(input.GetSettingDeckLinkDisplayMode(), input.GetSettingDeckLinkDisplayMode().Values.IndexOf("1080p25"))));
+            person.Run("type \"Input 1/parametersEditorBuilder/ListContent/Display mode/dropdown\" 1080p25");
             program.RunUntil(() => capture.InputTexture.width == 1920);
             Assert.Equal(1080, capture.InputTexture.height);
             Assert.Equal(UnityEngine.Color.black, (capture.InputTexture as UnityEngine.Texture2D).GetPixel(960, 540));
@@ -90,8 +91,7 @@ namespace TalteTix.Tests
         public void AWebcamInputPlaysTheMachinesCameraAtTheVideoStandardsSize()
         {
             using Program program = new Program().Start();
-            program.Get<ManagerCommands>().AddCommand(new ManagerCommands.AddInput(typeof(DataInputWDM)));
-            program.Frames(2);
+            AddInputFromTheSourcesWindow(program, "buttonAddInputWDM");
 
             DataInputWDM input = program.Get<ManagerInputs>().Inputs.Single() as DataInputWDM;
             Assert.True(input.Loaded);
@@ -264,12 +264,16 @@ namespace TalteTix.Tests
             Assert.Equal(limit, mediaPlayers.MediaPlayers.Count);
         }
 
-        // A list setting as the input's editor sets it: the same list, another choice
-        static DataParameterList Choice(DataParameterList setting, int value)
+        // The Sources window's input pop-up adds an input, whose editor is then opened
+        static Person AddInputFromTheSourcesWindow(Program program, string button)
         {
-            DataParameterList choice = setting.Clone() as DataParameterList;
-            choice.Value = value;
-            return choice;
+            Person person = new Person(Console.Out);
+            person.Run("click buttonSourcesWindow");
+            person.Run("click buttonAddInput");
+            person.Run("click " + button);
+            program.Frames(3);
+            person.Run("click \"Input 1/showContent/toggleShowContent\"");
+            return person;
         }
 
         // The texture that the input's capture gives (ManagerInputs keeps its inputs to itself)
