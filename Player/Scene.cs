@@ -1,6 +1,7 @@
 // What the Unity scene holds, built in code since there is no scene here: the "System" object with
 // ManagerApplication and every manager that Manager.cs lists, the editor camera, the application's
-// PlayerInput, the EventSystem and Antilatency's network. Player and the tests build it the same way.
+// PlayerInput, the EventSystem, Antilatency's network, the data charts and the AI generator's canvas. Player and
+// the tests build it the same way.
 using System;
 using System.IO;
 using System.Reflection;
