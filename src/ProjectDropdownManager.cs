@@ -496,7 +496,7 @@ public class ProjectDropdownManager : MonoBehaviour
         generator.SelectProject(item.settings);
         string projectFolder = Path.Combine(projectsFolder, item.settings.DisplayName);
         Debug.Log($"Projet sélectionné : {projectFolder}");
-        string file = Path.GetFullPath(projectFolder).Replace('/', '\\');
+        string file = Path.GetFullPath(projectFolder).Replace('/', Path.DirectorySeparatorChar);
         if (Directory.Exists(projectFolder))
         {
             Debug.Log("PATH >> " + file);
@@ -538,6 +538,11 @@ public class ProjectDropdownManager : MonoBehaviour
         if (Directory.Exists(oldPath))
         {
             Directory.Move(oldPath, newFolder);
+            // Les fichiers portent le nom du projet
+            foreach (string file in Directory.GetFiles(newFolder, item.settings.DisplayName + ".*"))
+            {
+                File.Move(file, Path.Combine(newFolder, newName + Path.GetExtension(file)));
+            }
             item.settings.DisplayName = newName;
             item.nameText.text = FormatName(newName);
             generator.RenameProject(item.settings, newName);

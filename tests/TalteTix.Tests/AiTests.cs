@@ -34,6 +34,9 @@ namespace TalteTix.Tests
             person.Run("click buttonAIGenratorlWindow");
             Assert.True(canvas.enabled);
             Until(program, () => generator.IsIntialized);
+            person.Run("type promptInput \"\"");
+            person.Run("click generateButton");
+            Assert.Equal("Error: Load an image or enter a prompt!", Text("statusText"));
             person.Run("type promptInput a red robot");
             person.Run("click generateButton");
             bool progressed = false;
@@ -87,6 +90,7 @@ namespace TalteTix.Tests
                 Directory.CreateDirectory(Path.Combine(projects, saved));
                 using FileStream file = File.Create(Path.Combine(projects, saved, saved + ".xml"));
                 serializer.Serialize(file, new ProjectSettings { DisplayName = saved, PromptText = "a " + saved, StepsValue = 30, LoraStrengthValue = 0.5f });
+                File.WriteAllText(Path.Combine(projects, saved, saved + ".obj"), "");
             }
 
             person.Run("click buttonAIGenratorlWindow");
@@ -100,6 +104,7 @@ namespace TalteTix.Tests
             Assert.False(Directory.Exists(Path.Combine(projects, "robot")));
             Assert.NotNull(Item("cat_renamed"));
             Assert.True(Directory.Exists(Path.Combine(projects, "cat_renamed")));
+            Assert.True(File.Exists(Path.Combine(projects, "cat_renamed", "cat_renamed.xml")));
 
             string exported = Path.Combine(program.Home, "Exports", "copy.xml");
             person.Run("choose " + exported);
@@ -115,6 +120,9 @@ namespace TalteTix.Tests
             program.Frames(1);
             Assert.NotEqual("Error importing project", Text("statusText"));
             Assert.True(File.Exists(Path.Combine(projects, "copy", "copy.xml")));
+            // the renamed project, selected, finds its model
+            UserPointer.Click(Item("cat_renamed"));
+            Assert.EndsWith("Minotor cat_renamed.obj", Text("statusselectOutputFolderPath"));
         }
 
         static string Text(string field) => Person.Find("AiGen/" + field).GetComponent<TMP_Text>().text;

@@ -78,6 +78,11 @@ namespace TalteTix.Tests
             Assert.Equal(Color.red, (bitmap.Texture as Texture2D).GetPixel(0, 0));
             Assert.True(File.Exists(Path.Combine(TexturesFolder(program), "red.png")));
             Assert.Equal("red green", items());
+            // a file that cannot be copied: the code's modal, and the command cancelled
+            person.Run("choose " + Path.Combine(program.Home, "missing.png"));
+            person.Run("click buttonAddTexture");
+            Assert.Equal("Command cancelled", program.Status);
+            Assert.Equal(2, textures.Textures.Count);
             person.Run("type toggleGroupTextures/red true");
             person.Run("click buttonDeleteTexture");
             program.Frames(1);
@@ -94,9 +99,11 @@ namespace TalteTix.Tests
         {
             using Program program = new Program().Start();
             AddTexture(program, Picture(Path.Combine(program.Home, "a", "red.png"), Color.red));
-            AddTexture(program, Picture(Path.Combine(program.Home, "b", "red.png"), Color.green));
+            DataTextureBitmap second = AddTexture(program, Picture(Path.Combine(program.Home, "b", "red.png"), Color.green));
 
             Assert.Equal(new[] { "red-001.png", "red.png" }, Directory.GetFiles(TexturesFolder(program)).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal("red-001.png", second.GetFileName());
+            Assert.Equal(Color.green, (second.Texture as Texture2D).GetPixel(0, 0));
         }
 
         [Fact]
@@ -289,7 +296,7 @@ namespace TalteTix.Tests
             saver.SaveTexture();
 
             DataTextureBitmap texture = program.Get<ManagerTextures>().GetDataTexture(Map(material, "_UnlitColorMap")) as DataTextureBitmap;
-            Assert.Equal(Path.GetFileName(saver.filePath), texture.GetFileName());
+            Assert.Equal(saver.filePath, texture.GetSourceFilePath());
             program.RunUntil(() => material.Material.GetTexture("_UnlitColorMap") != null);
             Assert.True((material.Material.GetTexture("_UnlitColorMap") as Texture2D).GetPixel(0, 0).b > 0.9f);
         }

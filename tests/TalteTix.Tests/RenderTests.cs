@@ -108,6 +108,9 @@ namespace TalteTix.Tests
             DataVolumeProfile custom = program.Get<ManagerRenderSettings>().DataRenderSettings.GetActiveRenderingPreset();
             person.Run("click Overrides/buttonAdd");
             person.Run("click Fog/button");
+            person.Run("click Overrides/buttonAdd");
+            person.Run("click Fog/button");
+            Assert.Equal("Command cancelled", program.Status);
             person.Run("click Fog/showContent/toggleShowContent");
             TMPro.TMP_InputField baseHeight = Person.Find("Base Height/sliderWithInputField/inputField").GetComponent<TMPro.TMP_InputField>();
 
@@ -183,6 +186,10 @@ namespace TalteTix.Tests
             Assert.False(visualEnvironment.active);
             person.Run("type toggleVisualEnvironment true");
             Assert.True(visualEnvironment.active);
+            // a copy keeps its sky
+            person.Run("click buttonCopyPreset");
+            Assert.True(program.Get<ManagerRenderSettings>().DataRenderSettings.GetActiveRenderingPreset().VolumeProfile.TryGet(out VisualEnvironment copied));
+            Assert.Equal(visualEnvironment.skyType.value, copied.skyType.value);
         }
     }
 }

@@ -88,6 +88,8 @@ public class ManagerTextures : Manager
                 Path.GetFileNameWithoutExtension(dataTextureBitmap.GetFileName()) + "-" + loopCounter.ToString("000") + Path.GetExtension(dataTextureBitmap.GetFileName())
                 );
         }
+        // The file name is the one it is copied under
+        dataTextureBitmap.GetSettingFileName().Value = Path.GetFileName(destFilePath);
 
         // Tries to copy the file
         try

@@ -87,7 +87,7 @@ public class SaveTextureToFile : Manager
                 ManagerCommands managerCommands = FindObjectOfType<ManagerCommands>();
                 managerCommands.AddCommand(new ManagerCommands.AddTexture(filePath));
 
-                DataTextureBitmap datatextureAdded = FindObjectOfType<ManagerTextures>().GetBitmapTexture(fileName);
+                DataTextureBitmap datatextureAdded = FindObjectOfType<ManagerTextures>().GetBitmapTextures().Find(dataTexture => (dataTexture as DataTextureBitmap).GetSourceFilePath() == filePath) as DataTextureBitmap;
                 if (datatextureAdded != null)
                 {
                     TalteTixLibraryObject parent = GetComponent<TalteTixLibraryObject>();

@@ -786,9 +786,9 @@ public class ComfyUI3DGenerator : MonoBehaviour
         }
         else
         {
-            statusText.text = "Error: Load an image or enter a prompt!";
             Debug.Log("Error: no image or prompt");
             ResetGeneration();
+            statusText.text = "Error: Load an image or enter a prompt!";
         }
     }
     private IEnumerator GeneratePromptWithThumbnail()

@@ -2116,6 +2116,11 @@ public class ManagerCommands : Manager
         public override void DoCommand()
         {
             DataTextureBitmap dataTextureBitmap = ManagerCommands.ManagerTextures.AddTextureBitmap(sourceFilePath);
+            if (dataTextureBitmap == null)
+            {
+                Cancelled = true;
+                return;
+            }
             if (newTextureId == Guid.Empty)
             {
                 newTextureId = dataTextureBitmap.Id;

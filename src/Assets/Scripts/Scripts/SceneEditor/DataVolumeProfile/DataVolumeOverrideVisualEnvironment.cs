@@ -31,7 +31,7 @@ namespace TalteTix
         {
             var visualEnvironment = volumeOverride as UnityEngine.Rendering.HighDefinition.VisualEnvironment;
             (GetProperty("active") as DataParameterBoolean).Value = visualEnvironment.active;
-            int skyTypeIndex = Array.FindIndex((int[])System.Enum.GetValues(typeof(SkyType)), value => value == visualEnvironment.skyType.value);
+            int skyTypeIndex = (GetProperty("skyType") as DataParameterList).Values.IndexOf(System.Enum.GetName(typeof(SkyType), visualEnvironment.skyType.value));
             (GetProperty("skyType") as DataParameterList).Value = skyTypeIndex > -1 && skyTypeIndex < (GetProperty("skyType") as DataParameterList).Values.Count ? skyTypeIndex : 1;
             (GetProperty("cloudType") as DataParameterList).Value = visualEnvironment.cloudType.value;
             (GetProperty("skyAmbientMode") as DataParameterList).Value = Array.FindIndex(System.Enum.GetNames(typeof(SkyAmbientMode)), name => name == visualEnvironment.skyAmbientMode.value.ToString());

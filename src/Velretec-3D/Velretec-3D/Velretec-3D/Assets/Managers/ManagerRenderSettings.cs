@@ -328,6 +328,11 @@ public class ManagerRenderSettings : Manager
     public DataVolumeOverride AddVolumeOverride(DataVolumeProfile dataVolumeProfile, String volumeOverrideName)
     {
         DataVolumeOverride dataVolumeOverride = dataVolumeProfile.AddDataVolumeOverride(volumeOverrideName);
+        // The profile already has this override
+        if (dataVolumeOverride == null)
+        {
+            return null;
+        }
         dataVolumeProfile.VolumeProfile.Add(dataVolumeOverride.GetVolumeOverrideType(), false);
         // Add required managers for some overrides
         if (dataVolumeOverride.GetType() == typeof(DataVolumeOverrideHDRISky))
