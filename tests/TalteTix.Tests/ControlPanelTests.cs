@@ -62,7 +62,15 @@ namespace TalteTix.Tests
             show.GetSettingName().Value = "Show";
             show.Items.Clear();
             manager.Layouts.Add(show);
+            // saved and opened again: the panel opened while the project loads waits for its layout
+            program.Get<ManagerProject>().SaveProject(() => { }, false);
+            program.Get<ManagerProject>().LoadProject(program.Get<ManagerProject>().ProjectDirectory);
+            program.RunUntil(() => manager.Layouts.Count == 2);
+            show = manager.Layouts[1];
             person.Run("click buttonControlPanelWindow");
+            program.Frames(1);
+            Assert.DoesNotContain(manager.Layouts[0].Items, item => item.Loaded);
+            program.RunUntil(() => manager.LayoutLoaded);
             program.Frames(3);
             person.Run("click ControlPanelWindow(Clone)/toggleEdit");
             person.Run("click ControlPanelWindow(Clone)/toggleEdit");

@@ -54,7 +54,11 @@ namespace TalteTix.Tests
             program.Frames(5);
             DataObject plane = objects.GetDataObjectSelected();
 
+            Assert.False(Person.Find("contentEditors/ParameterEditorInputField(Clone)").transform.Find("buttonDelete").gameObject.activeSelf);
             person.Run("type contentEditors/ParameterEditorInputField(Clone)/inputField Front");
+            program.Frames(1);
+            // the Scene window lists the new name
+            Assert.NotNull(Person.Find("contentSceneListItems/Front"));
             person.Run("type contentEditors/ParameterEditorDropdown(Clone)/dropdown \"" + group.GetName() + "\"");
             program.Frames(2);
 
@@ -65,6 +69,8 @@ namespace TalteTix.Tests
             Assert.Equal(Guid.Empty, plane.GetParentId());
             program.Get<ManagerCommands>().Undo();
             Assert.Equal("Mesh 1 - Facing plane", plane.GetName());
+            program.Frames(1);
+            Assert.NotNull(Person.Find("contentSceneListItems/Mesh 1 - Facing plane"));
         }
 
         #endregion

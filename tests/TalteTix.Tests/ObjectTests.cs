@@ -214,6 +214,10 @@ namespace TalteTix.Tests
             program.Frames(2);
             Assert.Empty(addressables.Addressables);
             Assert.False(set.sceneHandle.IsValid());
+            Assert.Empty(program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectGroup>());
+            program.Get<ManagerCommands>().Redo();
+            program.Frames(5);
+            Assert.Single(program.Get<ManagerObjects>().GetDataObjects().OfType<DataObjectGroup>());
         }
 
         [Fact]

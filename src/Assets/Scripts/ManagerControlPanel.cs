@@ -79,6 +79,7 @@ public class ManagerControlPanel : Manager
 
     public void DeleteLayouts()
     {
+        LayoutLoaded = false;
         UnloadLayout();
         Layouts.Clear();
     }

@@ -3664,7 +3664,8 @@ public class ManagerCommands : Manager
 
         public override void UndoCommand()
         {
-            ManagerCommands.ManagerAddressables.DeleteAddressable(dataAddressable.Id);
+            // Deleting the set's group deletes the set too
+            ManagerCommands.ManagerObjects.DeleteObject(ManagerCommands.ManagerObjectsGroups.GetAddressableDataObjectGroup(dataAddressable.Id).Id);
             ManagerCommands.ManagerUI.MainWindow.StatusDisplay.DisplayMessage(UndoCommandName, false);
         }
     }

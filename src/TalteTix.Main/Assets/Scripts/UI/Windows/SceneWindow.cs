@@ -5,19 +5,21 @@ using UnityEngine.UI;
 using TalteTix;
 
 // The objects of the scene as their hierarchy: a click selects the object as a click in the viewport does,
-// a double click opens the inspector on it.
+// a double click opens the inspector on it. A renamed object is listed under its new name.
 public class SceneWindow : Window
 {
     [SerializeField] private Transform contentSceneListItems;
     [SerializeField] private ToggleGroup toggleGroupSceneListItem;
 
     private List<LibraryListItem> sceneListItems;
+    private List<DataObject> sceneObjects;
 
     public override void Initialize(string windowName, ClickCallback clickCallback, CloseCallback closeCallback, int fullScreenTargetNumber = 0)
     {
         base.Initialize(windowName, clickCallback, closeCallback, fullScreenTargetNumber);
 
         sceneListItems = new List<LibraryListItem>();
+        sceneObjects = new List<DataObject>();
 
         ManagerObjects.ObjectsListChanged += OnObjectsListChanged;
         ManagerObjects.HierarchyChanged += OnObjectsListChanged;
@@ -52,6 +54,8 @@ public class SceneWindow : Window
         });
         sceneListItem.Toggle.group = toggleGroupSceneListItem;
         sceneListItems.Add(sceneListItem);
+        sceneObjects.Add(dataObject);
+        dataObject.GetSettingName().ValueChanged += OnObjectsListChanged;
 
         foreach (DataObject child in ManagerObjects.GetDataObjectChildren(dataObject.Id))
             CreateListItems(child, depth + 1);
@@ -79,6 +83,11 @@ public class SceneWindow : Window
             sceneListItem.Close();
 
         sceneListItems.Clear();
+
+        foreach (DataObject dataObject in sceneObjects)
+            dataObject.GetSettingName().ValueChanged -= OnObjectsListChanged;
+
+        sceneObjects.Clear();
     }
 
     public override void Close()
