@@ -108,7 +108,7 @@ public class PopUpCreateObjectPattern : ContextualMenu
         }
         else
         {
-            inputFieldDistanceX.SetTextWithoutNotify("1,0");
+            inputFieldDistanceX.SetTextWithoutNotify("1");
         }
 
         if(float.TryParse(inputFieldDistanceY.text, out float distanceY))
@@ -117,7 +117,7 @@ public class PopUpCreateObjectPattern : ContextualMenu
         }
         else
         {
-            inputFieldDistanceY.SetTextWithoutNotify("1,0");
+            inputFieldDistanceY.SetTextWithoutNotify("1");
         }
 
         if (float.TryParse(inputFieldDistanceZ.text, out float distanceZ))
@@ -126,7 +126,7 @@ public class PopUpCreateObjectPattern : ContextualMenu
         }
         else
         {
-            inputFieldDistanceZ.SetTextWithoutNotify("1,0");
+            inputFieldDistanceZ.SetTextWithoutNotify("1");
         }
     }
     public override void Close()
