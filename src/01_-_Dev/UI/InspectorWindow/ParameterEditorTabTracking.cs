@@ -123,10 +123,7 @@ public class ParameterEditorTabTracking : ParameterEditorTab
                 parameterEditorHeader = (Instantiate(Resources.Load("UI/Common/ParameterEditors/ParameterEditorHeader"), content) as GameObject).GetComponent<ParameterEditorHeader>();
                 parameterEditorHeader.Initialize(dataTracking.GetName(), true, true, false, false, false, true, dataTracking.ShowSettings, dataTracking.GetEnable(), null, new Guid());
 
-                dataTracking.GetSettingName().ValueChanged += delegate (object obj, EventArgs args)
-                {
-                    parameterEditorHeader.SetLabel(dataTracking.GetName());
-                };
+                dataTracking.GetSettingName().ValueChanged += OnSettingNameValueChanged;
                 parameterEditorHeader.ToggleShowContentChangedCallBack = delegate (bool value)
                 {
                     dataTracking.ShowSettings = value;
@@ -176,6 +173,11 @@ public class ParameterEditorTabTracking : ParameterEditorTab
             }
         }
 
+        private void OnSettingNameValueChanged(object obj, EventArgs args)
+        {
+            parameterEditorHeader.SetLabel(dataTracking.GetName());
+        }
+
         public void Update()
         {
             if (dataTracking != null)
@@ -189,6 +191,8 @@ public class ParameterEditorTabTracking : ParameterEditorTab
         }
         public void Close()
         {
+            if (dataTracking != null)
+                dataTracking.GetSettingName().ValueChanged -= OnSettingNameValueChanged;
             for(int i = 0; i < trackingParamaterEditors.Count; i++)
             {
                 trackingParamaterEditors[i].Close();
