@@ -448,7 +448,7 @@ namespace TalteTix
         }
         public DataParameterVector2 GetPropertyPivotOffset()
         {
-            return GetProperty("PivotOffset") as DataParameterVector2;
+            return GetProperty("pivotOffset") as DataParameterVector2;
         }
 
         public int GetPortraitMode()
