@@ -104,6 +104,7 @@ public class MenuFileOpenProjectListItem : MonoBehaviour
         buttonClose.onClick.AddListener(() =>
         {
             menufileOpen.RemoveRecentProject(index);
+            managerUI.ApplicationPlayerInput.onActionTriggered -= OnApplicationPlayerInputActionTriggered;
             DestroyImmediate(gameObject);
         });
 
