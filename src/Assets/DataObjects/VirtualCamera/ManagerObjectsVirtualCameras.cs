@@ -502,15 +502,21 @@ public class ManagerObjectsVirtualCameras : Manager
         private void AddAllListeners()
         {
             dataObjectVirtualCamera.GetSettingLockedToTarget().ValueChanged += OnLockedToTarget;
-            dataObjectVirtualCamera.SelectableObject.EndDrag += OnSelectableEndDrag;
-            dataObjectVirtualCamera.SelectableObject.Dragging += OnSelectableDragging;
+            if (dataObjectVirtualCamera.SelectableObject != null)
+            {
+                dataObjectVirtualCamera.SelectableObject.EndDrag += OnSelectableEndDrag;
+                dataObjectVirtualCamera.SelectableObject.Dragging += OnSelectableDragging;
+            }
         }
 
         private void RemoveAllListeners()
         {
             dataObjectVirtualCamera.GetSettingLockedToTarget().ValueChanged -= OnLockedToTarget;
-            dataObjectVirtualCamera.SelectableObject.EndDrag -= OnSelectableEndDrag;
-            dataObjectVirtualCamera.SelectableObject.Dragging -= OnSelectableDragging;
+            if (dataObjectVirtualCamera.SelectableObject != null)
+            {
+                dataObjectVirtualCamera.SelectableObject.EndDrag -= OnSelectableEndDrag;
+                dataObjectVirtualCamera.SelectableObject.Dragging -= OnSelectableDragging;
+            }
         }
 
         private void OnLockedToTarget(System.Object obj, EventArgs args)
@@ -561,7 +567,14 @@ public class ManagerObjectsVirtualCameras : Manager
             thumbnailCamera.targetTexture = thumbnailTexture;
             thumbnailCamera.Render();
 
-            AsyncGPUReadback.Request(thumbnailTexture, 0, OnCompleteReadback);
+            var readbackCamera = thumbnailCamera;
+            var readbackTexture = thumbnailTexture;
+            AsyncGPUReadback.Request(thumbnailTexture, 0, request =>
+            {
+                thumbnailCamera = readbackCamera;
+                thumbnailTexture = readbackTexture;
+                OnCompleteReadback(request);
+            });
         }
 
         // Callback when the asyncronous readback is done
@@ -570,6 +583,7 @@ public class ManagerObjectsVirtualCameras : Manager
             // Set pixels in the texture
             Texture2D thumb = new Texture2D(320, 160, thumbnailTexture.graphicsFormat, UnityEngine.Experimental.Rendering.TextureCreationFlags.None);
             thumb.LoadRawTextureData(asyncGPUReadbackRequest.GetData<byte>());
+            Destroy(thumb);
 
             //  Copy thumbnail from the render to the final texture
             Graphics.Blit(thumbnailTexture, dataObjectVirtualCamera.Thumbnail);
