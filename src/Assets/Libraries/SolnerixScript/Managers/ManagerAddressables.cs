@@ -347,6 +347,8 @@ namespace TalteTix
           ManagerUI.MainWindow.StatusDisplay.DisplayMessage("Error while loading library " + sceneHandle.OperationException.ToString(), true);
 
         IsLoading = false;
+
+        this.projectContentCount--;
       }
     }    
 
