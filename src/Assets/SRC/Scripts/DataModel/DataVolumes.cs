@@ -36,7 +36,7 @@ namespace TalteTix
             Properties.Add(new DataParameterGroup("Volumetric Fog", "volumetricFog", ""));
             Properties.Add(new DataParameterBoolean("Enable Volumetric Fog", "enableVolumetricFog", true, true, "volumetricFog"));
             Properties.Add(new DataParameterColor("Albedo", "albedo", Color.white, true, "volumetricFog"));
-            Properties.Add(new DataParameterFloat("Ambient Light Probe Dimmer", "globalLightProbeDimmer", 0.1f, 0.5f, 1.0f, true, "volumetricFog"));
+            Properties.Add(new DataParameterFloat("Ambient Light Probe Dimmer", "globalLightProbeDimmer", 0.1f, 1.0f, 1.0f, true, "volumetricFog"));
             Properties.Add(new DataParameterFloat("Volumetric Fog Distance", "depthExtent", 0.1f, 1000.0f, 64.0f, true, "volumetricFog"));
             Properties.Add(new DataParameterList("Fog Denoising Mode", "denoisingMode", new List<string>(Enum.GetNames(typeof(FogDenoisingMode))), 0, true, "", "volumetricFog"));
             Properties.Add(new DataParameterFloat("Slice Distribution Uniformity", "sliceDistributionUniformity", 0.0f, 1.0f, 0.5f, true, "volumetricFog"));
@@ -63,7 +63,7 @@ namespace TalteTix
             (GetProperty("maxFogDistance") as DataParameterFloat).Value = fog.maxFogDistance.value;
 
             //sky color group
-            (GetProperty("colorMode") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(FogColorMode)), name => name == fog.colorMode.ToString());
+            (GetProperty("colorMode") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(FogColorMode)), name => name == fog.colorMode.value.ToString());
             (GetProperty("tint") as DataParameterColor).Value = fog.tint.value;
             (GetProperty("color") as DataParameterColor).Value = fog.color.value;
             (GetProperty("mipFogNear") as DataParameterFloat).Value = fog.mipFogNear.value;
@@ -75,7 +75,7 @@ namespace TalteTix
             (GetProperty("albedo") as DataParameterColor).Value = fog.albedo.value;
             (GetProperty("globalLightProbeDimmer") as DataParameterFloat).Value = fog.globalLightProbeDimmer.value;
             (GetProperty("depthExtent") as DataParameterFloat).Value = fog.depthExtent.value;
-            (GetProperty("denoisingMode") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(FogDenoisingMode)), name => name == fog.denoisingMode.ToString());
+            (GetProperty("denoisingMode") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(FogDenoisingMode)), name => name == fog.denoisingMode.value.ToString());
             (GetProperty("sliceDistributionUniformity") as DataParameterFloat).Value = fog.sliceDistributionUniformity.value;
 
             //fog quality group
@@ -102,7 +102,7 @@ namespace TalteTix
                     case "colorMode":
                         if ((property as DataParameterList).Value > -1)
                         {
-                            fog.colorMode.value = (FogColorMode)Enum.Parse(typeof(FogColorMode), (GetProperty("colorMode") as DataParameterList).Values[(GetProperty("colorMode") as DataParameterList).Value]);
+                            fog.colorMode.Override((FogColorMode)Enum.Parse(typeof(FogColorMode), (GetProperty("colorMode") as DataParameterList).Values[(GetProperty("colorMode") as DataParameterList).Value]));
                         }
                         break;
                     case "tint": fog.tint.Override((property as DataParameterColor).Value); break;
