@@ -54,7 +54,7 @@ namespace TalteTix
             (GetProperty("farFocusStart") as DataParameterFloat).Value = depthOfField.farFocusStart.value;
             (GetProperty("farFocusEnd") as DataParameterFloat).Value = depthOfField.farFocusEnd.value;
 
-            (GetProperty("quality") as DataParameterList).Value = depthOfField.quality.value;
+            (GetProperty("quality") as DataParameterList).Value = depthOfField.quality.levelAndOverride.Item2 ? -1 : depthOfField.quality.levelAndOverride.Item1;
             (GetProperty("nearSampleCount") as DataParameterInt).Value = depthOfField.nearSampleCount;
             (GetProperty("nearMaxBlur") as DataParameterFloat).Value = depthOfField.nearMaxBlur;
             (GetProperty("farSampleCount") as DataParameterInt).Value = depthOfField.farSampleCount;
