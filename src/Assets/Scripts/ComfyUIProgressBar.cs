@@ -27,6 +27,8 @@ public class ComfyUIProgressBar : MonoBehaviour
         public class ProgressData
         {
             public float progress;
+            public float value;
+            public float max;
         }
     }
 
@@ -96,14 +98,14 @@ public class ComfyUIProgressBar : MonoBehaviour
         {
             // Deserializing the JSON message
             var comfyMessage = JsonUtility.FromJson<ComfyUIMessage>(message);
-            if (comfyMessage.type == "executing")
+            if (comfyMessage.type == "progress" && comfyMessage.data != null)
             {
                 // Access progress from the nested data object
                 var progressData = comfyMessage.data;
-                float progress = Mathf.Clamp01(progressData.progress);
+                float progress = Mathf.Clamp01(progressData.max > 0 ? progressData.value / progressData.max : progressData.progress);
                 progressBar.value = progress;
                 progressText.text = $"{Mathf.RoundToInt(progress * 100)}%"; // Update progress text
-                UnityEngine.Debug.Log($"Progress: {progressData.progress}");
+                UnityEngine.Debug.Log($"Progress: {progress}");
             }
         }
         catch (System.Exception e)
