@@ -130,6 +130,14 @@ namespace TalteTix
                         screenSpaceReflection.enabledTransparent.Override((property as DataParameterBoolean).Value);
                         break;
 
+                    case "enabled":
+                        screenSpaceReflection.enabled.Override((property as DataParameterBoolean).Value);
+                        break;
+
+                    case "enabledTransparent":
+                        screenSpaceReflection.enabledTransparent.Override((property as DataParameterBoolean).Value);
+                        break;
+
                     case "tracing":
                         screenSpaceReflection.tracing.Override((RayCastingMode)Enum.Parse(typeof(RayCastingMode),
                             (property as DataParameterList).Values[(property as DataParameterList).Value]));
