@@ -51,6 +51,7 @@ namespace TalteTix
                         HDLights[0].shapeHeight = (setting as DataParameterFloat).Value;
                         break;
                     case "shape":
+                        HDLights[0].spotLightShape = (SpotLightShape)(setting as DataParameterList).Value;
                         break;
                     default:
                         base.SetObjectSetting(setting);
