@@ -1110,7 +1110,15 @@ public class ManagerControlPanel : Manager
 
         void OnSourceIdValueChanged(object obj, EventArgs args)
         {
+            if (Source != null)
+            {
+                Source.GetSettingName().ValueChanged -= OnSourceNameValueChanged;
+            }
             UpdateSource();
+            if (Source != null)
+            {
+                Source.GetSettingName().ValueChanged += OnSourceNameValueChanged;
+            }
             UpdateName();
             UpdateCommandLine();
         }
