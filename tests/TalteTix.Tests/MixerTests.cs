@@ -43,6 +43,13 @@ namespace TalteTix.Tests
             program.Get<ManagerCommands>().Undo();
             Assert.Equal(mixer, mixers.Mixers.Single());
             Assert.NotNull(program.Get<ManagerTextures>().GetDataTextureSource(mixer.Id));
+
+            // A mixer added after another is removed takes the free name and layer, not those of the one left
+            person.Run("click buttonAddMixer");
+            program.Frames(1);
+            Click(program, "Studio", "buttonRemove");
+            person.Run("click buttonAddMixer");
+            Assert.Equal(new[] { ("Mixer 2", 2), ("Mixer 1", 1) }, mixers.Mixers.Select(m => (m.GetName(), m.LayerMask)));
         }
 
         [Fact]

@@ -33,8 +33,13 @@ public class ManagerMixers : Manager
 
         dataMixer.Initialize();
 
-        dataMixer.GetSettingName().Value = "Mixer " + (Mixers.Count + 1);
-        dataMixer.LayerMask = 1 << Mixers.Count;
+        int index = 0;
+        while (Mixers.Exists(item => item.LayerMask == 1 << index))
+        {
+            index++;
+        }
+        dataMixer.GetSettingName().Value = "Mixer " + (index + 1);
+        dataMixer.LayerMask = 1 << index;
         if (ManagerObjectsVirtualCameras.VirtualCameras.Count > 0)
         {
             dataMixer.GetPropertyProgramSourceId().Value = ManagerObjectsVirtualCameras.VirtualCameras[0].Id;
@@ -153,6 +158,7 @@ public class ManagerMixers : Manager
         foreach (Mixer mixer in mixers)
         {
             mixer.Close();
+            GetDataMixer(mixer.DataMixerId).Loaded = false;
         }
         mixers.Clear();
 
@@ -930,7 +936,22 @@ public class ManagerMixers : Manager
             if (outputWindowIndex > -1)
                 managerMixers.ManagerUI.CloseWindow("OutputWindow" + (outputWindowIndex + 1));
 
+            RenderTexture cameraTexture = dataMixer.Camera.targetTexture;
+            dataMixer.Camera.targetTexture = null;
+            if (cameraTexture != null)
+            {
+                cameraTexture.Release();
+                UnityEngine.Object.Destroy(cameraTexture);
+            }
             UnityEngine.Object.Destroy(dataMixer.Camera.gameObject);
+            UnityEngine.Object.Destroy(transitionStartVirtualCamera.GameObject);
+            UnityEngine.Object.Destroy(mixerVirtualCamera.GameObject);
+            UnityEngine.Object.Destroy(transitionStartCameraTarget);
+            UnityEngine.Object.Destroy(transitionCurrentStateCameraTarget);
+            UnityEngine.Object.Destroy(transitionEndCameraTarget);
+            UnityEngine.Object.Destroy(materialBlend);
+            UnityEngine.Object.Destroy(materialAlphaMask);
+            UnityEngine.Object.Destroy(materialAlphaBlend);
 
             TalteTix.DataTexture dataTexture = managerMixers.ManagerTextures.GetDataTextureSource(DataMixerId);
             managerMixers.ManagerTextures.DeleteTexture(dataTexture.Id);
