@@ -89,6 +89,8 @@ public class ManagerTrackings : Manager
         {
             trackings[i].Close();
         }
+
+        trackings.Clear();
     }
 
     public void UnloadTracking(Guid dataTrackingId)
@@ -339,6 +341,8 @@ public class ManagerTrackings : Manager
         {
             ClearEvents();
 
+            DataTracking.GetSettingDelay().ValueChanged -= OnSettingDelayValueChanged;
+
             if (DataObject != null)
             {
                 DataObject.GetPropertyPosition().ValueChanged -= OnObjectPropertiesValueChanged;
@@ -492,14 +496,17 @@ public class ManagerTrackings : Manager
 
                 if (BufferCounter >= Delay)
                 {
+                    bool hasZoomValue = TrackingZoomBuffer.TryDequeue(out float zoomValue);
+                    bool hasFocusValue = TrackingFocusBuffer.TryDequeue(out float focusValue);
+
                     if (TrackingEnable && dataObjectVirtualCamera != null)
                     {
-                        if (TrackingParameterZoom.Enable.Value && TrackingZoomBuffer.TryDequeue(out float zoomValue))
+                        if (TrackingParameterZoom.Enable.Value && hasZoomValue)
                         {
                             dataObjectVirtualCamera.CameraZoom = zoomValue;
                         }
 
-                        if (TrackingParameterFocus.Enable.Value && TrackingFocusBuffer.TryDequeue(out float focusValue))
+                        if (TrackingParameterFocus.Enable.Value && hasFocusValue)
                         {
                             dataObjectVirtualCamera.CameraFocus = focusValue;
                         }
