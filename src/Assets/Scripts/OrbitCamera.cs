@@ -167,7 +167,7 @@ public class OrbitCamera : MonoBehaviour
     void UpdateRotationFromPosition()
     {
         Vector3 toCamera = (targetPosition - orbitCamera.transform.position).normalized;
-        currentPitch = Mathf.Asin(toCamera.y) * Mathf.Rad2Deg; // Angle vertical
+        currentPitch = -Mathf.Asin(toCamera.y) * Mathf.Rad2Deg; // Angle vertical
         currentYaw = Mathf.Atan2(toCamera.x, toCamera.z) * Mathf.Rad2Deg; // Angle horizontal
         currentPitch = Mathf.Clamp(currentPitch, minPitch, maxPitch);
     }
