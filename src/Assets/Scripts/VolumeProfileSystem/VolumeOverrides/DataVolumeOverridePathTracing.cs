@@ -45,8 +45,8 @@ public class DataVolumeOverridePathTracing : DataVolumeOverride
             (this.GetProperty("minimumDepth") as DataParameterInt).Value = pathTracing.minimumDepth.value;
             (this.GetProperty("maximumDepth") as DataParameterInt).Value = pathTracing.maximumDepth.value;
             (this.GetProperty("maximumIntensity") as DataParameterFloat).Value = pathTracing.maximumIntensity.value;
-            (this.GetProperty("skyImportanceSampling") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(SkyImportanceSamplingMode)), name => name == (pathTracing.skyImportanceSampling).ToString());
-            (this.GetProperty("denoising") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(DenoiserType)), name => name == (pathTracing.denoising).ToString());
+            (this.GetProperty("skyImportanceSampling") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(SkyImportanceSamplingMode)), name => name == (pathTracing.skyImportanceSampling.value).ToString());
+            (this.GetProperty("denoising") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(DenoiserType)), name => name == (pathTracing.denoising.value).ToString());
             (this.GetProperty("useAOVs") as DataParameterBoolean).Value = pathTracing.useAOVs.value;
             (this.GetProperty("temporal") as DataParameterBoolean).Value = pathTracing.temporal.value;
            
