@@ -44,7 +44,7 @@ namespace TalteTix
                     managerUI.MouseOverWindow = this.GetComponent<Window>();
                     if (managerUI.MouseOverWindow != null)
                         Debug.Log(managerUI.MouseOverWindow.WindowName);
-
+                    break;
                 }
                 else
                 {
@@ -63,6 +63,8 @@ namespace TalteTix
                 bool overChildren = false;
                 foreach (GraphicRaycaster graphic in graphicRaycastersChildren)
                 {
+                    if (graphic.gameObject == this.gameObject)
+                        continue;
                     graphic.Raycast(eventData, hits);
                     if (hits.Count > 0)
                     {
