@@ -59,8 +59,9 @@ namespace TalteTix
         /// <param name="renderingPresetId">Id of the rendering preset to delete</param>
         public void DeleteRenderingPreset(Guid renderingPresetId)
         {
-            RenderingPresetActiveId = RenderingPresets[0].Id;
             RenderingPresets.Remove(GetRenderingPreset(renderingPresetId));
+            if (renderingPresetActiveId == renderingPresetId && RenderingPresets.Count > 0)
+                RenderingPresetActiveId = RenderingPresets[0].Id;
             RenderingPresetsChanged?.Invoke(this, null);
         }
         /// <summary>
