@@ -620,7 +620,7 @@ public class ManagerObjects : Manager
             if (dataObjectIdParent == System.Guid.Empty)
             {
                 Vector3 worldPos = dataObject.GameObject.transform.position;
-                dataObject.GameObject.transform.SetParent(null, false);
+                dataObject.GameObject.transform.SetParent(base.transform, true);
                 dataObject.GameObject.transform.position = worldPos;
             } else
             {
@@ -905,7 +905,7 @@ public class ManagerObjects : Manager
         DataObject dataOject = GetDataObject(dataObjectId);
         if (dataOject != null)
         {
-            for(int i = 0; i < dataOject.AnimationIds.Count; i++){
+            for(int i = dataOject.AnimationIds.Count - 1; i >= 0; i--){
                 RemoveAnimation(dataObjectId, dataOject.AnimationIds[i]);
             }
         }
