@@ -52,6 +52,7 @@ public class AnimationPlayer : MonoBehaviour
                 dataAnimation.GetPlayMode() == DataAnimation.PlayModes.OnceReverse)
             {
                 CurrentTime = 0;
+                endReached = false;
             }
         }
         
