@@ -74,5 +74,7 @@ public class AutoSizeRectTransform : MonoBehaviour
     public void SetTargetSize(Vector3 targetSize)
     {
         this.targetSize = targetSize;
+        targetRatio = this.targetSize.x / this.targetSize.y;
+        transform.hasChanged = true;
     }
 }
