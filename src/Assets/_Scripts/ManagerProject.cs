@@ -297,7 +297,7 @@ public class ManagerProject: Manager
             string dataPath;
             if (DataProject.IsTemplate)
             {
-                dataPath = Path.Combine(ManagerApplication.ProjectTemplatesLocation, DataFilesSubfolderName);
+                dataPath = Path.Combine(ProjectDirectory, DataFilesSubfolderName);
             }
             else
             {
