@@ -25,8 +25,9 @@ public class UiSliderIntWithInputField : MonoBehaviour
         {
             if (int.TryParse(text, out int value) && value != Value)
             {
-                Value = value;
                 slider.SetValueWithoutNotify(value);
+                Value = Mathf.Round(slider.value);
+                inputField.SetTextWithoutNotify(Value.ToString());
                 ValueChanged?.Invoke(this, null);
             }
         });
