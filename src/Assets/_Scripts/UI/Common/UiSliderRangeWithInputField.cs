@@ -55,8 +55,8 @@ public class UiSliderRangeWithInputField : MonoBehaviour
     public void SetValueWithoutNotify(float low, float high)
     {
         // The low end never passes the high end
-        ValueLow = Mathf.Min(low, high);
-        ValueHigh = high;
+        ValueLow = Mathf.Clamp(Mathf.Min(low, high), sliderLow.minValue, sliderLow.maxValue);
+        ValueHigh = Mathf.Clamp(high, sliderHigh.minValue, sliderHigh.maxValue);
         sliderLow.SetValueWithoutNotify(ValueLow);
         sliderHigh.SetValueWithoutNotify(ValueHigh);
         inputFieldLow.SetTextWithoutNotify(ValueLow.ToString("0.###"));
