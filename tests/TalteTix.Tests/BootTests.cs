@@ -26,10 +26,14 @@ namespace TalteTix.Tests
         {
             using Program program = new Program().Start();
             program.Get<ManagerApplication>().DataApplication.GetSettingRemotePort().Value = 7123;
+            string layouts = Path.Combine(program.Get<ManagerApplication>().CommonFilePath, "UILayouts.xml");
             program.Quit();
+            // UI layouts that cannot be read give way to a new one
+            File.WriteAllText(layouts, "not a layout");
 
             program.Start();
             Assert.Equal(7123, program.Get<ManagerApplication>().DataApplication.GetRemotePort());
+            Assert.NotNull(program.Get<ManagerUI>().GetCurrentLayout());
         }
 
         [Fact]

@@ -356,6 +356,9 @@ public class ManagerUI : Manager
         {
             var window = GetWindow(windowName);
 
+            if (window == null)
+                return;
+
             windows.Remove(window);
 
             windows.Add(window);
@@ -409,6 +412,7 @@ public class ManagerUI : Manager
             {
                 ManagerApplication.Log(e.Message);
                 ManagerUI.ModalBox("Failed to load UI layouts", e.Message, true);
+                AddLayout();
             }
 
             ManagerApplication.UpdateData(ManagerUI.DataUILayouts);
