@@ -92,6 +92,11 @@ public class CameraRemoteWindow : Window
 
             cameraRemoteControl.Initialize(dataObjectVirtualCamera, 0.5f, 0.5f, 0.5f, 0.5f, 5, false, false, false, false, false, false, false, false);
         }
+        else
+        {
+            ReleaseRenderTexture();
+            rawImageMonitor.color = Color.clear;
+        }
     }
 
     private void ReleaseRenderTexture()
