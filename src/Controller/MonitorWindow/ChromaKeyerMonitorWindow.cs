@@ -54,8 +54,8 @@ public class ChromaKeyerMonitorWindow : Window
         {
             if (value)
             {
-                toggleUseexMatOff.SetIsOnWithoutNotify(true);
-                toggleUseexMatOn.SetIsOnWithoutNotify(false);
+                toggleShowMaskOff.SetIsOnWithoutNotify(true);
+                toggleShowMaskOn.SetIsOnWithoutNotify(false);
                 showMask = false;
             }
 
