@@ -138,6 +138,14 @@ public class CameraRemoteControl : MonoBehaviour
     {
         this.dataObjectVirtualCamera = dataObjectVirtualCamera;
 
+        targetZoomMinValue = dataObjectVirtualCamera.GetPropertyFocalLength().MinValue;
+        targetZoomMaxValue = dataObjectVirtualCamera.GetPropertyFocalLength().MaxValue;
+        targetFocusMinValue = dataObjectVirtualCamera.GetPropertyFocusDistance().MinValue;
+        targetFocusMaxValue = dataObjectVirtualCamera.GetPropertyFocusDistance().MaxValue;
+        targetApertureMinValue = dataObjectVirtualCamera.GetPropertyAperture().MinValue;
+        targetApertureMaxValue = dataObjectVirtualCamera.GetPropertyAperture().MaxValue;
+        lockedToTarget = dataObjectVirtualCamera.GetLockedToTarget();
+
         GetCurrentValues();
     }
 
