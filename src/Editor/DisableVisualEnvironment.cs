@@ -6,7 +6,7 @@ public class DisableVisualEnvironment : MonoBehaviour
     public void TurnOffVisualEnvironment()
     {
         // Find the global Volume in the scene
-        Volume globalVolume = FindFirstObjectByType<Volume>();
+        Volume globalVolume = System.Array.Find(FindObjectsOfType<Volume>(), v => v.isGlobal);
         if (globalVolume == null || !globalVolume.isGlobal)
         {
             Debug.LogError("No global volume found in the scene.");
@@ -41,7 +41,7 @@ public class DisableVisualEnvironment : MonoBehaviour
     public void TurnOnVisualEnvironment()
     {
         // Find the global Volume in the scene
-        Volume globalVolume = FindFirstObjectByType<Volume>();
+        Volume globalVolume = System.Array.Find(FindObjectsOfType<Volume>(), v => v.isGlobal);
         if (globalVolume == null || !globalVolume.isGlobal)
         {
             Debug.LogError("No global volume found in the scene.");
