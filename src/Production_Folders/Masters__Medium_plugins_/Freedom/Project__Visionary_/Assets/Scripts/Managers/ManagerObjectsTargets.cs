@@ -85,6 +85,12 @@ public class ManagerObjectsTargets : Manager
             dataObjectTarget.SelectableObject = dataObjectTarget.GameObject.GetComponent<SelectableObject>();
             // Initialize SelectableObject script
             dataObjectTarget.SelectableObject.Initialise(dataObjectTarget.Id);
+            // Hook drag handlers on the new SelectableObject when the Target is recreated after load
+            if (dataObjectTarget.Loaded)
+            {
+                dataObjectTarget.SelectableObject.EndDrag += OnSelectableEndDrag;
+                dataObjectTarget.SelectableObject.Dragging += OnSelectableDragging;
+            }
             // Enable or disable the gameObject
             dataObjectTarget.GameObject.SetActive(dataObjectTarget.GetEnable());
             // Set to identity the transform with no parent
