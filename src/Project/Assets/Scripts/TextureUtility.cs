@@ -52,7 +52,7 @@ public static class TextureUtility
             else
             {
                 // Get cubemap size from width of texture.
-                size = sourceTexture.width / 4;
+                size = sourceTexture.width / 3;
             }
 
             // Make new cubemap, must have mipmaps set to false otherwise Unity throws a wobbly.
@@ -85,7 +85,14 @@ public static class TextureUtility
             newCubemap.SetPixels(pixels, CubemapFace.PositiveZ);
 
             // NEGATIVE Z
-            pixels = flipedTexture.GetPixels(size * 3, size, size, size);
+            if (textureRatio >= 1.0f)
+                pixels = flipedTexture.GetPixels(size * 3, size, size, size);
+            else
+            {
+                // A vertical cross stores this face below the others, turned half a rotation.
+                pixels = flipedTexture.GetPixels(size, size * 3, size, size);
+                System.Array.Reverse(pixels);
+            }
             newCubemap.SetPixels(pixels, CubemapFace.NegativeZ);
 
             // Actually apply all the seting of pixels
