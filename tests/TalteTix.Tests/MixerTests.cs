@@ -265,10 +265,12 @@ namespace TalteTix.Tests
             DataOutputDisplay display = outputs.Outputs.Single() as DataOutputDisplay;
             DataParameterList target = display.GetSettingTargetDisplay().Clone() as DataParameterList;
             target.Value = 1;
+            int canvases = program.System.GetComponentsInChildren<DisplayCanvas>().Length;
 
             commands.AddCommand(new ManagerCommands.SetOutputSetting(display.Id, target));
             program.Frames(1);
             Assert.Equal(1, program.System.transform.Find("Display canvas 1").GetComponent<Canvas>().targetDisplay);
+            Assert.Equal(canvases, program.System.GetComponentsInChildren<DisplayCanvas>().Length);
             Click(program, "Mixer 1", "showContent/toggleShowContent");
             Click(program, "Outputs", "showContent/toggleShowContent");
             Click(program, "Output 1 - Display", "buttonRemove");

@@ -115,6 +115,8 @@ public partial class ManagerOutputs : Manager
         {
             StopPlayback();
 
+            displayCanvas.Close();
+
             StartPlayback();
         }
 
