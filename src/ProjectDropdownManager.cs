@@ -287,6 +287,7 @@ public class ProjectDropdownManager : MonoBehaviour
             Destroy(projectItems[existingIndex].itemObject);
             projectItems.RemoveAt(existingIndex);
         }
+        projectItems.RemoveAll(item => { if (item.settings != null) return false; Destroy(item.itemObject); return true; });
         AddProjectItemWithTexture(project, texture);
         AdjustContentSize();
     }
@@ -574,6 +575,7 @@ public class ProjectDropdownManager : MonoBehaviour
             Destroy(projectItems[existingIndex].itemObject);
             projectItems.RemoveAt(existingIndex);
         }
+        projectItems.RemoveAll(item => { if (item.settings != null) return false; Destroy(item.itemObject); return true; });
         AddProjectItem(project);
         AdjustContentSize();
     }

@@ -49,6 +49,7 @@ namespace TalteTix.Tests
                 Assert.True(File.Exists(Path.Combine(project, name + file)), name + file);
             Assert.Contains("map_Kd " + name + "_material.png", File.ReadAllText(Path.Combine(project, name + "_material.mtl")));
             Assert.NotNull(Item(name));
+            Assert.Null(Item("No projects"));
             // the import dialog opens on the project folder; unlicensed, the model is refused
             int objects = program.Get<ManagerObjects>().GetDataObjects().Count;
             person.Run("choose " + Path.Combine(project, name + ".obj"));
