@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -33,6 +34,8 @@ namespace TalteTix
         public event System.EventHandler MaterialChanged;
         [XmlIgnore]
         private ManagerTextures managerTextures;
+        [XmlIgnore]
+        private Dictionary<string, KeyValuePair<DataTexture, System.EventHandler>> textureHandlers = new Dictionary<string, KeyValuePair<DataTexture, System.EventHandler>>();
 
         public DataMaterial() { }
 
@@ -151,16 +154,18 @@ namespace TalteTix
                 if (property.GetType() == typeof(DataParameterMap))
                 {
                     DataParameterMap dataParameter = property as DataParameterMap;
-                    DataTexture currentDataTexture = managerTextures.GetDataTexture((GetProperty(dataParameter.Name) as DataParameterMap).Value);
-                    if (currentDataTexture != null)
+                    if (textureHandlers.TryGetValue(dataParameter.Name, out var subscribed))
                     {
-                        currentDataTexture.TextureChanged -= (object obj, System.EventArgs args) => { Material.SetTexture(dataParameter.Name, currentDataTexture?.Texture); };
+                        subscribed.Key.TextureChanged -= subscribed.Value;
+                        textureHandlers.Remove(dataParameter.Name);
                     }
                     DataTexture newDataTexture = managerTextures.GetDataTexture(dataParameter.Value);
                     Material.SetTexture(dataParameter.Name, newDataTexture?.Texture);
                     if (newDataTexture != null)
                     {
-                        newDataTexture.TextureChanged += (object obj, System.EventArgs args) => { Material.SetTexture(dataParameter.Name, newDataTexture?.Texture); };
+                        System.EventHandler handler = (object obj, System.EventArgs args) => { Material.SetTexture(dataParameter.Name, newDataTexture?.Texture); };
+                        newDataTexture.TextureChanged += handler;
+                        textureHandlers[dataParameter.Name] = new KeyValuePair<DataTexture, System.EventHandler>(newDataTexture, handler);
                     }
                 }
             }
