@@ -313,7 +313,8 @@ public class ManagerInputs : Manager
             //RELEASE PREVIOUS BUFFERS
             if (delayTextureBuffer != null)
                 foreach (RenderTexture renderTexture in delayTextureBuffer)
-                    renderTexture.Release();
+                    if (renderTexture != null)
+                        renderTexture.Release();
 
             //CREATE NEW BUFFERS
             delayTextureBuffer = new RenderTexture[delay];
@@ -325,7 +326,8 @@ public class ManagerInputs : Manager
         public virtual void Update()
         {
             //CHECK / INIT DELAYBUFFER
-            if (delayTextureBuffer == null || delayTextureBuffer.Length != delay)
+            if (delayTextureBuffer == null || delayTextureBuffer.Length != delay
+                || (delay > 0 && InputTexture != null && (delayTextureBuffer[0] == null || delayTextureBuffer[0].width != InputTexture.width || delayTextureBuffer[0].height != InputTexture.height)))
 				UpdateDelayBuffer();
 
 			//BLIT INPUT TEXTURE
@@ -1025,7 +1027,8 @@ public class ManagerInputs : Manager
             GameObject.Destroy(webCamTexture);
             webCamTexture = new WebCamTexture();
 
-            webCamTexture.deviceName = dataInputWDM.GetSettingDeviceIndex().Values[deviceIndex];
+            if (deviceIndex > -1 && deviceIndex < dataInputWDM.GetSettingDeviceIndex().Values.Count)
+                webCamTexture.deviceName = dataInputWDM.GetSettingDeviceIndex().Values[deviceIndex];
 
             webCamTexture.requestedWidth = ManagerInputs.ManagerApplication.DataApplication.GetVideoStandard().Width;
             webCamTexture.requestedHeight = ManagerInputs.ManagerApplication.DataApplication.GetVideoStandard().Height;
