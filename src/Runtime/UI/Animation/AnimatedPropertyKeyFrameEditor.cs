@@ -166,6 +166,7 @@ public class AnimatedPropertyKeyFrameEditor : Manager
                     }
                     else
                     {
+                        buttonAddKeyFrame.interactable = true;
                         buttonPreviousKeyFrame.interactable = false;
                         buttonNextKeyFrame.interactable = false;
                         buttonStoreKeyFrame.interactable = false;
@@ -222,6 +223,13 @@ public class AnimatedPropertyKeyFrameEditor : Manager
         if(animatedProperty != null)
         {
             animatedProperty.KeyFramesChanged -= OnKeyFramesChanged;
+        }
+
+        var dataAnimation = ManagerAnimations.GetDataAnimation(dataAnimationId);
+
+        if (dataAnimation != null)
+        {
+            dataAnimation.AnimatedPropertiesChanged -= OnAnimatedPropertiesChanged;
         }
 
         Destroy(gameObject);
