@@ -30,7 +30,7 @@ public class AnimationController : Manager
         dataObject = ManagerObjects.GetDataObject(dataObjectId);           
         dataAnimation = ManagerAnimations.GetDataAnimation(dataAnimationId);
 
-        animationPlayer = dataAnimation.AnimationPlayers.Find(animationPlayer=>animationPlayer.DataObjectId == dataObjectId);
+        animationPlayer = dataAnimation?.AnimationPlayers.Find(animationPlayer=>animationPlayer.DataObjectId == dataObjectId);
 
         sliderTime.ValueChanged += delegate 
         { 
