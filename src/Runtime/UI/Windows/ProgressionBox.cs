@@ -177,7 +177,7 @@ public class ProgressionBox : Window
 
                 if (currentProgressionSubStep.ShowPercentageCompleted)
                 {
-                    sliderSubStep.SetValueWithoutNotify(currentProgressionStep.PercentageCompleted);
+                    sliderSubStep.SetValueWithoutNotify(currentProgressionSubStep.PercentageCompleted);
                 }
                 else
                 {
