@@ -197,7 +197,8 @@ namespace TalteTix
             SetPropertyRotation(camera.transform.localEulerAngles);
 
             cameraIso = (GetProperty("iso") as DataParameterInt).Value = camera.iso;
-            cameraShutterSpeed = (GetProperty("shutterSpeed") as DataParameterFloat).Value = 1.0f / camera.shutterSpeed;
+            (GetProperty("shutterSpeed") as DataParameterFloat).Value = 1.0f / camera.shutterSpeed;
+            cameraShutterSpeed = camera.shutterSpeed;
             cameraAperture = (GetProperty("aperture") as DataParameterFloat).Value = camera.aperture;
             cameraFocus = (GetProperty("focusDistance") as DataParameterFloat).Value = camera.focusDistance;
             cameraZoom = (GetProperty("focalLength") as DataParameterFloat).Value = camera.focalLength;
