@@ -68,6 +68,7 @@ public class MaterialScriptChromaKeyer : Manager
     private Transform plane;
 
     private bool initialized = false;
+    private DataMaterialChromaKeyer nextDataMaterialChromaKeyer = null;
     #endregion Private Fields
 
 
@@ -102,6 +103,7 @@ public class MaterialScriptChromaKeyer : Manager
         DataMaterialChromaKeyer = ManagerMaterials.GetDataMaterial(materialId) as DataMaterialChromaKeyer;
         ReflectionMask.GetComponent<Renderer>().material = materialChromaAlphaMask;
         UpdateDataMaterialChromaKeyer();
+        StopAllCoroutines();
         StartCoroutine(WaitInitialization());
     }
 
@@ -109,6 +111,14 @@ public class MaterialScriptChromaKeyer : Manager
     {
         yield return new WaitUntil(() => DataMaterialChromaKeyer.Material != null);
         materialChromaLiveRT = DataMaterialChromaKeyer.Material;
+        if (dataTextureInput != null)
+        {
+            dataTextureInput.TextureChanged -= OnTextureChanged;
+        }
+        if (dataTextureMateKeyer != null)
+        {
+            dataTextureMateKeyer.TextureChanged -= OnMattKeyerTextureChanged;
+        }
         Guid textureInputId = DataMaterialChromaKeyer.GetInputTexture();
         dataTextureInput = ManagerTextures.GetDataTexture(textureInputId);
 
@@ -135,7 +145,7 @@ public class MaterialScriptChromaKeyer : Manager
 
     private void OnNewDataMaterial(object obj, (int submeshIndex, Guid dataMaterialId) eventArgs)
     {
-        DataMaterialChromaKeyer = ManagerMaterials.GetDataMaterial(eventArgs.dataMaterialId) as DataMaterialChromaKeyer;
+        nextDataMaterialChromaKeyer = ManagerMaterials.GetDataMaterial(eventArgs.dataMaterialId) as DataMaterialChromaKeyer;
         UpdateDataMaterialChromaKeyer();
     }
 
@@ -343,6 +353,11 @@ public class MaterialScriptChromaKeyer : Manager
             Destroy(DataMaterialChromaKeyer.FilterMaterialBlurring);
             filterMaterials.Clear();
         }
+        if (nextDataMaterialChromaKeyer != null)
+        {
+            DataMaterialChromaKeyer = nextDataMaterialChromaKeyer;
+            nextDataMaterialChromaKeyer = null;
+        }
         DataMaterialChromaKeyer.RenderTextureMonitor = new RenderTexture(256, 64, 32, RenderTextureFormat.ARGB32);
         showMonitor = DataMaterialChromaKeyer.GetShowMonitor();
         monitorSource = DataMaterialChromaKeyer.GetMonitorSource();
@@ -392,6 +407,7 @@ public class MaterialScriptChromaKeyer : Manager
 
         UpdateFacingTarget();
         UpdatePortraitMode();
+        StopAllCoroutines();
         StartCoroutine(WaitInitialization());
     }
 
