@@ -89,8 +89,8 @@ namespace TalteTix
             ((DataParameterBoolean)GetProperty("active")).Value = cloudLayer.active;
             ((DataParameterFloat)GetProperty("opacity")).Value = cloudLayer.opacity.value;
             ((DataParameterBoolean)GetProperty("upperHemisphereOnly")).Value = cloudLayer.upperHemisphereOnly.value;
-            ((DataParameterList)GetProperty("resolution")).Value = Array.FindIndex(Enum.GetNames(typeof(CloudResolution)), (string name) => { return name == cloudLayer.resolution.ToString(); });
-            ((DataParameterList)GetProperty("layers")).Value = Array.FindIndex(Enum.GetNames(typeof(CloudMapMode)), (string name) => { return name == cloudLayer.layers.ToString(); });
+            ((DataParameterList)GetProperty("resolution")).Value = Array.FindIndex(Enum.GetNames(typeof(CloudResolution)), (string name) => { return name == cloudLayer.resolution.value.ToString(); });
+            ((DataParameterList)GetProperty("layers")).Value = Array.FindIndex(Enum.GetNames(typeof(CloudMapMode)), (string name) => { return name == cloudLayer.layers.value.ToString(); });
 
             Texture layerACloudMap = cloudLayer.layerA.cloudMap.value;
             if (layerACloudMap != null)
@@ -123,6 +123,7 @@ namespace TalteTix
             ((DataParameterList)GetProperty("layerAOrientationOverrideMode")).Value = Array.FindIndex(Enum.GetNames(typeof(WindParameter.WindOverrideMode)), (string name) => { return name == cloudLayer.layerA.scrollOrientation.value.mode.ToString(); });
             ((DataParameterFloat)GetProperty("layerAOrientationCustom")).Value = cloudLayer.layerA.scrollOrientation.value.customValue;
             ((DataParameterFloat)GetProperty("layerAOrientationAdditive")).Value = cloudLayer.layerA.scrollOrientation.value.additiveValue;
+            ((DataParameterList)GetProperty("layerASpeedOverrideMode")).Value = Array.FindIndex(Enum.GetNames(typeof(WindParameter.WindOverrideMode)), (string name) => { return name == cloudLayer.layerA.scrollSpeed.value.mode.ToString(); });
             ((DataParameterFloat)GetProperty("layerASpeedCustom")).Value = cloudLayer.layerA.scrollSpeed.value.customValue;
             ((DataParameterFloat)GetProperty("layerASpeedAdditive")).Value = cloudLayer.layerA.scrollSpeed.value.additiveValue;
             ((DataParameterFloat)GetProperty("layerASpeedMultiply")).Value = cloudLayer.layerA.scrollSpeed.value.multiplyValue;
@@ -163,6 +164,7 @@ namespace TalteTix
             ((DataParameterList)GetProperty("layerBOrientationOverrideMode")).Value = Array.FindIndex(Enum.GetNames(typeof(WindParameter.WindOverrideMode)), (string name) => { return name == cloudLayer.layerB.scrollOrientation.value.mode.ToString(); });
             ((DataParameterFloat)GetProperty("layerBOrientationCustom")).Value = cloudLayer.layerB.scrollOrientation.value.customValue;
             ((DataParameterFloat)GetProperty("layerBOrientationAdditive")).Value = cloudLayer.layerB.scrollOrientation.value.additiveValue;
+            ((DataParameterList)GetProperty("layerBSpeedOverrideMode")).Value = Array.FindIndex(Enum.GetNames(typeof(WindParameter.WindOverrideMode)), (string name) => { return name == cloudLayer.layerB.scrollSpeed.value.mode.ToString(); });
             ((DataParameterFloat)GetProperty("layerBSpeedCustom")).Value = cloudLayer.layerB.scrollSpeed.value.customValue;
             ((DataParameterFloat)GetProperty("layerBSpeedAdditive")).Value = cloudLayer.layerB.scrollSpeed.value.additiveValue;
             ((DataParameterFloat)GetProperty("layerBSpeedMultiply")).Value = cloudLayer.layerB.scrollSpeed.value.multiplyValue;
@@ -173,7 +175,7 @@ namespace TalteTix
 
             ((DataParameterFloat)GetProperty("shadowMultiplier")).Value = cloudLayer.shadowMultiplier.value;
             ((DataParameterColor)GetProperty("shadowTint")).Value = cloudLayer.shadowTint.value;
-            ((DataParameterList)GetProperty("cloudShadowsResolution")).Value = Array.FindIndex(Enum.GetNames(typeof(CloudShadowsResolution)), (string name) => { return name == cloudLayer.shadowResolution.ToString(); });
+            ((DataParameterList)GetProperty("cloudShadowsResolution")).Value = Array.FindIndex(Enum.GetNames(typeof(CloudShadowsResolution)), (string name) => { return name == cloudLayer.shadowResolution.value.ToString(); });
             ((DataParameterFloat)GetProperty("shadowSize")).Value = cloudLayer.shadowSize.value;
         }
 
