@@ -146,7 +146,10 @@ public class ComfyUI3DGenerator : MonoBehaviour
             websocket.Close();
             Debug.Log("WebSocket fermé.");
         }
-        SaveSettings();
+        if (IsIntialized)
+        {
+            SaveSettings();
+        }
     }                 
     private string TruncateText(string text, float maxWidth)
     {
@@ -482,8 +485,12 @@ public class ComfyUI3DGenerator : MonoBehaviour
                     }
                     seedSlider.value = project.SeedValue;
                     faceCountSlider.value = project.FaceCountValue;
+                    stepsSlider.value = project.StepsValue;
+                    loraStrengthSlider.value = project.LoraStrengthValue;
                     seed.text = project.SeedValue.ToString();
                     Face.text = project.FaceCountValue.ToString();
+                    stepsInput.text = project.StepsValue.ToString();
+                    loraStrengthInput.text = project.LoraStrengthValue.ToString("F2");
 
                     int checkpointIndex = checkpointDropdown.options.FindIndex(option => option.text == project.CheckpointValue);
                     checkpointDropdown.value = checkpointIndex >= 0 ? checkpointIndex : 0;
@@ -1367,6 +1374,12 @@ public class ComfyUI3DGenerator : MonoBehaviour
             yield break;
         }
 
+        if (!websocket.IsAlive)
+        {
+            Debug.LogError("Connexion WebSocket impossible.");
+            yield break;
+        }
+
         yield return new WaitUntil(() => websocket.IsAlive);
     }
     private void ProcessWebSocketMessage(string message)
@@ -1589,6 +1602,10 @@ public class ComfyUI3DGenerator : MonoBehaviour
             promptHistoryDropdown.ClearOptions();
             promptHistoryDropdown.AddOptions(new List<string> { "No history".PadRight(PromptDisplayLength) });
             octreeResolutionDropdown.value = 1;
+            if (string.IsNullOrEmpty(selectedOutputPath))
+            {
+                selectedOutputPath = defaultTempPath;
+            }
             if (activationCodeInput != null)
             {
                 activationCodeInput.text = "";
