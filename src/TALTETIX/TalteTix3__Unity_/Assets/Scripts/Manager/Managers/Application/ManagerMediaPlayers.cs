@@ -613,7 +613,7 @@ public class ManagerMediaPlayers : Manager
 
             int oldClipIndex = avProPlaylistMediaPlayer.Playlist.Items.IndexOf(avProPlaylistMediaPlayer.PlaylistItem);
 
-            if ((clipIndex != -1) && (oldClipIndex != -1) && (avProPlaylistMediaPlayer.PlaylistItem == avProPlaylistMediaPlayer.Playlist.Items[oldClipIndex]))
+            if ((clipIndex != -1) && (oldClipIndex != -1) && (clipIndex == oldClipIndex))
                 avProPlaylistMediaPlayer.CurrentPlayer.Loop = loop;
         }
 
@@ -623,7 +623,7 @@ public class ManagerMediaPlayers : Manager
 
             int oldClipIndex = avProPlaylistMediaPlayer.Playlist.Items.IndexOf(avProPlaylistMediaPlayer.PlaylistItem);
 
-            if ((clipIndex != -1) && (oldClipIndex != -1) && (avProPlaylistMediaPlayer.PlaylistItem == avProPlaylistMediaPlayer.Playlist.Items[oldClipIndex]))
+            if ((clipIndex != -1) && (oldClipIndex != -1) && (clipIndex == oldClipIndex))
                 avProPlaylistMediaPlayer.CurrentPlayer.AudioVolume = volume;
         }
 
