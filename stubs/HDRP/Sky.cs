@@ -165,6 +165,7 @@ namespace UnityEngine.Rendering.HighDefinition
         public EnumParameter<CloudShadowResolution> shadowResolution = new EnumParameter<CloudShadowResolution>(CloudShadowResolution.VeryLow);
         public ClampedFloatParameter shadowOpacity = new ClampedFloatParameter(0f, 0f, 1f);
         public MinFloatParameter shadowDistance = new MinFloatParameter(0f, 0f);
+        public FloatParameter shadowPlaneHeightOffset = new FloatParameter(0f);
         public ClampedFloatParameter shadowOpacityFallback = new ClampedFloatParameter(0f, 0f, 1f);
         public ClampedFloatParameter temporalAccumulationFactor = new ClampedFloatParameter(0f, 0f, 1f);
         public BoolParameter ghostingReduction = new BoolParameter(false);

@@ -96,6 +96,9 @@ namespace TalteTix
             (GetProperty("globalWindSpeedCustom") as DataParameterFloat).Value = volumetricClouds.globalWindSpeed.value.customValue;
             (GetProperty("globalWindSpeedAdditive") as DataParameterFloat).Value = volumetricClouds.globalWindSpeed.value.additiveValue;
             (GetProperty("globalWindSpeedMultiply") as DataParameterFloat).Value = volumetricClouds.globalWindSpeed.value.multiplyValue;
+            (GetProperty("orientationOverrideMode") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(WindParameter.WindOverrideMode)), name => name == volumetricClouds.orientation.value.mode.ToString());
+            (GetProperty("orientationCustom") as DataParameterFloat).Value = volumetricClouds.orientation.value.customValue;
+            (GetProperty("orientationAdditive") as DataParameterFloat).Value = volumetricClouds.orientation.value.additiveValue;
             (GetProperty("verticalErosionWindSpeed") as DataParameterFloat).Value = volumetricClouds.verticalErosionWindSpeed.value;
             (GetProperty("ambientLightProbeDimmer") as DataParameterFloat).Value = volumetricClouds.ambientLightProbeDimmer.value;
             (GetProperty("sunLightDimmer") as DataParameterFloat).Value = volumetricClouds.sunLightDimmer.value;
@@ -107,6 +110,7 @@ namespace TalteTix
             (GetProperty("shadowResolution") as DataParameterList).Value = Array.FindIndex(Enum.GetNames(typeof(VolumetricClouds.CloudShadowResolution)), name => name == volumetricClouds.shadowResolution.value.ToString());
             (GetProperty("shadowOpacity") as DataParameterFloat).Value = volumetricClouds.shadowOpacity.value;
             (GetProperty("shadowDistance") as DataParameterFloat).Value = volumetricClouds.shadowDistance.value;
+            (GetProperty("shadowPlaneHeightOffset") as DataParameterFloat).Value = volumetricClouds.shadowPlaneHeightOffset.value;
             (GetProperty("shadowOpacityFallback") as DataParameterFloat).Value = volumetricClouds.shadowOpacityFallback.value;
             (GetProperty("temporalAccumulationFactor") as DataParameterFloat).Value = volumetricClouds.temporalAccumulationFactor.value;
             (GetProperty("ghostingReduction") as DataParameterBoolean).Value = volumetricClouds.ghostingReduction.value;
@@ -151,6 +155,9 @@ namespace TalteTix
                         break;
                     case "erosionFactor":
                         volumetricClouds.erosionFactor.Override((property as DataParameterFloat).Value);
+                        break;
+                    case "erosionScale":
+                        volumetricClouds.erosionScale.Override((property as DataParameterFloat).Value);
                         break;
                     case "bottomAltitude":
                         volumetricClouds.bottomAltitude.Override((property as DataParameterFloat).Value);
@@ -213,6 +220,9 @@ namespace TalteTix
                         break;
                     case "shadowDistance":
                         volumetricClouds.shadowDistance.Override((property as DataParameterFloat).Value);
+                        break;
+                    case "shadowPlaneHeightOffset":
+                        volumetricClouds.shadowPlaneHeightOffset.Override((property as DataParameterFloat).Value);
                         break;
                     case "shadowOpacityFallback":
                         volumetricClouds.shadowOpacityFallback.Override((property as DataParameterFloat).Value);
