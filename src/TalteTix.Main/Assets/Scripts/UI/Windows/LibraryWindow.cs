@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -139,7 +140,7 @@ public class LibraryWindow : Window
 
     private float ReadFloat(TMP_InputField inputField)
     {
-        return float.TryParse(inputField.text, out float value) ? value : 1f;
+        return float.TryParse(inputField.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value : 1f;
     }
 
     public override void Close()
