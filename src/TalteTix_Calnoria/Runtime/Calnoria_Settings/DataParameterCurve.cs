@@ -92,7 +92,7 @@ namespace TalteTix
             value.Clear();
             foreach (float[] point in (dataParameter as DataParameterCurve).Value)
             {
-                value.Add(new float[] { point[0], point[1] });
+                value.Add(new float[] { point[0], point[1], point[2] });
             }
             SortPoints();
             curveDirty = true;
@@ -104,7 +104,7 @@ namespace TalteTix
             value.Clear();
             foreach (float[] point in (dataParameter as DataParameterCurve).Value)
             {
-                value.Add(new float[] { point[0], point[1] });
+                value.Add(new float[] { point[0], point[1], point[2] });
             }
             curveDirty = true;
             SortPoints();
@@ -121,10 +121,10 @@ namespace TalteTix
 
             Keyframe[] keys = new Keyframe[value.Count];
 
-            minTime = value[0][0];
-            minValue = value[0][1];
-            maxTime = value[0][0];
-            maxValue = value[0][1];
+            minTime = value.Count > 0 ? value[0][0] : 0;
+            minValue = value.Count > 0 ? value[0][1] : 0;
+            maxTime = value.Count > 0 ? value[0][0] : 0;
+            maxValue = value.Count > 0 ? value[0][1] : 0;
 
             for (int i = 0; i < value.Count; i++)
             {
