@@ -184,7 +184,7 @@ namespace TalteTix.Tests
             commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshImported), model));
             program.Frames(3);
             Assert.StartsWith("An error occurred while loading your Model", program.Status);
-            Assert.False(program.Get<ManagerObjects>().GetDataObjects().Single().Loaded);
+            Assert.True(program.Get<ManagerObjects>().GetDataObjects().Single().Loaded);
         }
 
         [Fact]

@@ -223,7 +223,7 @@ public class ManagerObjectsMeshes : Manager
                 List<DataObjectMesh> subDataObjects = GetSubObjects(dataObjectLoaded.Id);
                 foreach (DataObjectMesh dataObjectImportedSubObject in subDataObjects)
                 {
-                    ManagerObjects.SetParent(dataObject.Id, dataObject.GetParentId());
+                    ManagerObjects.SetParent(dataObjectImportedSubObject.Id, dataObjectImportedSubObject.GetParentId());
                     UpdateMeshMaterials(dataObjectImportedSubObject);
                 }
                 objectLoadedCallBack(dataObjectLoaded);
@@ -376,7 +376,11 @@ public class ManagerObjectsMeshes : Manager
             OnLoad,
             OnMaterialsLoad,
             OnProgress,
-            OnError,
+            error =>
+            {
+                OnError(error);
+                dataObjectMeshImported.Loaded = true;
+            },
             dataObjectMeshImported.GameObject,
             assetLoaderOptions
         );
