@@ -39,6 +39,8 @@ namespace TalteTix
             (GetProperty("maxDeph") as DataParameterInt).Value = recursiveRendering.maxDepth.value;
             (GetProperty("maxRayLength") as DataParameterFloat).Value = recursiveRendering.rayLength.value;
             (GetProperty("minSmoothness") as DataParameterFloat).Value = recursiveRendering.minSmoothness.value;
+            (GetProperty("rayMiss") as DataParameterList).Value = Array.IndexOf(Enum.GetValues(typeof(RayTracingFallbackHierachy)), recursiveRendering.rayMiss.value);
+            (GetProperty("lastBounceFallbackHierarchy") as DataParameterList).Value = Array.IndexOf(Enum.GetValues(typeof(RayTracingFallbackHierachy)), recursiveRendering.lastBounce.value);
 
         }
 
