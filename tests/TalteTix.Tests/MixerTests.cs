@@ -123,6 +123,9 @@ namespace TalteTix.Tests
             Assert.Equal(player.Id, mixers[1].GetProgramSourceId());
             commands.ProcessCommandLine("setpreview: 1 mixer 0");
             Assert.Equal(mixers[0].Id, mixers[1].GetPreviewSourceId());
+            // Without a mixer number, every mixer's preview
+            commands.ProcessCommandLine("setpreview: mediaplayer 0");
+            Assert.Equal(new[] { player.Id, player.Id }, mixers.Select(m => m.GetPreviewSourceId()));
         }
 
         [Fact]

@@ -236,7 +236,7 @@ public class ManagerCommands : Manager
         int setMixerId = -1;
         if (parameters.Count > 0)
         {
-            int.TryParse(parameters[0], out setMixerId);
+            if (!int.TryParse(parameters[0], out setMixerId)) setMixerId = -1;
         }
 
         //Source type
@@ -316,7 +316,7 @@ public class ManagerCommands : Manager
         int doTransitionMixerId = -1;
         if (parameters.Count > 0)
         {
-            int.TryParse(parameters[0], out doTransitionMixerId);
+            if (!int.TryParse(parameters[0], out doTransitionMixerId)) doTransitionMixerId = -1;
         }
 
         //Transition type
@@ -553,7 +553,7 @@ public class ManagerCommands : Manager
         if (parameters.Count > 1)
         {
                     float transitionDuration;
-                    if (parameters.Count < 3 || !float.TryParse(parameters[2], out transitionDuration))
+                    if (parameters.Count < 3 || !float.TryParse(parameters[2].Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out transitionDuration))
                     {
                         ProcessCommandError("ACTOR - Failed to parse transition duration");
                         return;
@@ -562,7 +562,7 @@ public class ManagerCommands : Manager
 
                     if (parameters.Count > 3) {
                          float animatorSpeed;
-                         if (!float.TryParse(parameters[3], out animatorSpeed))
+                         if (!float.TryParse(parameters[3].Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out animatorSpeed))
                          {
                              ProcessCommandError("ACTOR - Failed to parse speed");
                              return;
@@ -1727,6 +1727,7 @@ public class ManagerCommands : Manager
             UndoCommandName = "Restore " + dataObject.GetSettingName().Value + " " + settingName;
 
             previousSetting = dataObject.GetSetting(settingName);
+            this.settingName = settingName;
             DoCommand();
         }
         public override void DoCommand()
