@@ -370,6 +370,7 @@ public class ManagerRenderSettings : Manager
         if (!dataVolumeProfile.Imported)
         {
             dataVolumeProfile.DataVolumeOverrides.Clear();
+            dataVolumeProfile.VolumeProfile.components.Clear();
             dataVolumeProfile.VolumeProfile.Reset();
         }
     }
