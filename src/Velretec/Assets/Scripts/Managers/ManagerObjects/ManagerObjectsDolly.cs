@@ -280,7 +280,7 @@ public class ManagerObjectsDolly : Manager
                     if (!dataWayPoint.GameObject.TryGetComponent(out SelectableObject dollyWayPointselectable))
                     {
                         dollyWayPointselectable = dataWayPoint.GameObject.AddComponent<SelectableObject>();
-                        dollySelectable.Components.Add(DataObjectDolly.GameObject);
+                        dollyWayPointselectable.Components.Add(dataWayPoint.GameObject);
                     }
                     dollyWayPointselectable.Initialise(dataWayPoint.Id);
                 }
