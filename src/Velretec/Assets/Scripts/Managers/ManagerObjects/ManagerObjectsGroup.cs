@@ -98,7 +98,7 @@ public class ManagerObjectsGroups : Manager
 
             dataObject.UpdateGameObjectLayer();
         }
-        else { dataObject.GameObject.SetActive(false); }
+        else if (dataObject.GameObject != null) { dataObject.GameObject.SetActive(false); }
 
         dataObject.Loaded = true;
 
