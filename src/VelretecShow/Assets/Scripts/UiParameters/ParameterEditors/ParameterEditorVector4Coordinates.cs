@@ -135,6 +135,7 @@ public class ParameterEditorVector4Coordinates : ParameterEditorVector4
                 Value = vector;
                 OnValueChanging();
                 UpdateInputFields();
+                UpdateDragValues();
 
                 if (!TimerStarted)
                 {
