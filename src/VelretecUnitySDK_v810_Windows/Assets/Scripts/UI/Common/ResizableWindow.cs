@@ -481,7 +481,7 @@ public class ResizableWindow : MonoBehaviour
     {
         if (State == WindowProperties.States.Reduced)
         {
-            rectTransform.position = new Vector2(position.x, position.y - (size.y - reducedHeight) * rootCanvas.scaleFactor);
+            rectTransform.position = new Vector2(position.x, position.y + (size.y - reducedHeight) * rootCanvas.scaleFactor);
         }
         else
         {
