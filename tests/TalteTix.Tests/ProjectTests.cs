@@ -128,18 +128,22 @@ namespace TalteTix.Tests
         public void ADoubleClickOnARecentProjectOpensThatOne()
         {
             using Program program = new Program().Start();
-            foreach (string name in new[] { "a", "b" })
+            foreach (string name in new[] { "a", "b", "Show 1.2" })
             {
                 program.Get<ManagerProject>().SaveProjectAs(Path.Combine(program.Home, name), () => { });
             }
-            new Person(Console.Out).Run("click buttonFileWindow");
 
-            UserPointer.Hover(UnityEngine.Object.FindObjectsOfType<MenuFileOpenProjectListItem>().Single(item => item.ProjectName == "a").gameObject);
-            InputSimulation.PressMouse("left");
-            program.Frames(2);
-            InputSimulation.PressMouse("left");
-            program.Frames(2);
-            Assert.Equal(Path.Combine(program.Home, "a"), program.Get<ManagerProject>().ProjectDirectory);
+            // A name with a dot in it is the whole folder's name
+            foreach (string name in new[] { "a", "Show 1.2" })
+            {
+                new Person(Console.Out).Run("click buttonFileWindow");
+                UserPointer.Hover(UnityEngine.Object.FindObjectsOfType<MenuFileOpenProjectListItem>().Single(item => item.ProjectName == name).gameObject);
+                InputSimulation.PressMouse("left");
+                program.Frames(2);
+                InputSimulation.PressMouse("left");
+                program.Frames(2);
+                Assert.Equal(Path.Combine(program.Home, name), program.Get<ManagerProject>().ProjectDirectory);
+            }
         }
 
         [Fact]

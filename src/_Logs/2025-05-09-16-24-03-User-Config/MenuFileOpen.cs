@@ -105,6 +105,7 @@ public class MenuFileOpen : Menu
     public override void OnSelected()
     {
         base.OnSelected();
+        sortByLastUsedReverse = true;
         SortProjectListOrderByLastUsed();
     }
 
@@ -175,7 +176,7 @@ public class MenuFileOpen : Menu
 
         MenuFileOpenProjectListItem menuFileOpenProjectListItem = projectListItemGameObject.GetComponent<MenuFileOpenProjectListItem>();
         string projectPath = Path.GetDirectoryName(filePath);
-        string projectName = Path.GetFileNameWithoutExtension(filePath);
+        string projectName = Path.GetFileName(filePath);
         menuFileOpenProjectListItem.Initialize(this, projectName, projectPath, lastUsed, index, OpenProject);
 
         menuFileOpenProjectListItems.Add(menuFileOpenProjectListItem);
