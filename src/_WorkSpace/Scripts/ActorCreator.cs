@@ -606,6 +606,10 @@ public class ActorCreator : MonoBehaviour
                 GetComponent<TPFemalePrefabMaker>().IndexValue = skincolorIndex;
                 GetComponent<TPFemalePrefabMaker>().Nextskincolor(6);
 
+                eyescolorIndex = dataLoad._eyescolorIndex;
+                GetComponent<TPFemalePrefabMaker>().IndexValue = eyescolorIndex;
+                GetComponent<TPFemalePrefabMaker>().Nexteyescolor(6);
+
                 glasseIndex = dataLoad._glasseIndex;
                 GetComponent<TPFemalePrefabMaker>().IndexValue = glasseIndex;
                 GetComponent<TPFemalePrefabMaker>().Nextglasses(6);
