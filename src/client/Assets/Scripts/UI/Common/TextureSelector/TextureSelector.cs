@@ -159,14 +159,15 @@ public class TextureSelector : ContextualMenu
 
             if (listItemObject != null)
             {
-                listItemObject.name = TextureName;
+                listItemObject.name = textureData.GetName();
                 TextureSelectorListItem listItem = listItemObject.GetComponent<TextureSelectorListItem>();
                 listItem.Initialize(textureData);
 
                 Toggle toggle = listItem.GetComponent<Toggle>();
                 toggle.group = toggleGroupItems;
 
-                AitextureID = listItem.DataTexture.Id;
+                if (textureData.GetName() == TextureName)
+                    AitextureID = listItem.DataTexture.Id;
 
                 if (listItem.DataTexture.Id == textureSelectedId)
                     toggle.SetIsOnWithoutNotify(true);
