@@ -101,7 +101,7 @@ public class Wonderd : LightFixture
 		} else if (channelValue >= 60 && channelValue <= 79) {
 			// pulsation
 			strobeSpeed = 0.0f;
-			strobePulsationSpeed = (1.0f / 99.0f) * (channelValue - 108);
+			strobePulsationSpeed = (1.0f / 19.0f) * (channelValue - 60);
 			strobeRandomSpeed = 0.0f;
 		} else if (channelValue >= 208 && channelValue <= 212) {
 			Strobe = 1.0f;
