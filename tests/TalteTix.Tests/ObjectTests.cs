@@ -506,7 +506,7 @@ namespace TalteTix.Tests
             Assert.Equal("Pattern " + plane.GetName(), group.GetName());
             Assert.Equal(plane.Id, objects.GetDataObjectChildren(group.Id).First().Id);
             Assert.Equal(new[] { "0 0", "1 0", "2 0", "0 1", "1 1", "2 1" },
-                objects.GetDataObjectChildren(group.Id).Select(o => o == plane ? "0 0" : o.GetPosition().x + " " + o.GetPosition().y));
+                objects.GetDataObjectChildren(group.Id).Select(o => o.GameObject.transform.position.x + " " + o.GameObject.transform.position.y));
 
             program.Get<ManagerCommands>().Undo();
             program.Frames(2);

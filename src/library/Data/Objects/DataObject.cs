@@ -341,15 +341,15 @@ namespace TalteTix
 		public void SetPropertyTransformFromObject()
 		{
 			if(IsMovable) {
-                SetObjectPropertyPosition(GameObject.transform.position);
+                SetPropertyPosition(GameObject.transform.localPosition);
             }
 
             if(IsOrientable) {
-                SetObjectPropertyRotation(GameObject.transform.rotation.eulerAngles);
+                SetPropertyRotation(GameObject.transform.localRotation.eulerAngles);
             }
 
             if(IsScalable) {
-                SetObjectPropertyScale(GameObject.transform.localScale);
+                SetPropertyScale(GameObject.transform.localScale);
             }
 		}
         
