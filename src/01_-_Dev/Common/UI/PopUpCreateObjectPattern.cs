@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -102,7 +103,7 @@ public class PopUpCreateObjectPattern : ContextualMenu
 
     void SetDistance()
     {
-        if(float.TryParse(inputFieldDistanceX.text, out float distanceX))
+        if(float.TryParse(inputFieldDistanceX.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float distanceX))
         {
             distance = new Vector3(distanceX, distance.y, distance.z);
         }
@@ -111,7 +112,7 @@ public class PopUpCreateObjectPattern : ContextualMenu
             inputFieldDistanceX.SetTextWithoutNotify("1");
         }
 
-        if(float.TryParse(inputFieldDistanceY.text, out float distanceY))
+        if(float.TryParse(inputFieldDistanceY.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float distanceY))
         {
             distance = new Vector3(distance.x, distanceY, distance.z);
         }
@@ -120,7 +121,7 @@ public class PopUpCreateObjectPattern : ContextualMenu
             inputFieldDistanceY.SetTextWithoutNotify("1");
         }
 
-        if (float.TryParse(inputFieldDistanceZ.text, out float distanceZ))
+        if (float.TryParse(inputFieldDistanceZ.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float distanceZ))
         {
             distance = new Vector3(distance.x, distance.y, distanceZ);
         }
