@@ -39,7 +39,7 @@ namespace TalteTix.Tests
             return directory;
         }
 
-        #region O13 rename, re-parent
+        #region Rename, re-parent
 
         [Fact]
         public void TheInspectorRenamesAnObjectAndPutsItUnderAGroup()
@@ -75,7 +75,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O14 properties
+        #region Properties
 
         [Fact]
         public void TheInspectorSetsAVirtualCameraLensThatItsResetButtonPutsBack()
@@ -103,7 +103,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O15 settings
+        #region Settings
 
         [Fact]
         public void TheSettingsTabLoopsADollyPathAndItsResetIsUndone()
@@ -128,7 +128,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O16 visibility
+        #region Visibility
 
         [Fact]
         public void AnObjectHiddenFromOneMixerLeavesOnlyThatMixersCameraUntilReset()
@@ -167,7 +167,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O17 camera remote
+        #region Camera remote
 
         [Fact]
         public void TheCameraRemoteResetsTheCameraAndItsWheelZoomIsStoredForUndo()
@@ -217,7 +217,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O18 dolly playback
+        #region Dolly playback
 
         [Fact]
         public void ADollyLinePlaysTheCartThatTheControlPanelTransportPausesAndStops()
@@ -273,7 +273,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O19 actor animation
+        #region Actor animation
 
         [Fact]
         public void AnActorLineCrossFadesTheActorsAnimatorAndSetsItsSpeed()
@@ -310,7 +310,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O20 actor creators
+        #region Actor creators
 
         [Fact]
         public void AnActorDressedAndSavedIsDressedAgainWhenTheSceneLoadsIt()
@@ -378,7 +378,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O21 camera shake
+        #region Camera shake
 
         [Fact]
         public void TheShakerSwaysTheCameraByItsFieldsAndTheProjectKeepsThem()
@@ -422,7 +422,7 @@ namespace TalteTix.Tests
 
         #endregion
 
-        #region O22 DMX fixtures
+        #region DMX fixtures
 
         [Fact]
         public void ADmxSpotTakesItsColourAndDimmerFromItsInspectorChannels()

@@ -1,4 +1,4 @@
-// Scene-object jobs (O1-O12): add from the menu, the object library and by command, import, arrays, lights, dolly, gizmo,
+// Scene-object jobs: add from the menu, the object library and by command, import, arrays, lights, dolly, gizmo,
 // the scene window, delete, duplicate, pattern.
 using System;
 using System.IO;
