@@ -43,6 +43,13 @@ namespace TalteTix.Tests
             program.Get<ManagerCommands>().Undo();
             Assert.Equal(mixer, mixers.Mixers.Single());
             Assert.NotNull(program.Get<ManagerTextures>().GetDataTextureSource(mixer.Id));
+
+            // A mixer added after another is removed takes the free name and layer, not those of the one left
+            person.Run("click buttonAddMixer");
+            program.Frames(1);
+            Click(program, "Studio", "buttonRemove");
+            person.Run("click buttonAddMixer");
+            Assert.Equal(new[] { ("Mixer 2", 2), ("Mixer 1", 1) }, mixers.Mixers.Select(m => (m.GetName(), m.LayerMask)));
         }
 
         [Fact]
@@ -116,6 +123,9 @@ namespace TalteTix.Tests
             Assert.Equal(player.Id, mixers[1].GetProgramSourceId());
             commands.ProcessCommandLine("setpreview: 1 mixer 0");
             Assert.Equal(mixers[0].Id, mixers[1].GetPreviewSourceId());
+            // Without a mixer number, every mixer's preview
+            commands.ProcessCommandLine("setpreview: mediaplayer 0");
+            Assert.Equal(new[] { player.Id, player.Id }, mixers.Select(m => m.GetPreviewSourceId()));
         }
 
         [Fact]
@@ -258,10 +268,12 @@ namespace TalteTix.Tests
             DataOutputDisplay display = outputs.Outputs.Single() as DataOutputDisplay;
             DataParameterList target = display.GetSettingTargetDisplay().Clone() as DataParameterList;
             target.Value = 1;
+            int canvases = program.System.GetComponentsInChildren<DisplayCanvas>().Length;
 
             commands.AddCommand(new ManagerCommands.SetOutputSetting(display.Id, target));
             program.Frames(1);
             Assert.Equal(1, program.System.transform.Find("Display canvas 1").GetComponent<Canvas>().targetDisplay);
+            Assert.Equal(canvases, program.System.GetComponentsInChildren<DisplayCanvas>().Length);
             Click(program, "Mixer 1", "showContent/toggleShowContent");
             Click(program, "Outputs", "showContent/toggleShowContent");
             Click(program, "Output 1 - Display", "buttonRemove");

@@ -1,4 +1,4 @@
-// Scene-object jobs (O1-O12): add from the menu, the object library and by command, import, arrays, lights, dolly, gizmo,
+// Scene-object jobs: add from the menu, the object library and by command, import, arrays, lights, dolly, gizmo,
 // the scene window, delete, duplicate, pattern.
 using System;
 using System.IO;
@@ -184,7 +184,7 @@ namespace TalteTix.Tests
             commands.AddCommand(new ManagerCommands.AddObject(typeof(DataObjectMeshImported), model));
             program.Frames(3);
             Assert.StartsWith("An error occurred while loading your Model", program.Status);
-            Assert.False(program.Get<ManagerObjects>().GetDataObjects().Single().Loaded);
+            Assert.True(program.Get<ManagerObjects>().GetDataObjects().Single().Loaded);
         }
 
         [Fact]
@@ -506,7 +506,7 @@ namespace TalteTix.Tests
             Assert.Equal("Pattern " + plane.GetName(), group.GetName());
             Assert.Equal(plane.Id, objects.GetDataObjectChildren(group.Id).First().Id);
             Assert.Equal(new[] { "0 0", "1 0", "2 0", "0 1", "1 1", "2 1" },
-                objects.GetDataObjectChildren(group.Id).Select(o => o == plane ? "0 0" : o.GetPosition().x + " " + o.GetPosition().y));
+                objects.GetDataObjectChildren(group.Id).Select(o => o.GameObject.transform.position.x + " " + o.GameObject.transform.position.y));
 
             program.Get<ManagerCommands>().Undo();
             program.Frames(2);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -102,31 +103,31 @@ public class PopUpCreateObjectPattern : ContextualMenu
 
     void SetDistance()
     {
-        if(float.TryParse(inputFieldDistanceX.text, out float distanceX))
+        if(float.TryParse(inputFieldDistanceX.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float distanceX))
         {
             distance = new Vector3(distanceX, distance.y, distance.z);
         }
         else
         {
-            inputFieldDistanceX.SetTextWithoutNotify("1,0");
+            inputFieldDistanceX.SetTextWithoutNotify("1");
         }
 
-        if(float.TryParse(inputFieldDistanceY.text, out float distanceY))
+        if(float.TryParse(inputFieldDistanceY.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float distanceY))
         {
             distance = new Vector3(distance.x, distanceY, distance.z);
         }
         else
         {
-            inputFieldDistanceY.SetTextWithoutNotify("1,0");
+            inputFieldDistanceY.SetTextWithoutNotify("1");
         }
 
-        if (float.TryParse(inputFieldDistanceZ.text, out float distanceZ))
+        if (float.TryParse(inputFieldDistanceZ.text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out float distanceZ))
         {
             distance = new Vector3(distance.x, distance.y, distanceZ);
         }
         else
         {
-            inputFieldDistanceZ.SetTextWithoutNotify("1,0");
+            inputFieldDistanceZ.SetTextWithoutNotify("1");
         }
     }
     public override void Close()
