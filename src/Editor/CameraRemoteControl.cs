@@ -117,13 +117,7 @@ public class CameraRemoteControl : MonoBehaviour
         managerUI = FindObjectOfType<ManagerUI>();
         managerObjects = FindObjectOfType<ManagerObjects>();
 
-        targetZoomMinValue = dataObjectVirtualCamera.GetPropertyFocalLength().MinValue;
-        targetZoomMaxValue = dataObjectVirtualCamera.GetPropertyFocalLength().MaxValue;
-        targetFocusMinValue = dataObjectVirtualCamera.GetPropertyFocusDistance().MinValue;
-        targetFocusMaxValue = dataObjectVirtualCamera.GetPropertyFocusDistance().MaxValue;
-        targetApertureMinValue = dataObjectVirtualCamera.GetPropertyAperture().MinValue;
-        targetApertureMaxValue = dataObjectVirtualCamera.GetPropertyAperture().MaxValue;
-        lockedToTarget = dataObjectVirtualCamera.GetLockedToTarget();
+        GetCameraLimits();
 
         managerUI.ApplicationPlayerInput.onActionTriggered += OnApplicationPlayerInputActionTriggered;
 
@@ -138,6 +132,13 @@ public class CameraRemoteControl : MonoBehaviour
     {
         this.dataObjectVirtualCamera = dataObjectVirtualCamera;
 
+        GetCameraLimits();
+
+        GetCurrentValues();
+    }
+
+    private void GetCameraLimits()
+    {
         targetZoomMinValue = dataObjectVirtualCamera.GetPropertyFocalLength().MinValue;
         targetZoomMaxValue = dataObjectVirtualCamera.GetPropertyFocalLength().MaxValue;
         targetFocusMinValue = dataObjectVirtualCamera.GetPropertyFocusDistance().MinValue;
@@ -145,8 +146,6 @@ public class CameraRemoteControl : MonoBehaviour
         targetApertureMinValue = dataObjectVirtualCamera.GetPropertyAperture().MinValue;
         targetApertureMaxValue = dataObjectVirtualCamera.GetPropertyAperture().MaxValue;
         lockedToTarget = dataObjectVirtualCamera.GetLockedToTarget();
-
-        GetCurrentValues();
     }
 
     private void OnApplicationPlayerInputActionTriggered(InputAction.CallbackContext context)
