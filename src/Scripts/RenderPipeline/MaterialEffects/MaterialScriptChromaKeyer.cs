@@ -103,8 +103,6 @@ public class MaterialScriptChromaKeyer : Manager
         DataMaterialChromaKeyer = ManagerMaterials.GetDataMaterial(materialId) as DataMaterialChromaKeyer;
         ReflectionMask.GetComponent<Renderer>().material = materialChromaAlphaMask;
         UpdateDataMaterialChromaKeyer();
-        StopAllCoroutines();
-        StartCoroutine(WaitInitialization());
     }
 
     private IEnumerator WaitInitialization()
