@@ -287,7 +287,7 @@ public class ProjectDropdownManager : MonoBehaviour
             Destroy(projectItems[existingIndex].itemObject);
             projectItems.RemoveAt(existingIndex);
         }
-        projectItems.RemoveAll(item => { if (item.settings != null) return false; Destroy(item.itemObject); return true; });
+        RemovePlaceholder();
         AddProjectItemWithTexture(project, texture);
         AdjustContentSize();
     }
@@ -575,9 +575,15 @@ public class ProjectDropdownManager : MonoBehaviour
             Destroy(projectItems[existingIndex].itemObject);
             projectItems.RemoveAt(existingIndex);
         }
-        projectItems.RemoveAll(item => { if (item.settings != null) return false; Destroy(item.itemObject); return true; });
+        RemovePlaceholder();
         AddProjectItem(project);
         AdjustContentSize();
+    }
+
+    // Le placeholder "No projects" est le seul élément sans projet
+    private void RemovePlaceholder()
+    {
+        projectItems.RemoveAll(item => { if (item.settings != null) return false; Destroy(item.itemObject); return true; });
     }
 
     private void AdjustContentSize()
