@@ -619,9 +619,7 @@ public class ManagerObjects : Manager
 
             if (dataObjectIdParent == System.Guid.Empty)
             {
-                Vector3 worldPos = dataObject.GameObject.transform.position;
                 dataObject.GameObject.transform.SetParent(base.transform, true);
-                dataObject.GameObject.transform.position = worldPos;
             } else
             {
                 SetGameObjectParent(dataObject, newParentDataObject);
