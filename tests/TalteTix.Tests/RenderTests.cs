@@ -133,6 +133,13 @@ namespace TalteTix.Tests
             commands.Undo();
             commands.Undo();
             Assert.False(custom.VolumeProfile.TryGet(out Fog _));
+
+            // Ray tracing shows its own parameters, the layer mask among them, which has no editor
+            person.Run("click Overrides/buttonAdd");
+            person.Run("click \"" + DataVolumeOverrideAmbientOcclusion.Name + "/button\"");
+            person.Run("click \"" + DataVolumeOverrideAmbientOcclusion.Name + "/showContent/toggleShowContent\"");
+            person.Run("type \"Ray Tracing/toggleValue\" true");
+            Assert.True(Person.Find("Ray Length").activeInHierarchy);
         }
 
         [Fact]

@@ -378,10 +378,10 @@ public class ParametersEditorBuilder : MonoBehaviour
             parameterEditor.Initialize(dataParameter, dataItemId);
 
             parameterEditor.gameObject.SetActive(dataParameter.ShowOnEditor);
-        }
 
-        editors.Add ((dataParameter, parameterEditor));
-        dataParameter.ShowOnEditorChanged += OnShowOnEditorValueChanged;
+            editors.Add ((dataParameter, parameterEditor));
+            dataParameter.ShowOnEditorChanged += OnShowOnEditorValueChanged;
+        }
 
         return parameterEditor;
     }
