@@ -44,8 +44,6 @@ public class ThumbnailUtility : MonoBehaviour
             System.IO.File.WriteAllBytes(path, bytes);
         }
 
-        asyncGPUReadbackRequest.GetData<byte>(0).Dispose();
-
         if (captureCamera != null)
         {
             captureCamera.targetTexture = null;
