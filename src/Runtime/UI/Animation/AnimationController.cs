@@ -85,7 +85,7 @@ public class AnimationController : Manager
         {
             if (dataAnimation.ImportedAnimation != null)
             {
-                sliderTime.SetValueWithoutNotify(dataAnimation.ImportedAnimation.clip.length);
+                sliderTime.SetValueWithoutNotify(dataAnimation.ImportedAnimation[dataAnimation.ImportedAnimation.clip.name].time);
                 togglePauseAnimation.SetIsOnWithoutNotify(!dataAnimation.ImportedAnimation.isPlaying);
             }
             else if(animationPlayer != null)
